@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ExplosiveObjectMarker : MonoBehaviour 
+{
+	public GameObject m_prefab;
+
+	void OnDrawGizmos()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+class LargeEnemyWeaponMarker : MonoBehaviour 
+{
+  void OnDrawGizmos()
+  {
+  }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+class PickupMarker: MonoBehaviour
+{
+  public float m_closestPickupDistanceSq { get; set; }
+
+  void OnDrawGizmos()
+  {
+  }
+}

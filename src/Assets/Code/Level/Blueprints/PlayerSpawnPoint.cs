@@ -1,0 +1,8 @@
+using UnityEngine;
+
+class PlayerSpawnPoint: MonoBehaviour
+{
+  void OnDrawGizmos()
+  {
+  }
+}

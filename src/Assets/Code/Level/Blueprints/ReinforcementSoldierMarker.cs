@@ -1,0 +1,8 @@
+using UnityEngine;
+
+class ReinforcementSoldierMarker : MonoBehaviour 
+{
+  void OnDrawGizmos()
+  {
+  }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+class RepairableObjectMarker: MonoBehaviour
+{
+  public float m_creationScore { get; set; }
+
+  void OnDrawGizmos()
+  {
+  }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HelicopterEquipment : MonoBehaviour
+{
+    public GameObject m_helicopterDataPrefab;
+}

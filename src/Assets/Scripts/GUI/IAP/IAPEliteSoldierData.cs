@@ -1,0 +1,66 @@
+using UnityEngine;
+
+class IAPEliteSoldierData : MonoBehaviour 
+{
+	public string m_soldierName = "Bob";
+	public int m_modelID = 5;
+	public Purchases.eProduct m_productID = Purchases.eProduct.NUM_PRODUCTS;
+	
+	int m_numMissions = 0;
+	int m_soldierLevel = 0;
+	string m_primaryWeapon = "M60";
+	string m_secondaryWeapon = "SteyrAug";
+
+	private void Awake()
+	{
+		if (Purchases.IsSoldier(m_productID) == false)
+		{
+			Debug.LogError("IAPEliteSoldierData: Product ID is not a soldier on: " + name);
+			return;
+		}
+		
+		m_numMissions = InAppPurchaseParams.Instance().GetExpiryInMissions(m_productID);
+		m_soldierLevel = InAppPurchaseParams.Instance().GetSoldierLevel(m_productID);
+		m_primaryWeapon = InAppPurchaseParams.Instance().GetSoldierPrimaryWeapon(m_productID);
+		m_secondaryWeapon = InAppPurchaseParams.Instance().GetSoldierSecondaryWeapon(m_productID);
+	}
+
+	public int GetNumMissions()
+	{
+		return m_numMissions;
+	}
+
+	public int GetSoldierLevel()
+	{
+		return m_soldierLevel;
+	}
+
+	public int GetGoldCost()
+	{
+		return InAppPurchaseParams.Instance().GetGoldCost(m_productID);
+	}
+
+	public SoldierData Create(int outpostID)
+	{
+		SoldierData soldier = SoldierRoster.Instance().FindSoldierByName(m_soldierName);
+		if (soldier == null)
+		{
+			soldier = SoldierRoster.Instance().CreateNewSoldier(m_soldierName, m_soldierLevel, outpostID);
+			soldier.SetPremiumMissions(m_numMissions);
+			
+			soldier.BuyWeapon(m_primaryWeapon);
+			soldier.BuyWeapon(m_secondaryWeapon);		
+			soldier.SetWeapon(m_primaryWeapon,true);
+			soldier.SetWeapon(m_secondaryWeapon,false);
+			soldier.SetModelID(m_modelID);
+		}
+		else
+		{
+			soldier.AddPremiumMissions(m_numMissions);
+		}
+
+		MusicManager.Instance().OnIAP();
+		
+		return soldier;
+	}	
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+class SquadEquipScreen : MonoBehaviour
+{
+    void OnBackClicked()
+    {
+    }
+
+    void OnConfirmClicked()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Rigidbody))]
+public class Draggable : MonoBehaviour 
+{
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Selectable : MonoBehaviour 
+{
+
+	public bool	m_selected;	
+}

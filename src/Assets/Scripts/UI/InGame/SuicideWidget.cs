@@ -1,0 +1,9 @@
+using UnityEngine;
+
+class SuicideWidget : MonoBehaviour
+{	
+	void OnDestroyClicked()
+	{
+		Destroy( gameObject );
+	}
+}

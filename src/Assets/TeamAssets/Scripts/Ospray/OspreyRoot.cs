@@ -1,0 +1,9 @@
+using UnityEngine;
+
+internal class OspreyRoot : MonoBehaviour 
+{
+
+	public 							OspreyRoot()
+	{
+	}
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+internal class HelicopterSelectScreen : MonoBehaviour {
+
+	void Awake() {
+	}
+
+	void OnTransitionToScreenStarted() {
+	}
+
+	void OnTransitionToScreenFinished() {
+		if ( !PettyData.Instance().m_playerHasSeenLittlebirdHelp && EquipmentDatabase.Instance().IsOwned( "Littlebird" )) {
+			PettyData.Instance().m_playerHasSeenLittlebirdHelp = true;
+			if(BuildSettings.UseLocalisedStrings()) {
+				DialogManager.Instance().ShowCharacter( Localization.instance.Get("TEXT_Littlebird_Unlocked"), true, 0f );
+			} else {
+				DialogManager.Instance().ShowCharacter( "Well done, you've unlocked the Littlebird!\nThis is a clean up helicopter.\nIf you send it to a location with residual infection, it will clean it up to prevent it reconnecting to another Pod.", true, 0f );
+			}
+		}
+	}
+
+	void OnBackClicked() {
+		FrontEndStateController.Instance().PopScreen();
+	}
+
+}

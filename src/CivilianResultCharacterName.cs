@@ -1,0 +1,6 @@
+using UnityEngine;
+
+class CivilianResultCharacterName : MonoBehaviour 
+{
+	public string m_label = "Scientist";
+}

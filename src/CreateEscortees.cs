@@ -1,0 +1,20 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+class CreateEscortees : LevelSpecMod
+{
+	public List<GameObject> m_escortees; 
+
+	private void Awake()
+	{
+		for( int i = 0; i < m_escortees.Count; i++ )
+		{
+		}
+	}
+
+	public override void UpdateLevelSpec( LevelSpec spec )
+	{
+		spec.m_numEscortees = m_escortees.Count;
+		spec.m_specificCivilians = m_escortees;
+	}
+}

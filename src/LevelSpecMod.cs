@@ -1,0 +1,6 @@
+using UnityEngine;
+
+abstract class LevelSpecMod : MonoBehaviour
+{
+	public abstract void UpdateLevelSpec( LevelSpec spec );
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GlobeDoomsdayMissileLocation : MonoBehaviour
+{
+    void OnDrawGizmosSelected()
+    {
+        Gizmos.DrawSphere(transform.position, 25f);
+    }
+}

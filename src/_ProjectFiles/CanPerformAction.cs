@@ -1,0 +1,5 @@
+using UnityEngine;
+
+class CanPerformAction : MonoBehaviour {
+	public bool m_wantingAction;
+}

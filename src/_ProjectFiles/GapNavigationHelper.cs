@@ -1,0 +1,4 @@
+using UnityEngine;
+
+class GapNavigationHelper : MonoBehaviour {
+}
