@@ -381,7 +381,7 @@ public class MissionData : MonoBehaviour
 		string[] primaryGuns = { "FAMAS", "AK47", "M4A1", "G36", "MG4" };
 		string[] secondaryGuns = { "G18", "DesertEagle", "MiniUzi", "G36", "Striker" };
 		
-		InventoryData inventory = GameData.GetInventory();
+		Inventory inventory = GameData.GetInventory();
 		inventory.SetPrimaryGun(primaryGuns[index]);
 		inventory.SetSecondaryGun(secondaryGuns[index]);
 		

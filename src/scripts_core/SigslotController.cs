@@ -6,6 +6,13 @@ public class SigslotController : MonoBehaviour
     
     private static System.Collections.Generic.Dictionary<int,System.Collections.Generic.List<object>> m_signalsToSlots = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<object>>(MAX_NUM_SIGNALS);
 
+    public enum SignatureType { SIGNATURE_NONE, SIGNATURE_INT, SIGNATURE_GLOBELOCATIONDATA, SIGNATURE_GLOBELINKDATA, SIGNATURE_INFECTIONNODE, SIGNATURE_POPULATIONNODE, SIGNATURE_POINTSDATA, SIGNATURE_EQUIPMENT, SIGNATURE_SOLDIERDATA }
+
+    public static void ResisterSignal( string functionName, SignatureType signature = SignatureType.SIGNATURE_NONE )
+    {
+        ResisterSignal( functionName, MAX_NUM_SIGNALS );
+    }
+
     public static void ResisterSignal( string functionName, int maxSlots )
     {
         int hash = functionName.GetHashCode();

@@ -102,11 +102,11 @@ public class SoldierCreator : MonoBehaviour
 		soldierPlayer.m_playerName = "Local Player";
 
 		// Evaluate the normalised curves to determine the level of the stats
-		float armourStatNorm = ((float)data.GetStatLevel(eSoldierStat.ARMOR)) / ((float)data.GetMaxStatLevel(eSoldierStat.ARMOR));
-		float speedStatNorm = ((float)data.GetStatLevel(eSoldierStat.SPEED)) / ((float)data.GetMaxStatLevel(eSoldierStat.SPEED));
-		float meleeStatNorm = ((float)data.GetStatLevel(eSoldierStat.MELEE)) / ((float)data.GetMaxStatLevel(eSoldierStat.MELEE));
-		float gunSkillNorm = ((float)data.GetStatLevel(eSoldierStat.GUN_SKILL)) / ((float)data.GetMaxStatLevel(eSoldierStat.GUN_SKILL));
-		float strengthStatNorm = ((float)data.GetStatLevel(eSoldierStat.STRENGTH)) / ((float)data.GetMaxStatLevel(eSoldierStat.STRENGTH));
+		float armourStatNorm = ((float)data.GetStatLevel(eSoldierStat.SOLDIER_STAT_ArmorStat)) / ((float)data.GetMaxStatLevel(eSoldierStat.SOLDIER_STAT_ArmorStat));
+		float speedStatNorm = ((float)data.GetStatLevel(eSoldierStat.SOLDIER_STAT_SpeedStat)) / ((float)data.GetMaxStatLevel(eSoldierStat.SOLDIER_STAT_SpeedStat));
+		float meleeStatNorm = ((float)data.GetStatLevel(eSoldierStat.SOLDIER_STAT_MeleeStat)) / ((float)data.GetMaxStatLevel(eSoldierStat.SOLDIER_STAT_MeleeStat));
+		float gunSkillNorm = ((float)data.GetStatLevel(eSoldierStat.SOLDIER_STAT_GunSkillStat)) / ((float)data.GetMaxStatLevel(eSoldierStat.SOLDIER_STAT_GunSkillStat));
+		float strengthStatNorm = ((float)data.GetStatLevel(eSoldierStat.SOLDIER_STAT_StrengthStat)) / ((float)data.GetMaxStatLevel(eSoldierStat.SOLDIER_STAT_StrengthStat));
 
 		// Modify the stats by a factor of strength
 		armourStatNorm = armourStatNorm * 0.9f + strengthStatNorm * 0.1f;

@@ -16,7 +16,7 @@ public class DebugUnlockInventory : MonoBehaviour
         SoldierRoster.Instance().ClearRoster();
         foreach (int level in m_levelSoldiers)
         {
-            SoldierRoster.Instance().CreateNewSoldier(level);
+            SoldierRoster.Instance().CreateNewSoldier(level, -1);
         }
 
         yield return 0;

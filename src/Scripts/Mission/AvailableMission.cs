@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml.Serialization;
 
-using ProcGenLibrary;
 
 public class AvailableMission
 {	

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml.Serialization;
 
-using ProcGenLibrary;
 
 [XmlInclude(typeof(EnemySpec))]
 

@@ -112,7 +112,7 @@ public class NotificationManager : MonoBehaviour
 
         foreach( BoostNotification boost in m_boostNotifications )
         {
-            if( boost.boostType == PlayerData15.eBoostType.EXPERIENCE )
+            if( boost.boostType == PlayerData15.eBoostType.XP )
             {
 			    NotificationsAndroid.SetupNotification(
 				    GetNextID(),

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LitJson;
-using ProphetDistribution;
 
 class DialogManager : MonoBehaviour 
 {
@@ -227,7 +225,7 @@ class DialogManager : MonoBehaviour
 		m_continue.Init(message, buttonString, callback);
 	}
 
-	public void ShowContinue(string message, ContinueCallback callback)
+	public void ShowContinue(string message, ContinueCallback callback = null)
 	{
 		m_shared.parent = m_continue.transform;
 		m_continue.gameObject.SetActiveRecursively(true);
@@ -296,7 +294,7 @@ class DialogManager : MonoBehaviour
 		m_missionSuccessDialog.Init(locationData, callback);
 	}
 	
-	public void ShowSideMissionBrief(GlobeLocationData missionLocation, SideMissionDetailsDialog.AcceptMissionCallback callback)
+	public void ShowSideMissionBrief(GlobeLocationData missionLocation, SideMissionDetailsDialog.AcceptMissionCallback callback = null)
 	{
 		CloseAll();
 		m_shared.parent = m_sideMissionBriefDialog.transform;

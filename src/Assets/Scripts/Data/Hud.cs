@@ -172,7 +172,7 @@ internal class Hud : MonoBehaviour
 		{
 			primaryGoalLabel.Text = "ENEMIES TO KILL";
 		}
-		else if (m_levelSpec.m_ModeType == eMode.SEARCH)
+		else if (m_levelSpec.m_ModeType == eMode.RESCUE)
 		{
 			primaryGoalLabel.Text = "SCIENTISTS FOUND";
 		}
@@ -387,7 +387,7 @@ internal class Hud : MonoBehaviour
 			{
 			}
 		}
-		else if (m_levelSpec.m_ModeType == eMode.SEARCH)
+		else if (m_levelSpec.m_ModeType == eMode.RESCUE)
 		{
 			if (CivilianController.Instance() != null)
 			{

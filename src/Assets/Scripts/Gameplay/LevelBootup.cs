@@ -114,7 +114,7 @@ public class LevelBootup : MonoBehaviour
 		// mission selector, etc
 		yield return 0;
 				
-		if( levelSpec.m_ModeType == eMode.SEARCH_AND_RESCUE )
+		if( levelSpec.m_ModeType == eMode.RESCUE )
 		{
 			gameObject.AddComponent<SearchAndRescueMode>();
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Net.NetworkInformation;
-using LorvevioUtility;
 
 public class Device
 {

@@ -9,7 +9,7 @@ public class StageStartPotentialOutbreak : MonoBehaviour
         List<GlobeLocationData> availableLocations = new List<GlobeLocationData>(128);
         foreach (GlobeLocationData loc in globeData.GetLocations())
         {
-            if (loc.GetLocationType() == GlobeLocationData.eLocationType.COUNTRY &&
+            if (loc.GetLocationType() == GlobeLocationData.eLocationType.CITY &&
                 !loc.IsInfected() &&
                 !loc.IsOutbreakWaitingOrInProgress() &&
                 !loc.IsProtectionMission() &&

@@ -15,7 +15,7 @@ public class StageStartRandomInfection : MonoBehaviour
             {
                 infectedLocations.Add(loc);
             }
-            else if (loc.GetLocationType() == GlobeLocationData.eLocationType.COUNTRY)
+            else if (loc.GetLocationType() == GlobeLocationData.eLocationType.CITY)
             {
                 potentialStartLocations.Add(loc);
             }

@@ -13,7 +13,7 @@ public class StartEpicentreParams
         System.Collections.Generic.List<GlobeLocationData> availableLocations = new System.Collections.Generic.List<GlobeLocationData>(128);
         foreach (GlobeLocationData loc in globeData.GetLocations())
         {
-            if (loc.GetLocationType() == GlobeLocationData.eLocationType.COUNTRY &&
+            if (loc.GetLocationType() == GlobeLocationData.eLocationType.CITY &&
                 !outbreakData.IsEpicentre(loc))
             {
                 availableLocations.Add(loc);

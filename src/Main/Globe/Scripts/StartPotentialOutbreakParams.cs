@@ -39,7 +39,7 @@ public class StartPotentialOutbreakParams
         List<GlobeLocationData> availableLocations = new List<GlobeLocationData>(128);
         foreach (GlobeLocationData loc in globeData.GetLocations())
         {
-            if (loc.GetLocationType() == GlobeLocationData.eLocationType.COUNTRY &&
+            if (loc.GetLocationType() == GlobeLocationData.eLocationType.CITY &&
                 !loc.IsInfected() &&
                 !loc.IsOutbreakWaitingOrInProgress() &&
                 !loc.IsProtectionMission() &&

@@ -82,7 +82,7 @@ public class LevelBootup15 : MonoBehaviour
 		yield return 0;
 				
 		eMode mode = setup.GetMode();
-		if( mode == eMode.SEARCH_AND_RESCUE )
+		if( mode == eMode.RESCUE )
 		{
 			gameObject.AddComponent<SearchAndRescueMode>();
 		}

@@ -50,7 +50,7 @@ public class Compass : MonoBehaviour
         if (GameState.Instance().HasStarted() && !GameState.Instance().HasFinished())
         {
             int roomIndex = WorldGrid.Instance().GetRoomIndex(LocalPlayer.Instance().transform.position);
-            if (roomIndex != (int)WorldGrid.RoomBit.OUTSIDE_OUT_OF_WORLD &&
+            if (roomIndex != WorldGrid.NON_PLAYABLE_AREA_INDEX &&
                 m_currentRoomIndex != roomIndex)
             {
                 m_currentRoomIndex = roomIndex;

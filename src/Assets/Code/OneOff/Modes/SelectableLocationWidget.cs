@@ -8,7 +8,7 @@ internal class SelectableLocationWidget : MonoBehaviour
 	private List<RegionButton> m_usedRegionButtons = new List<RegionButton>(64);
 	private void Awake()
 	{
-		m_list = gameObject.GetComponentInChildren<UIScrollableList>();
+		m_list = this.gameObject.GetComponentInChildren<UIScrollableList>();
 		GameObject gameObject = this.gameObject.GetComponentInChildren<RegionButton>().gameObject;
 		gameObject.SetActiveRecursively(false);
 		m_buttonPrefab = gameObject;

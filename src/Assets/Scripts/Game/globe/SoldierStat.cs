@@ -6,7 +6,9 @@ enum eSoldierStat
 	SOLDIER_STAT_ArmorStat,
 	SOLDIER_STAT_SpeedStat,
 	SOLDIER_STAT_MeleeStat,
-	SOLDIER_STAT_GunSkillStat
+	SOLDIER_STAT_GunSkillStat,
+	SOLDIER_STAT_StrengthStat,
+	INVALID
 }
 
 public class SoldierStat: MonoBehaviour

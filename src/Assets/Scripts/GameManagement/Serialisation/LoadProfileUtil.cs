@@ -41,7 +41,7 @@ public class LoadProfileUtil : BaseSerialiseProfileUtil
 		}		
 	}
 
-    public int GetInt(string valueName, int defaultValue)
+    public int GetInt(string valueName, int defaultValue = 0)
     {
         return (int)GetValue(valueName, typeof(int), defaultValue);
     }
@@ -188,7 +188,7 @@ public class LoadProfileUtil : BaseSerialiseProfileUtil
         }
     }
 
-	private string GetHashedKey(string key)
+	public static string GetHashedKey(string key)
 	{
 		if (string.IsNullOrEmpty(key))
 		{
@@ -197,7 +197,12 @@ public class LoadProfileUtil : BaseSerialiseProfileUtil
 		}
 
 		// Hash identifiers are BAD for compatability BTW!
-		return key.GetHashCode().ToString();		
+		int hash = 0;	// a fixed hash: string.GetHashCode differs from run to run on .NET
+		foreach (char c in key)
+		{
+			hash = hash * 31 + c;
+		}
+		return hash.ToString();
 	}
 
 	// This function converts the path and valuename into the hashed key format SerializationInfo is expecting.

@@ -21,8 +21,8 @@ class ObjectiveWidget : MonoBehaviour
 		m_modeIcons[(int)eMode.RESCUE] 		 = GameObjectUtils.FindChildGameObject( transform ,"RescueIcon" );
 		m_modeIcons[(int)eMode.ESCORT] 		 = GameObjectUtils.FindChildGameObject( transform ,"EscortIcon" );
 		m_modeIcons[(int)eMode.REPAIR] 		 = GameObjectUtils.FindChildGameObject( transform ,"RepairIcon" );
-		m_modeIcons[(int)eMode.ZOMPOD] 		 = GameObjectUtils.FindChildGameObject( transform ,"ZomPodIcon" );
-		m_modeIcons[(int)eMode.REINFORCE]	 = GameObjectUtils.FindChildGameObject( transform ,"ReInforcementIcon" );
+		m_modeIcons[(int)eMode.EXTERMINATE] 		 = GameObjectUtils.FindChildGameObject( transform ,"ZomPodIcon" );
+		m_modeIcons[(int)eMode.REINFORCEMENT]	 = GameObjectUtils.FindChildGameObject( transform ,"ReInforcementIcon" );
 		m_modeIcons[(int)eMode.TUTORIAL]	 = GameObjectUtils.FindChildGameObject( transform ,"TutorialIcon" );
 	}
 	

@@ -228,7 +228,7 @@ public class SearchAndRepairMode : MonoBehaviour
         int sentryIndex = -1;
         for (int index = 0; index < Drone.Instance().GetNumSpecialWeaponSlots(); ++index)
         {
-            if (Drone.Instance().GetSpecialWeaponType(index + 1) == eSpecialWeaponType.SENTRY_GUN)
+            if (Drone.Instance().GetSpecialWeaponType(index + 1) == DroneSpecialWeapon.eWeaponType.SENTRY_GUN)
             {
                 sentryIndex = index + 1;
                 break;
@@ -334,8 +334,8 @@ public class SearchAndRepairMode : MonoBehaviour
                 }
                 break;
             case eEngineerState.MOVING_TO_OBJECT:
-                Vector3 diff = m_currentObject.transform.position - m_engineer.transform.position;
-                if (diff.sqrMagnitude < 16f)
+                Vector3 objectDiff = m_currentObject.transform.position - m_engineer.transform.position;
+                if (objectDiff.sqrMagnitude < 16f)
                 {
                     m_engineerState = eEngineerState.ATTACK_COUNT_DOWN;
                     m_attackCountDown = 9f;

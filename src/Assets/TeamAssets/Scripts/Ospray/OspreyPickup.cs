@@ -181,7 +181,7 @@ internal class OspreyPickup : MonoBehaviour
 				{
 					c.gameObject.SetActiveRecursively(false);
 					m_civiliansSaved++;
-					if (m_levelSpec.m_ModeType == LevelSpec.MODE.kSearch_And_Rescue)
+					if (m_levelSpec.m_ModeType == eMode.RESCUE)
 					{
 						StatsData.Instance().OnScientistSaved();
 					}

@@ -39,7 +39,7 @@ internal class DoomsdayScreen : MonoBehaviour
 		List<GlobeLocationData> locations = GlobeDataController.Instance().GetLocations();
 		foreach (GlobeLocationData current in locations)
 		{
-			if (current.GetLocationType() == eLocationType.CITY && current.IsInfected())
+			if (current.GetLocationType() == GlobeLocationData.eLocationType.CITY && current.IsInfected())
 			{
 				Vector3 locationPosition = Globe.Instance().GetPosition(current.GetCoords());
 				Array.Sort<GlobeDoomsdayMissileLocation>(missileStartLocations, (GlobeDoomsdayMissileLocation a, GlobeDoomsdayMissileLocation b) => {

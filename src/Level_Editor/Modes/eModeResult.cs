@@ -1,0 +1,7 @@
+// The medal a finished mission earns.
+public enum eModeResult
+{
+	FAILED,
+	SILVER,
+	GOLD,
+}

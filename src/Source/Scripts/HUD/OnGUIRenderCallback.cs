@@ -1,0 +1,2 @@
+// A renderer registered with GUIManager, called from its OnGUI.
+public delegate void OnGUIRenderCallback();
