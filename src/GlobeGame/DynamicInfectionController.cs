@@ -39,7 +39,7 @@ public class DynamicInfectionController : MonoBehaviour
 	{
 		profile.PushPath( "DynamicInfectionController" );
 		profile.SerialiseValue( "m_maxNumInfections", ref m_maxNumInfections );
-		profile.SerialiseValue( "m_startMinutesPerInfectionBucket", ref m_minutesPerInfectionBucket );
+		profile.SerialiseValue( "m_startMinutesPerInfectionBucket", ref m_startMinutesPerInfectionBucket );
 		profile.PopPath();
 	}
 	
@@ -47,7 +47,7 @@ public class DynamicInfectionController : MonoBehaviour
 	{
 		profile.PushPath( "DynamicInfectionController" );
 		profile.SerialiseValue( "m_maxNumInfections", ref m_maxNumInfections );
-		profile.SerialiseValue( "m_startMinutesPerInfectionBucket", ref m_minutesPerInfectionBucket );
+		profile.SerialiseValue( "m_startMinutesPerInfectionBucket", ref m_startMinutesPerInfectionBucket );
 		profile.PopPath();
 	}
 

@@ -394,12 +394,12 @@ public class HelicopterData : MonoBehaviour
 	
 	public void SetSpecialWeaponSlot( int i, string weaponID )
 	{
-		
+		m_specialWeapons[ i ] = weaponID;
 	}
 	
 	public void SetNumSpecialWeaponsInSlot( int i, int num )
 	{
-		
+		m_numSpecialWeapons[ i ] = num;
 	}
 	
 	public void ReturnSpecialWeaponsToBase()

@@ -348,7 +348,34 @@ namespace UnityEngine
 			RefreshActive(go.transform, (object)parent == null || parent.gameObject.m_activeInHierarchy);
 		}
 
+		// As in Unity, the whole hierarchy's state is set first, so scripts waking see their children active.
 		static void RefreshActive(Transform t, bool parentActive)
+		{
+			List<GameObject> changed = new List<GameObject>();
+			SetActiveInHierarchy(t, parentActive, changed);
+			foreach (GameObject go in changed)
+			{
+				bool now = go.m_activeInHierarchy;
+				foreach (Component c in go.m_components.ToArray())
+				{
+					MonoBehaviour mb = c as MonoBehaviour;
+					if (mb == null || mb.m_destroyed || go.m_destroyed || go.m_isAsset)
+					{
+						continue;
+					}
+					if (now)
+					{
+						Wake(mb);
+					}
+					else
+					{
+						Disable(mb, true);
+					}
+				}
+			}
+		}
+
+		static void SetActiveInHierarchy(Transform t, bool parentActive, List<GameObject> changed)
 		{
 			GameObject go = t.gameObject;
 			if (go.m_destroyed)
@@ -359,26 +386,11 @@ namespace UnityEngine
 			if (now != go.m_activeInHierarchy)
 			{
 				go.m_activeInHierarchy = now;
-				foreach (Component c in go.m_components.ToArray())
-				{
-					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb == null || mb.m_destroyed)
-					{
-						continue;
-					}
-					if (now && go.m_activeInHierarchy)
-					{
-						Wake(mb);
-					}
-					else if (!now)
-					{
-						Disable(mb, true);
-					}
-				}
+				changed.Add(go);
 			}
-			foreach (Transform child in t.m_children.ToArray())
+			foreach (Transform child in t.m_children)
 			{
-				RefreshActive(child, go.m_activeInHierarchy);
+				SetActiveInHierarchy(child, now, changed);
 			}
 		}
 

@@ -122,7 +122,8 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		private Vector3[] m_positions = new Vector3[0];
+		// A new line renderer has two points, as in Unity.
+		private Vector3[] m_positions = { Vector3.zero, Vector3.forward };
 
 		public bool useWorldSpace { get; set; } = true;
 

@@ -31,7 +31,7 @@ public abstract class GameTest : IDisposable
 	}
 
 	// A component whose inspector fields are set before it wakes, as in a loaded scene.
-	protected static T Create<T>(string name, Action<T> setup = null, Transform parent = null) where T : Component
+	public static T Create<T>(string name, Action<T> setup = null, Transform parent = null) where T : Component
 	{
 		GameObject go = new GameObject(name);
 		go.active = false;
@@ -48,7 +48,7 @@ public abstract class GameTest : IDisposable
 		return component;
 	}
 
-	protected static GameObject Child(GameObject parent, string name)
+	public static GameObject Child(GameObject parent, string name)
 	{
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent.transform;
@@ -56,7 +56,7 @@ public abstract class GameTest : IDisposable
 	}
 
 	// Steps the engine for the given game time.
-	protected static void Run(float seconds, float frame = 1.0f / 30.0f)
+	public static void Run(float seconds, float frame = 1.0f / 30.0f)
 	{
 		for (float t = 0.0f; t < seconds; t += frame)
 		{

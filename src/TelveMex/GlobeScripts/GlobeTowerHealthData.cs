@@ -23,6 +23,12 @@ public class GlobeTowerHealthData : MonoBehaviour
 	
 	public void Damage()
 	{
+		m_isDamaged = true;
+		SigslotController.SendSignal( "OnTowerDamaged", m_tower );
+		
+		// create repair mission.
+		GlobeLocationData location = GlobeDataController.Instance().GetLocationData( m_tower.GetLocationID() );
+		location.CreateRepairMission();
 	}
 	
 	public void Repair()

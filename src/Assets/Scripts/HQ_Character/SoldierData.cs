@@ -593,7 +593,7 @@ public class SoldierData : MonoBehaviour
 
 	public void Killed()
 	{
-		m_isDead = false;
+		m_isDead = true;
 	}
 
 	public int GetHelicopterID()

@@ -18,6 +18,7 @@ public class PersistantGameObject : MonoBehaviour
 		MemoryStream memoryStream = new MemoryStream();
 		BinaryFormatter bf = new BinaryFormatter();
 		bf.Serialize(memoryStream, data);
+		DataSerialisationTool.SerialisedData.g_callback = null;
 
 		return memoryStream;
 	}

@@ -200,6 +200,12 @@ public static class GameObjectUtils
 		SendMessageToChildren(parent, message, argument, false);
 	}
 
+	// A scene object argument would otherwise convert to bool and pick the includeInactive form.
+	public static void SendMessageToChildren(Transform parent, string message, UnityEngine.Object argument)
+	{
+		SendMessageToChildren(parent, message, argument, false);
+	}
+
 	public static void SendMessageToChildren(Transform parent, string message, object argument, bool includeInactive)
 	{
 		List<Transform> children = new List<Transform>();

@@ -31,7 +31,37 @@ public class MissionResults
 	private void Init(int civiliansSaved, int totalNumCivilians, int objectsRepaired, int totalNumObjectsToRepair, float dangerPercentage, 
 	                      float targetDangerPercentage, bool playerExtracted, bool goalAchieved, LevelSpec levelSpec)
 	{	
-		
+		m_civiliansSaved = civiliansSaved;
+		m_totalNumCivilians = totalNumCivilians;
+		m_objectsRepaired = objectsRepaired;
+		m_totalNumObjectsToRepair = totalNumObjectsToRepair;
+		m_dangerPercentage = dangerPercentage;
+		m_targetDangerPercentage = targetDangerPercentage;
+		m_playerExtracted = playerExtracted;
+		m_goalAchieved = goalAchieved;
+		if (levelSpec == null)
+		{
+			return;
+		}
+
+		// money as the results screen shows it: primary objective, complete success bonus and reputation bonus, times the money multiplier
+		float money = civiliansSaved * levelSpec.m_moneyPerCivilian;
+		if (levelSpec.m_ModeType == eMode.REPAIR)
+		{
+			money = objectsRepaired * levelSpec.m_moneyPerRepairedObject;
+		}
+		else if (levelSpec.m_ModeType == eMode.EXTERMINATE)
+		{
+			money = UnityEngine.Mathf.FloorToInt((1f - dangerPercentage) * 100f) * levelSpec.m_moneyForNeutralization;
+		}
+		PlayerData playerData = GameData.GetPlayerData();
+		float multiplier = (playerData != null) ? playerData.GetMoneyMultiplier() : 1f;
+		m_reputationBonus = (playerData != null) ? UnityEngine.Mathf.FloorToInt(money * (playerData.GetReputationMultiplier() - 1f)) : 0;
+		if (IsCompleteSuccess())
+		{
+			money += levelSpec.m_moneyForCompleteSuccess;
+		}
+		m_moneyEarnt = UnityEngine.Mathf.FloorToInt((money + m_reputationBonus) * multiplier);
 	}
 	
 	public bool IsCompleteSuccess()

@@ -1,0 +1,78 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests;
+
+public class J08_TimeOnTheGlobe : GameTest
+{
+	[Fact]
+	public void TimeSyncsWithTheServerAndTheBarAcceleratesTime()
+	{
+		using var server = new R2Server(0, null, null);
+		server.ClockOffset = TimeSpan.FromHours(2);
+		server.Start();
+		ExtractionData data = GlobeScene.Build(server.BaseUrl);
+		GlobeScene.Sync();
+		Assert.True(R2TimeSync.Instance().HasSynced());
+		Assert.InRange(R2TimeSync.Instance().GetLocalTimeDelta(), 7195.0f, 7205.0f);
+		data.LoadNewStage(1);
+
+		TimeData time = TimeData.Instance();
+		float before = time.GetTimeRemaining();
+		Run(1.0f);
+		Assert.InRange(before - time.GetTimeRemaining(), 0.9f, 1.1f);
+
+		time.StartTimeAcceleration();
+		Assert.True(time.IsAccelerating());
+		before = time.GetTimeRemaining();
+		Run(1.0f);
+		// 30 frames, each a time lapse of at most 20 seconds; the 24 hour bar drains by as much
+		Assert.InRange(before - time.GetTimeRemaining(), 590.0f, 610.0f);
+		Assert.InRange(time.GetAvailableTimeAcceleration(), 0.9929f, 0.9933f);
+		time.StartUberAcceleration();
+		time.StopUberAcceleration();
+		Assert.True(time.IsAccelerating());
+		time.StopTimeAcceleration();
+		Assert.False(time.IsAccelerating());
+	}
+
+	[Fact]
+	public void AnEmptyBarStopsAccelerationAndRefillsLater()
+	{
+		using var server = new R2Server(0, null, null);
+		server.Start();
+		ExtractionData data = GlobeScene.Build(server.BaseUrl, c => { if (c is TimeData t) t.m_hoursPerBar = 0.1f; });
+		GlobeScene.Sync();
+		data.LoadNewStage(1);
+		TimeData time = TimeData.Instance();
+
+		time.StartTimeAcceleration();
+		Run(1.0f);
+		Assert.False(time.IsAccelerating());
+		Assert.False(time.IsTimeAccelerationAvailable());
+		Assert.InRange(time.GetTimeToReplenish(), 3500.0f, 3600.0f);
+
+		// back from a pause an hour later by the server's clock: the first segment is there again
+		server.ClockOffset = TimeSpan.FromMinutes(61);
+		R2TimeSync.Instance().ForceResyncFromResume();
+		Run(0.1f);
+		GlobeScene.Sync();
+		Run(0.1f);
+		Assert.Equal(0.25f, time.GetAvailableTimeAcceleration());
+		time.FillAccelerationBar();
+		Assert.Equal(1.0f, time.GetAvailableTimeAcceleration());
+	}
+
+	[Fact]
+	public void WithoutATimeSyncTheGlobeClockStandsStill()
+	{
+		ExtractionData data = GlobeScene.Build("http://127.0.0.1:9");
+		Run(0.5f);
+		data.LoadNewStage(1);
+		float before = TimeData.Instance().GetTimeRemaining();
+		Run(1.0f);
+		Assert.False(R2TimeSync.Instance().HasSynced());
+		Assert.Equal(before, TimeData.Instance().GetTimeRemaining());
+	}
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests;
+
+public class J40_Leaderboards : GameTest
+{
+	private static void RunUntil(Func<bool> done, float seconds = 10.0f)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		while (!done() && DateTime.UtcNow < end)
+		{
+			Engine.Step(1.0f / 30.0f);
+			System.Threading.Thread.Sleep(5);
+		}
+	}
+
+	// Another player already on the board: identified and a score sent from London.
+	private static void SeedPlayer(R2Server server, string name, int warPoints)
+	{
+		using HttpClient client = new HttpClient();
+		client.DefaultRequestHeaders.Add("X-R2-Developer", "dev");
+		string identify = client.PostAsync(server.BaseUrl + "/api/v2/games/game/identify", new StringContent("{\"identity\":\"" + name + "-device\",\"name\":\"" + name + "\"}", Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
+		string token = (string)JsonNode.Parse(identify)["response"]["token"];
+		string score = "{\"type\":\"level_complete\",\"location\":{\"latitude\":\"51.5\",\"longitude\":\"-0.1\"},\"data\":{\"war_points\":\"" + warPoints + "\"}}";
+		client.PostAsync(server.BaseUrl + "/api/v2/games/game/players/" + token + "/events", new StringContent(score, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+	}
+
+	[Fact]
+	public void PlayerIsIdentifiedAndReadsTheWorldBoardButSendsNoScoreWithoutALocation()
+	{
+		using R2Server server = new R2Server(0, null, "dev");
+		server.Start();
+		SeedPlayer(server, "Bob", 500);
+		SeedPlayer(server, "Eve", 900);
+
+		R2Settings settings = Create<R2Settings>("R2Settings", s => { s.MAIN_PRODUCTION_URL = server.BaseUrl; s.PRODUCTION_DEV_TOKEN = "dev"; s.GAME_TOKEN = "game"; });
+		Create<WorldLocationData>("WorldLocationData");
+		Create<LocationController>("LocationController");
+		LeaderboardData leaderboards = Create<LeaderboardData>("LeaderboardData");
+
+		leaderboards.Initialise("Alice");
+		RunUntil(() => server.Calls.Any(c => c.Path.EndsWith("/local_leaderboards/")) && !leaderboards.IsBusy());
+		Assert.False(string.IsNullOrEmpty(settings.PlayerToken()));
+		RegionData world = WorldLocationData.Instance().GetRootRegion();
+		Assert.Equal("World", world.m_name);
+		Assert.NotNull(WorldLocationData.Instance().GetRegion(100 + 14 * 36 + 17));
+
+		LeaderboardData.RegionLeaderboard board = null;
+		leaderboards.RequestLeaderboard(null, lb => board = lb);
+		RunUntil(() => board != null);
+		Assert.Equal(1, board.m_id);
+		Assert.Equal(new[] { "Eve", "Bob" }, board.m_scores.Select(s => s.GetPlayerName()).ToArray());
+		Assert.Equal(900, board.m_scores[0].GetScore());
+		Assert.True(board.m_scores[1].HasLongLat());
+		Assert.False(leaderboards.IsPlayerInRegion(1));
+
+		// No real location on this device: the score stays at home.
+		LocationController.Instance().RefreshLocation();
+		leaderboards.UploadNewScore(1234);
+		Run(0.5f);
+		Assert.Contains("UploadNewScore - not uploading as we don't have a real location to use", Engine.Log);
+		Assert.DoesNotContain(server.Calls, c => c.Path.EndsWith("/events") && c.Path.Contains(settings.PlayerToken()));
+	}
+}
