@@ -332,8 +332,36 @@ public class MissionData : MonoBehaviour
 		MissionSpec 		missionSpec
 	)
 	{	
-		Debug.LogWarning("EXTRACTION 1");
+		if (mission.m_levelSpec != null)
+		{
+			Destroy(mission.m_levelSpec.gameObject);
+		}
 		
+		// Kept inactive under the mission data until the mission's level is loaded
+		GameObject levelSpecObject = new GameObject("LevelSpec");
+		levelSpecObject.transform.parent = transform;
+		levelSpecObject.active = false;
+		
+		LevelSpec levelSpec = levelSpecObject.AddComponent<LevelSpec>();
+		missionSpec.SetupLevelSpec(ref levelSpec, progressionLevel, InGameProgressionData.Instance().GetDifficulty(), 1.0f);
+		levelSpec.m_locale = locale;
+		if (missionSpec.m_mode == eMode.REINFORCEMENT)
+		{
+			levelSpec.m_localeName = g_reinforcementLocaleNames[(int) locale];
+		}
+		else
+		{
+			levelSpec.m_localeName = g_localeNames[(int) locale, Random.Range(0, g_localeNames.GetLength(1))];
+		}
+		
+		mission.m_missionSpec = missionSpec;
+		mission.m_levelSpec = levelSpec;
+		mission.m_locale = locale;
+		mission.m_progressionLevel = progressionLevel;
+		if (!m_missions.Contains(mission))
+		{
+			m_missions.Add(mission);
+		}
 	}
 
 	private void OnLevelWasLoaded(int level) 
@@ -341,7 +369,8 @@ public class MissionData : MonoBehaviour
 		if (Application.loadedLevelName == "LoadLevel")
 		{
 			Random.seed = m_currentMission.m_usedSeed;	
-			Instantiate(m_currentMission.m_levelSpec.gameObject);	
+			GameObject levelSpecObject = (GameObject) Instantiate(m_currentMission.m_levelSpec.gameObject);	
+			levelSpecObject.active = true;
 			
 			GameData.Instance().MissionStarted();
 		}

@@ -130,7 +130,7 @@ class BattleLogWidget : MonoBehaviour
 
     bool CheckSoldiers()
     {
-        if (Time.time > m_timeToCheckSoldier)
+        if (Time.time < m_timeToCheckSoldier)
         {
             return false;
         }

@@ -25,13 +25,13 @@ class HelicopterQuickLinkWidget : MonoBehaviour
             return;
         }
 
-        ++m_currentIndex;
         if (m_currentIndex >= m_helicopterController.GetNumHelicopters())
         {
             m_currentIndex = 0;
         }
 
         HelicopterData heli = m_helicopterController.GetHelicopterByIndex(m_currentIndex);
+        ++m_currentIndex;
         GlobeController.Instance().SetTarget(heli.GetCurrentCoords(), 0.1f);
         BattleLogWidget.Instance().ShowTickerText(heli.GetSquadName() + ".", heli);
     }

@@ -46,6 +46,7 @@ public class R2Server : IDisposable
 	private readonly Dictionary<string, string> m_nameOwners = new Dictionary<string, string>();
 	private readonly Dictionary<string, string> m_userNames = new Dictionary<string, string>();
 	private readonly Dictionary<string, Dictionary<string, long>> m_inventories = new Dictionary<string, Dictionary<string, long>>();
+	private readonly List<JsonObject> m_offers = new List<JsonObject>();
 
 	// port 0 picks a free port; tweakFolder holds the tweak files served by /v1/content/ (null: none);
 	// developerToken, when given, must come in the X-R2-Developer header of every request.
@@ -78,6 +79,15 @@ public class R2Server : IDisposable
 	public Dictionary<string, string>[] Tracked
 	{
 		get { lock (m_lock) { return m_calls.Where(c => c.Path.TrimEnd('/') == "/v1/track").Select(c => c.Query).ToArray(); } }
+	}
+
+	// an offer the offer wall answers with, on every page
+	public void AddOffer(string name, string publisher, string url, string iconUrl, string description, int price, int payout)
+	{
+		lock (m_lock)
+		{
+			m_offers.Add(new JsonObject { ["name"] = name, ["publisher"] = publisher, ["url"] = url, ["icon_url"] = iconUrl, ["description"] = description, ["price"] = price, ["payout"] = payout });
+		}
 	}
 
 	public void Start()
@@ -247,7 +257,7 @@ public class R2Server : IDisposable
 				return;
 			case "GET v3/apps/*/users/*/offer_walls.json":
 				JsonObject offers = Meta(200, null);
-				offers["response"] = new JsonObject { ["recommendations"] = new JsonObject { ["total"] = 0, ["data"] = new JsonArray() } };
+				offers["response"] = new JsonObject { ["recommendations"] = new JsonObject { ["total"] = m_offers.Count, ["data"] = new JsonArray(m_offers.Select(o => o.DeepClone()).ToArray()) } };
 				Reply(context, 200, offers);
 				return;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the Java bridge; this is not an Android device, so no Java object is reached and every call answers the type's default.
+// Stand-in for the Unity engine: the Java bridge; no Java object is reached: a call answers "" for a string, a new plain object for an object, else the type's default.
 using System;
 
 namespace UnityEngine
@@ -15,12 +15,12 @@ namespace UnityEngine
 
 		public ReturnType Call<ReturnType>(string methodName, params object[] args)
 		{
-			return default(ReturnType);
+			return Answer<ReturnType>(methodName);
 		}
 
 		public FieldType Get<FieldType>(string fieldName)
 		{
-			return default(FieldType);
+			return Answer<FieldType>(fieldName);
 		}
 
 		public void CallStatic(string methodName, params object[] args)
@@ -29,16 +29,30 @@ namespace UnityEngine
 
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
 		{
-			return default(ReturnType);
+			return Answer<ReturnType>(methodName);
 		}
 
 		public FieldType GetStatic<FieldType>(string fieldName)
 		{
-			return default(FieldType);
+			return Answer<FieldType>(fieldName);
 		}
 
 		public void Dispose()
 		{
+		}
+
+		// No position is known without a device, so getLastKnownLocation answers null as Android does without a fix.
+		private static T Answer<T>(string name)
+		{
+			if (typeof(T) == typeof(string))
+			{
+				return (T)(object)"";
+			}
+			if (typeof(T) == typeof(AndroidJavaObject) && name != "getLastKnownLocation")
+			{
+				return (T)(object)new AndroidJavaObject(name);
+			}
+			return default(T);
 		}
 	}
 

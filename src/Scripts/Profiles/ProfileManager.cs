@@ -623,7 +623,7 @@ public class ProfileManager : MonoBehaviour
 			return;
 		}
 
-		if (this.m_profileExists[slot])
+		if (ProfileExists(slot))
 		{
 			File.Delete(m_profileFilenames[slot]);
 			m_profileExists[slot] = false;

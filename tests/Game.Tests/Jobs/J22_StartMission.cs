@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static GameTests.MissionScene;
 
 namespace GameTests;
 
@@ -71,6 +73,131 @@ public class J22_StartMission : GameTest
 		Assert.Single(level.m_enemies);
 		Assert.Same(bull, level.m_enemies[0].m_enemySpec);
 		Assert.Equal(Mathf.FloorToInt(200 / 1.5f), level.m_moneyForNeutralization);
+		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
+	}
+	// A prefab registered under its Resources path: a root holding T, built inactive so it doesn't wake.
+	private static GameObject Asset(string path, System.Action<GameObject> setup = null)
+	{
+		GameObject root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+		root.active = false;
+		if (setup != null)
+		{
+			setup(root);
+		}
+		Engine.RegisterPrefab(path, root);
+		root.active = true;
+		return root;
+	}
+
+	// What LevelBootup15 and SoldierCreator load: the soldier (LocalPlayer prefab with its GunBone), a model, the MP5
+	// (equipment, stats and gun), the grenade launcher, the squad controller and the plain prefabs (camera, drone, HUD).
+	private static void CreateSoldierAssets()
+	{
+		Asset("Gameplay/LocalPlayer", p =>
+		{
+			p.layer = LayerMask.NameToLayer("Player");
+			p.AddComponent<Rigidbody>().isKinematic = true;
+			p.AddComponent<CapsuleCollider>();
+			p.AddComponent<PlayerState>();
+			p.AddComponent<Health>();
+			p.AddComponent<CanBeAttackedByEnemy>();
+			p.AddComponent<CanBeDamagedByExplosion>();
+			p.AddComponent<Player>();
+			p.AddComponent<LocalPlayer>();
+			p.AddComponent<LocalPlayerMovement>();
+			p.AddComponent<LocalPlayerMelee>();
+			p.AddComponent<PlayerAnimator>().m_animationSets = new[] { new PlayerAnimator.AnimationSet(), new PlayerAnimator.AnimationSet() };
+			p.AddComponent<PlayerGunManager>();
+		});
+		GameObject model = Asset("Test/Model", m => Clips(Child(Child(m, "Hand"), "GunBone").AddComponent<Animation>(), "Standing firing 1", "Idle 1 (gun down)"));
+		Asset("Gameplay/SoldierCreator", c => c.AddComponent<SoldierCreator>().m_character1Prefabs = new[] { model });
+		Asset("Extraction15/Management/LocalPlayerController", c =>
+		{
+			c.AddComponent<PlayerControls>();
+			c.AddComponent<SelectedTargetRotaryList>();
+			c.AddComponent<LocalSoldierController>();
+		});
+		GameObject db = new GameObject("EquipmentDatabase");
+		db.active = false;
+		db.AddComponent<EquipmentDatabase>();
+		GameObject mp5 = Child(db, "MP5");
+		mp5.AddComponent<Equipment>().m_niceName = "MP5";
+		foreach (string stat in new[] { "Accuracy", "Ammo", "Damage", "Firerate", "Range" })
+		{
+			Child(mp5, stat).AddComponent<EquipmentStat>();
+		}
+		mp5.AddComponent<GunStats>();
+		db.active = true;
+		GameObject bullet = Asset("Test/Bullet", b => { b.AddComponent<LineRenderer>(); b.AddComponent<Bullet>(); });
+		Asset("Weapons/MP5", g =>
+		{
+			g.AddComponent<AutomaticGunSpec>();
+			g.AddComponent<AudioSource>();
+			g.AddComponent<LocalAutomaticGun>();
+			Child(g, "Muzzle").AddComponent<Animation>().gameObject.AddComponent<Muzzle>();
+			Child(g, "Bullets").AddComponent<BulletManager>().m_bulletPrefab = bullet;
+		});
+		GameObject explosion = Asset("Test/Explosion");
+		GameObject grenade = Asset("Test/Grenade", g =>
+		{
+			g.AddComponent<SphereCollider>().radius = 0.1f;
+			g.AddComponent<Rigidbody>().isKinematic = true;
+			g.AddComponent<BounceOnYPlane>();
+			g.AddComponent<Grenade>().m_explosion = explosion;
+		});
+		Asset("Weapons/GrenadeLauncher", l => { l.AddComponent<GrenadeManager>().m_grenadePrefab = grenade; l.AddComponent<LocalGrenadeLauncher>(); });
+		foreach (string path in new[] { "Gameplay/AudioManager", "Gameplay/CameraManager_iphone", "Gameplay/PlayerCamera", "Gameplay/PickupController", "SpecialWeapons/Drone", "Extraction15/UI/HUD15" })
+		{
+			Asset(path);
+		}
+	}
+
+	[Fact]
+	public void LevelBootupPlacesTheSquadAndStartsTheChosenMode()
+	{
+		Object.Destroy(CreateMissionScene(eMode.RESCUE).transform.parent.gameObject);
+		Create<CivilianController>("Civilians");
+		Create<AnalyticsTracker>("Analytics", null, Create<ProfileManager>("ProfileManager", p => p.enabled = false).transform);
+		CreateSoldierAssets();
+		CurrentMissionSetup setup = CurrentMissionSetup.Instance();
+		setup.Init(3, 1, eLocale.CITY, eMode.RESCUE, eTimeOfDay.DAY, Create<MissionSpec>("Rescue", s => { s.m_mode = eMode.RESCUE; s.m_enemies = s.m_spawnEnemies = new EnemyProgressionSpec[0]; }), 0.5f, null, null);
+		for (int i = 0; i < 2; ++i)
+		{
+			setup.AddSoldier(Create<SoldierData>("Soldier" + i, d =>
+			{
+				for (int s = 0; s < 5; ++s)
+				{
+					Child(d.gameObject, ((eSoldierStat)s).ToString()).AddComponent<SoldierStat>().m_type = (eSoldierStat)s;
+				}
+			}));
+		}
+		Create<AssetBundleManager>("AssetBundleManager");
+		LevelBootup15 bootup = Create<LevelBootup15>("LevelBootup");
+		Run(0.2f);
+		// the locale scene is asked for; the level is waited for until its creator and a ready grid are there
+		Assert.Contains(setup.GetLevelSpec().m_localeName, Engine.LevelsRequested);
+		Assert.False(bootup.IsReady());
+		Assert.Null(bootup.GetComponent<SearchAndRescueMode>());
+		// the locale scene's level creator; nothing in src/ runs its generation, so the grid is marked ready here
+		Create<LevelCreator>("LevelCreator", c => { c.m_doorFillerBlocks = new List<DoorPlacementSpec>(); c.m_doors = new List<DoorPlacementSpec>(); });
+		WorldGrid.Instance().SetReady();
+		Run(0.5f);
+
+		Assert.True(bootup.IsReady());
+		Assert.NotNull(bootup.GetComponent<SearchAndRescueMode>());
+		Assert.Null(Object.FindObjectOfType(typeof(LevelCreator)));
+		// the squad stays hidden in the landing chopper until it lands
+		((Component)Object.FindObjectOfType(typeof(OspreyDropOff))).SendMessage("OnLanded");
+		Run(1.0f);
+		LocalSoldierController squad = LocalSoldierController.Instance();
+		LocalPlayer[] soldiers = squad.GetComponentsInChildren<LocalPlayer>();
+		Assert.Equal(2, soldiers.Length);
+		Assert.Equal(new Vector3(0, 0, 20), soldiers[1].transform.position);
+		Assert.Equal("MP5", soldiers[0].GetComponent<PlayerGunManager>().GetPrimaryName());
+		Assert.Equal(DifficultySettings.Instance().m_numGrenadesPerSoldier, soldiers[0].GetComponentInChildren<LocalGrenadeLauncher>().GetAmmo());
+		Assert.Equal(new Vector3(30, 15, 50), GameObject.Find("Drone(Clone)").transform.position);
+		Assert.NotNull(GameObject.Find("PlayerCamera(Clone)"));
+		Assert.NotNull(GameObject.Find("HUD15(Clone)"));
 		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
 	}
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static GameTests.MissionScene;
 
 namespace GameTests;
 
@@ -94,6 +95,70 @@ public class J23_SquadAndCombat : GameTest
 		health.Revive();
 		Assert.False(health.IsDead());
 		Assert.Equal(1.0f, health.GetHealth());
+		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
+	}
+	// A grenade prefab as the launcher's pool copies it: kinematic body, collider, bounce and an explosion effect.
+	private static GameObject GrenadePrefab(string path, GameObject cluster)
+	{
+		GameObject grenade = new GameObject(path);
+		grenade.active = false;
+		grenade.AddComponent<SphereCollider>().radius = 0.1f;
+		grenade.AddComponent<Rigidbody>().isKinematic = true;
+		grenade.AddComponent<BounceOnYPlane>();
+		grenade.AddComponent<Grenade>().m_explosion = new GameObject("Explosion");
+		Engine.RegisterPrefab(path + "/Explosion", grenade.GetComponent<Grenade>().m_explosion);
+		if (cluster != null)
+		{
+			grenade.AddComponent<ClusterGrenade>().m_grenadePrefab = cluster;
+		}
+		Engine.RegisterPrefab(path, grenade);
+		grenade.active = true;
+		return grenade;
+	}
+
+	private static int CountClusterGrenades()
+	{
+		return System.Array.FindAll((Grenade[])Object.FindObjectsOfType(typeof(Grenade)), g => g.name.Contains("Cluster")).Length;
+	}
+
+	[Fact]
+	public void GrenadeBlastDamagesEnemiesInItsRadiusOnlyAndClusterThrowsMore()
+	{
+		LocalPlayer soldier = CreateMissionScene(eMode.EXTERMINATE);
+		Create<ProfileManager>("ProfileManager", p => p.enabled = false);
+		Create<AnalyticsTracker>("Analytics");
+		GameObject plain = GrenadePrefab("Test/Grenade", null);
+		LocalGrenadeLauncher launcher = Create<LocalGrenadeLauncher>("GrenadeLauncher", l =>
+			l.gameObject.AddComponent<GrenadeManager>().m_grenadePrefab = plain, soldier.transform);
+		launcher.SetAmmo(1);
+		GameObject near = CreateEnemy(new Vector3(0, 0, 32));
+		GameObject dying = CreateEnemy(new Vector3(1, 0, 32));
+		dying.GetComponent<Health>().SetHealth(0.1f);
+		GameObject far = CreateEnemy(new Vector3(0, 0, 45));
+		Run(0.1f);
+
+		launcher.ShootGrenade(new Vector3(0, 0, 30));
+		Assert.Equal(0, launcher.GetAmmo());
+		Assert.False(launcher.HaveAllGrenadesExploded());
+		Run(2.0f);
+		Assert.True(launcher.HaveAllGrenadesExploded());
+		Assert.True(near.GetComponent<Health>().GetHealth() < 1.0f);
+		Assert.True(dying.GetComponent<Health>().IsDead());
+		Assert.Equal(1.0f, far.GetComponent<Health>().GetHealth());
+		// out of grenades: the next throw is refused
+		launcher.ShootGrenade(new Vector3(0, 0, 30));
+		Assert.True(launcher.HaveAllGrenadesExploded());
+		Assert.Equal(1.0f, far.GetComponent<Health>().GetHealth());
+
+		// a cluster grenade throws four more grenades where it blows up
+		launcher.GetComponent<GrenadeManager>().enabled = false;
+		GameObject cluster = (GameObject)Object.Instantiate(GrenadePrefab("Test/ClusterGrenade", plain));
+		cluster.GetComponent<Grenade>().Shoot(launcher.transform.position, new Vector3(0, 0, 42), 1.0f, 1.0f);
+		Run(1.7f);
+		Assert.True(far.GetComponent<Health>().GetHealth() < 1.0f);
+		Assert.Equal(4, CountClusterGrenades());
+		Run(2.0f);
+		Assert.Equal(0, CountClusterGrenades());
 		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
 	}
 }

@@ -45,7 +45,10 @@ public class J29_EscortMode : GameTest
 		GameObject safePoint = Child(area, "SafePoint");
 		safePoint.transform.position = new Vector3(0, 0, 62);
 		area.AddComponent<ExtractionArea>().m_safePoint = safePoint.transform;
-		grid.m_escortEndBlocks.Add(bunker.AddComponent<WorldGridBlock>());
+		bunker.active = false;
+		bunker.AddComponent<WorldGridBlock>().m_spec = bunker.AddComponent<WorldGridBlockSpec>();
+		bunker.active = true;
+		grid.m_escortEndBlocks.Add(bunker.GetComponent<WorldGridBlock>());
 		Create<InGameMapCamera>("MapCamera", c => { c.gameObject.AddComponent<Camera>(); c.enabled = false; });
 		Create<EnemyUpdateController>("EnemyUpdate");
 		EscorteePrefab();
@@ -53,14 +56,25 @@ public class J29_EscortMode : GameTest
 		return soldier;
 	}
 
+	// The mode sets the clients down on the squad's spot (the squad still aboard); the squad steps out beside them and the chopper lands.
+	private static EscortMode StartEscort(LocalPlayer soldier)
+	{
+		soldier.collider.enabled = false;
+		EscortMode mode = Create<EscortMode>("Mode");
+		Engine.Step(1.0f / 30.0f);
+		soldier.transform.position += new Vector3(2, 0, 0);
+		soldier.collider.enabled = true;
+		Run(0.5f);
+		((Component)Object.FindObjectOfType(typeof(OspreyDropOff))).SendMessage("OnLanded");
+		Run(0.5f);
+		return mode;
+	}
+
 	[Fact]
 	public void ClientsLedToTheBunkerAreSavedAndTheMissionEnds()
 	{
 		LocalPlayer soldier = CreateEscortScene(2);
-		EscortMode mode = Create<EscortMode>("Mode");
-		Run(0.5f);
-		((Component)Object.FindObjectOfType(typeof(OspreyDropOff))).SendMessage("OnLanded");
-		Run(0.5f);
+		EscortMode mode = StartEscort(soldier);
 		Assert.Equal(2, Object.FindObjectsOfType(typeof(Escortee)).Length);
 		Assert.Equal("2/2", GameObject.Find("PrimaryLabel").GetComponent<UILabel>().text);
 
@@ -72,6 +86,47 @@ public class J29_EscortMode : GameTest
 		RescueResults results = (RescueResults)CurrentMissionResults.Instance().m_modeResults;
 		Assert.Equal(2, results.m_numSaved);
 		Assert.Equal(eModeResult.GOLD, results.GetResult(false));
+		Assert.Contains("ResultsScreen15", Engine.LevelsRequested);
+		Assert.DoesNotContain(Engine.Log, line => line.Contains("Exception"));
+	}
+
+	[Fact]
+	public void ALostClientIsReportedAndTheOtherFightsOnToTheBunkerForASilver()
+	{
+		LocalPlayer soldier = CreateEscortScene(2);
+		EscortMode mode = StartEscort(soldier);
+		soldier.rigidbody.velocity = new Vector3(0, 0, 1);
+		Run(1.0f);
+
+		// the leading client is shot dead: the squad hears of it and the follower takes the lead
+		Escortee leader = GameObject.Find("Escortee(Clone)").GetComponent<Escortee>();
+		leader.GetComponent<Health>().Damage(null, 2.0f, false);
+		Run(0.1f);
+		Assert.Equal("TEXT_Hud_Msg_A_Client_Killed", GameObject.Find("PrimaryMessage").GetComponent<SpriteText>().Text);
+		Assert.Equal("1/2", GameObject.Find("PrimaryLabel").GetComponent<UILabel>().text);
+
+		// an enemy standing in the way: the client's gun shoots at it
+		Escortee client = GameObject.Find("Escortee(Clone)1").GetComponent<Escortee>();
+		GameObject enemy = new GameObject("Zombie");
+		enemy.layer = LayerMask.NameToLayer("Enemy");
+		enemy.transform.position = new Vector3(0, 0, client.transform.position.z + 8);
+		enemy.AddComponent<SphereCollider>().radius = 0.5f;
+		enemy.AddComponent<Rigidbody>().useGravity = false;
+		enemy.AddComponent<Health>();
+		enemy.AddComponent<CanBeShotByPlayer>();
+		enemy.AddComponent<Enemy>();
+		EnemyUpdateController.Instance().AddUpdateInRangeCallback(enemy, () => { });
+		EnemyUpdateController.Instance().AddOwnedRoundRobinCallback(enemy, () => { });
+		Run(3.0f);
+		Assert.True(enemy.GetComponent<Health>().GetHealth() < 1.0f);
+		enemy.active = false;
+
+		Run(20.0f);
+		Assert.Equal(1, mode.GetNumCiviliansSaved());
+		Run(6.0f);
+		RescueResults results = (RescueResults)CurrentMissionResults.Instance().m_modeResults;
+		Assert.Equal(1, results.m_numSaved);
+		Assert.Equal(eModeResult.SILVER, results.GetResult(false));
 		Assert.Contains("ResultsScreen15", Engine.LevelsRequested);
 		Assert.DoesNotContain(Engine.Log, line => line.Contains("Exception"));
 	}

@@ -10,11 +10,14 @@ public class J33_Extraction : GameTest
 	private static GameModeExtractionLogic LandedRescue(out LocalPlayer soldier)
 	{
 		soldier = CreateMissionScene(eMode.RESCUE);
-		soldier.gameObject.AddComponent<WaypointMarker>();
+		soldier.gameObject.active = false;
+		soldier.gameObject.AddComponent<WaypointMarker>().m_model = new GameObject("Cone", typeof(MeshRenderer));
 		soldier.gameObject.AddComponent<SimplePathRequester>();
 		soldier.gameObject.AddComponent<LocalPlayerMovement>();
 		soldier.rigidbody.isKinematic = false;
 		soldier.rigidbody.useGravity = false;
+		soldier.gameObject.active = true;
+		Create<ViewObjectCamera>("ViewObjectCamera");
 		SearchAndRescueMode mode = Create<SearchAndRescueMode>("Mode");
 		Create<Civilian>("Scientist", c => AddCharacterParts(c.gameObject)).transform.position = new Vector3(0, 0, 80);
 		Create<CivilianController>("Civilians");
@@ -22,6 +25,13 @@ public class J33_Extraction : GameTest
 		((Component)Object.FindObjectOfType(typeof(OspreyDropOff))).SendMessage("OnLanded");
 		Run(0.5f);
 		return mode.GetComponent<GameModeExtractionLogic>();
+	}
+
+	// The soldier put somewhere and standing there.
+	private static void Place(LocalPlayer soldier, float x, float z)
+	{
+		soldier.transform.position = new Vector3(x, 0, z);
+		soldier.GetComponent<PlayerState>().m_targetMovePosition = soldier.transform.position;
 	}
 
 	private static OspreyPickup Pickup()
@@ -42,17 +52,15 @@ public class J33_Extraction : GameTest
 		hud.active = true;
 
 		// in the area but too early, then out of the area: no button
-		soldier.transform.position = new Vector3(4, 0, 24);
+		Place(soldier, 4, 24);
 		Run(5.0f);
 		Assert.True(extraction.IsPlayerInArea());
 		Assert.False(button.gameObject.active);
-		soldier.transform.position = new Vector3(0, 0, 40);
-		soldier.playerState.m_targetMovePosition = soldier.transform.position;
+		Place(soldier, 0, 40);
 		Run(17.0f);
 		Assert.False(extraction.IsPlayerInArea());
 		Assert.False(button.gameObject.active);
-		soldier.transform.position = new Vector3(4, 0, 24);
-		soldier.playerState.m_targetMovePosition = soldier.transform.position;
+		Place(soldier, 4, 24);
 		Run(0.5f);
 		Assert.True(button.gameObject.active);
 
@@ -81,7 +89,7 @@ public class J33_Extraction : GameTest
 	public void WhenTimeIsUpTheChopperTakesWhoIsInTheAreaAndLeavesTheRestBehind(bool inArea)
 	{
 		GameModeExtractionLogic extraction = LandedRescue(out LocalPlayer soldier);
-		soldier.transform.position = inArea ? new Vector3(4, 0, 24) : new Vector3(0, 0, 40);
+		Place(soldier, inArea ? 4 : 0, inArea ? 24 : 40);
 		extraction.CallForExtraction(false, false);
 		Run(0.1f);
 		Pickup().SendMessage("OnLanded");
@@ -95,8 +103,7 @@ public class J33_Extraction : GameTest
 		if (!inArea)
 		{
 			// too late to walk in: the chopper has left
-			soldier.transform.position = new Vector3(0, 0, 20);
-			soldier.playerState.m_targetMovePosition = soldier.transform.position;
+			Place(soldier, 0, 20);
 			Run(2.0f);
 			Assert.True(soldier.gameObject.active);
 			Assert.False(extraction.IsPlayerExtracted());

@@ -105,6 +105,7 @@ public class SoldierResultWidget : MonoBehaviour {
 			fraction += Time.deltaTime / m_xpTime;
 			yield return 0;
 		}
+		m_resultsScreen.SetWarPoints(startWarPoints + m_result.m_xp);
 		m_xp.text = NGUIUtils.GetNiceNumber(m_result.m_xp);
 		m_result.m_soldier.AwardXP(m_result.m_xp);
 		if(m_result.m_soldier.HasAvailableUpgrade()) {
