@@ -4,6 +4,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 static class Program
@@ -12,6 +13,7 @@ static class Program
 	{
 		Engine.PersistentDataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "zombie-outbreak-boot");
 		Console.WriteLine("persistentDataPath: " + Application.persistentDataPath);
+		AddResourceRoots();
 		BootFrontend boot = CreateBootScene();
 
 		const float frame = 1.0f / 30.0f;
@@ -38,6 +40,18 @@ static class Program
 			Console.WriteLine("boot scene: " + logo.name + (logo.active ? " shown" : " hidden"));
 		}
 		return 0;
+	}
+
+	// The Resources folders of src/, where Resources.Load finds the game's text assets.
+	public static void AddResourceRoots()
+	{
+		string src = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(ProgramFile())), "src");
+		Engine.ResourceRoots.AddRange(Directory.GetDirectories(src, "Resources", SearchOption.AllDirectories));
+	}
+
+	static string ProgramFile([CallerFilePath] string path = "")
+	{
+		return path;
 	}
 
 	// The boot scene's objects, with their inspector fields set before they wake, as a scene load does.

@@ -48,13 +48,13 @@ class DeployGroundTeamQuickLinkWidget : MonoBehaviour
             return;
         }
 
-        ++m_currentIndex;
         if (m_currentIndex >= m_helicopters.Count)
         {
             m_currentIndex = 0;
         }
 
         HelicopterData heli = m_helicopters[m_currentIndex];
+        ++m_currentIndex;
         GlobeController.Instance().SetTarget(heli.GetCurrentCoords(), 0.1f);
 
         if (BuildSettings.UseLocalisedStrings())

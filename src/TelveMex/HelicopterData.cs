@@ -404,7 +404,12 @@ public class HelicopterData : MonoBehaviour
 	
 	public void ReturnSpecialWeaponsToBase()
 	{
-
+		// back at the outpost: the slots hold the weapons loaded when it left base
+		for ( int i = 0; i < m_specialWeapons.Length; ++i )
+		{
+			m_specialWeapons[ i ] = m_lastSetSpecialWeapons[ i ];
+			m_numSpecialWeapons[ i ] = m_lastNumSpecialWeapons[ i ];
+		}
 	}
 	
 	public void AttemptSpecialWeaponRestock()

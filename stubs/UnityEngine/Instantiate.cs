@@ -182,9 +182,10 @@ namespace UnityEngine
 				}
 				return list;
 			}
-			if (type.IsSerializable && !(value is Delegate) && type.Assembly != typeof(object).Assembly && !type.Assembly.GetName().Name.StartsWith("System") && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			if (type.IsSerializable && !(value is Delegate) && type.Assembly != typeof(object).Assembly && !type.Assembly.GetName().Name.StartsWith("System"))
 			{
-				object copy = Activator.CreateInstance(type, true);
+				// as Unity's serializer: the class's own parameterless constructor when it has one, else none is run
+				object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				map[value] = copy;
 				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 				{

@@ -1,6 +1,7 @@
 // Test helpers: a fresh engine and save folder for each test, and scene objects built as a scene load builds them.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,11 +18,19 @@ public abstract class GameTest : IDisposable
 {
 	protected readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
+	static GameTest()
+	{
+		Program.AddResourceRoots();
+	}
+
 	protected GameTest()
 	{
 		Engine.Reset();
 		Engine.LogToConsole = false;
 		Engine.PersistentDataPath = m_dataPath;
+		UnityEngine.Random.seed = 1;	// the same sequence for each test, whatever ran before it
+		// a fresh game has made no zombie spot yet: the static time an earlier test left would hold sight back
+		typeof(EnemySight).GetField("g_newSpottedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1000.0f);
 	}
 
 	public virtual void Dispose()

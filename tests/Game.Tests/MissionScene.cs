@@ -106,12 +106,61 @@ static class MissionScene
 		return soldier;
 	}
 
+	// The HUD's panels with the tutorial movies' widget (its prefabs named by field) and the boss's help pop-up.
+	public static TutorialWidget CreateTutorialHud()
+	{
+		TutorialWidget tutorials = null;
+		Create<HUDPanelController>("HUD", h =>
+		{
+			foreach (string panel in new[] { "GamePanel", "PausePanel", "MapPanel", "TutorialPanel" })
+			{
+				Child(h.gameObject, panel).AddComponent<UIPanel>();
+			}
+			Child(h.gameObject, "RevivePanel").AddComponent<RevivePanel>();
+			Child(h.gameObject, "QuitDialog").AddComponent<ConfirmQuitDialog>();
+			tutorials = h.transform.Find("TutorialPanel").gameObject.AddComponent<TutorialWidget>();
+			tutorials.m_movementPrefab = new GameObject("MovementTutorial");
+			tutorials.m_targetingPrefab = new GameObject("TargetingTutorial");
+			tutorials.m_movingTargetingPrefab = new GameObject("MovingTargetingTutorial");
+		});
+		GameObject popup = new GameObject("HudHelpPopUp");
+		popup.active = false;
+		popup.AddComponent<Animation>().clip = new AnimationClip { name = "FadeUp", length = 0.5f };
+		Child(popup, "HelpText").AddComponent<UILabel>().gameObject.AddComponent<UILabelTicker>().m_animateWhenPaused = true;
+		popup.AddComponent<HudHelpPopUp>();
+		popup.active = true;
+		return tutorials;
+	}
+
 	public static void Clips(Animation animation, params string[] names)
 	{
 		foreach (string name in names)
 		{
 			animation.AddClip(new AnimationClip { length = 1.0f }, name);
 		}
+	}
+
+	// A pooled zombie as its prefab holds it (body, health, steering, the animated model with its death, the sight cone), for an EnemySpawnPool.
+	public static GameObject PooledZombie(int i)
+	{
+		return Create<ZombieEnemy>("Zombie" + i, z =>
+		{
+			GameObject go = z.gameObject;
+			go.layer = LayerMask.NameToLayer("Enemy");
+			go.AddComponent<Rigidbody>().useGravity = false;
+			go.AddComponent<SphereCollider>().radius = 0.5f;
+			go.AddComponent<Health>();
+			go.AddComponent<CanBeShotByPlayer>();
+			go.AddComponent<CanBeAttackedByEnemy>();
+			go.AddComponent<CharacterSteering>();
+			go.AddComponent<Enemy>();
+			Animation model = Child(go, "Model").AddComponent<Animation>();
+			Clips(model, "Idle1", "Idle2", "Idle3", "walk", "run", "run_fast", "Attack1", "Attack2", "hit reaction1", "hit reaction2", "hit reaction3", "die");
+			DeathBehaviour death = model.gameObject.AddComponent<DeathBehaviour>();
+			death.m_animatedChild = model;
+			death.m_owner = go;
+			Child(go, "Sight").AddComponent<EnemySight>().m_distance = 20.0f;
+		}).gameObject;
 	}
 
 	public static void DontDestroy(Component c)

@@ -36,6 +36,7 @@ public class J13_OutpostsAndHelicopters : GameTest
 		GameObject globeData = Child(data, "GlobeData");
 		GlobeDataController globes = globeData.AddComponent<GlobeDataController>();
 		globeData.AddComponent<TowerLocationDataController>();
+		globeData.AddComponent<OutbreakDataController>();
 		Create<HelicopterDataController>("Helicopters", null, data.transform);
 		EquipmentDatabase equipment = Create<EquipmentDatabase>("Equipment", null, data.transform);
 
@@ -169,5 +170,78 @@ public class J13_OutpostsAndHelicopters : GameTest
 		HelicopterDataController.Instance().RemoveHelicopter(heli);
 		Assert.Equal(0, HelicopterDataController.Instance().GetNumHelicopters());
 		Assert.False(city.IsHelicopterOnRoute());
+	}
+
+	private static string Text(string path)
+	{
+		return GameObject.Find(path).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void TheOutpostScreenSendsItsHelicopterAndAnOutpostIsSoldOnlyWithItsHelicopterHome()
+	{
+		GameObject data = CreateWorld();
+		Create<SoldierRoster>("SoldierRoster", r => r.m_soldierPrefab = new GameObject("SoldierPrefab"), data.transform);
+		FrontEndScene.CreateDialogManager();
+		BuildScreen build = new GameObject("BuildScreen").AddComponent<BuildScreen>();
+		Run(0.1f);
+		TowerLocationDataController towers = TowerLocationDataController.Instance();
+		GlobeOutPostTowerData outpost = towers.InstantBuildTower(0, EquipmentDatabase.Instance().FindEquipment("Outpost")).GetComponent<GlobeOutPostTowerData>();
+		GlobeLocationData home = GlobeDataController.Instance().GetLocationData(0);
+		GlobeLocationData city = GlobeDataController.Instance().GetLocationData(1);
+		city.Infect(0.5f);
+		FrontEndStateController.Instance().SetSelectedLocation(0);
+		FrontEndStateController.Instance().TransitionToNewScreen("OutPostControlScreen");
+		Run(0.1f);
+		GameObject screen = GameObject.Find("OutPostControlScreen");
+
+		// no helicopter yet: nothing to send
+		screen.SendMessage("OnInfectedNodeSelected", city);
+		Assert.Equal("TEXT_Need_Heli", Text("DialogManager/CharacterSmall/MessageLabel"));
+		Assert.False(city.IsHelicopterOnRoute());
+
+		HelicopterData heli = outpost.CreateHelicopter(EquipmentDatabase.Instance().FindEquipment("CleanUpHeli"));
+		FrontEndStateController.Instance().TransitionToNewScreen("MissionScreen");
+		Run(0.1f);
+		FrontEndStateController.Instance().TransitionToNewScreen("OutPostControlScreen");
+		Run(0.1f);
+		screen.SendMessage("OnInfectedNodeSelected", city);
+		Assert.Equal("TEXT_Send_Clean_Up", Text("DialogManager/HelicopterAssign/MessageLabel"));
+		GameObject.Find("DialogManager/HelicopterAssign").SendMessage("OnYesClicked");
+		Assert.True(heli.IsOnRouteToMission());
+		Assert.True(city.IsHelicopterOnRoute());
+		Assert.Equal(1, heli.GetLocationID());
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("MissionScreen"));
+
+		// the build screen won't sell the outpost while its helicopter is out
+		build.SendMessage("OnOutpostNodeSelected", home);
+		Assert.Equal("TEXT_Heli_Cant_Sell", Text("DialogManager/Character/MessageLabel"));
+		heli.ReturnToBase();
+		for (int i = 0; i < 200 && !heli.IsAtBase(); i++)
+		{
+			data.BroadcastMessage("OnApplyTimeLapse", 60.0f);
+		}
+
+		// home again: the tower (150) and the helicopter (200) sell together, once confirmed
+		int credits = PlayerData15.Instance().GetNumCredits();
+		build.SendMessage("OnOutpostNodeSelected", home);
+		Assert.Equal("TEXT_Sell_Heli_Tower", Text("DialogManager/YesNo/MessageLabel"));
+		GameObject.Find("DialogManager/YesNo").SendMessage("OnNoClicked");
+		Assert.NotNull(towers.GetTowerLocation(0).GetTower());
+		build.SendMessage("OnOutpostNodeSelected", home);
+		GameObject.Find("DialogManager/YesNo").SendMessage("OnYesClicked");
+		Assert.Equal(credits + 350, PlayerData15.Instance().GetNumCredits());
+		Assert.Equal(0, HelicopterDataController.Instance().GetNumHelicopters());
+		Assert.Null(towers.GetTowerLocation(0).GetTower());
+
+		// an outpost without a helicopter sold from its own screen
+		towers.InstantBuildTower(0, EquipmentDatabase.Instance().FindEquipment("Outpost"));
+		FrontEndStateController.Instance().TransitionToNewScreen("OutPostControlScreen");
+		Run(0.1f);
+		screen.SendMessage("OnDestroyClicked");
+		Assert.Equal("TEXT_Sell_Tower", Text("DialogManager/YesNo/MessageLabel"));
+		GameObject.Find("DialogManager/YesNo").SendMessage("OnYesClicked");
+		Assert.Equal(credits + 500, PlayerData15.Instance().GetNumCredits());
+		Assert.Null(towers.GetTowerLocation(0).GetTower());
 	}
 }

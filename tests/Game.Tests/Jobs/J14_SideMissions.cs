@@ -65,4 +65,102 @@ public class J14_SideMissions : GameTest
 		Assert.Equal(0, missions.GetNumActiveMissions());
 		Assert.True(spec.IsMissionAvailable());
 	}
+
+	// The protection side of ExtractionData15: one protection spec paying 3 credits, the player's purse, a stage
+	// ten hours from doomsday, the front end and its dialogs.
+	private static GlobeProtectionMissionDataController AddProtectionAndDialogs()
+	{
+		Transform data = GameObject.Find("ExtractionData").transform;
+		Create<PlayerData15>("PlayerData", null, data).SendMessage("OnResetProfile");
+		Create<WarPointParams>("WarPointParams", null, data);
+		Create<AnalyticsTracker>("AnalyticsTracker", null, data);
+		new GameObject("ProfileManager").AddComponent<ProfileManager>();
+		GlobeProtectionMissionDataController protection = Create<GlobeProtectionMissionDataController>("Protection", c => Child(c.gameObject, "Protect01").AddComponent<GlobeProtectionMissionData>().m_numCredits = 3, data);
+		TimeData.Instance().SetDoomsdayTime(10.0f);
+		new GameObject("FrontEnd").AddComponent<FrontEndStateController>();
+		FrontEndScene.CreateDialogManager();
+		Run(0.1f);
+		return protection;
+	}
+
+	[Fact]
+	public void AProtectedCityPaysOutWhileCleanAndSignsUpAgain()
+	{
+		CreateWorld();
+		GlobeProtectionMissionDataController protection = AddProtectionAndDialogs();
+		GlobeLocationData city = GlobeDataController.Instance().GetLocationData(0);
+		GlobeLocationData site = GlobeDataController.Instance().GetLocationData(2);
+
+		Assert.True(protection.CreateSignup(city));
+		Assert.True(city.IsProtectionMission());
+		// signed up already, and the only spec in use: no second sign-up
+		Assert.False(protection.CreateSignup(city));
+		Assert.False(protection.CreateSignup(site));
+		Assert.Equal(1, protection.GetNumActiveMissions());
+
+		// the payday clock runs only while the city is clean
+		GameObject outbreaks = OutbreakDataController.Instance().gameObject;
+		for (int i = 0; i < 40 && !city.IsPaydayReady(); i++)
+		{
+			outbreaks.SendMessage("OnApplyTimeLapse", 60.0f);
+		}
+		Assert.True(city.IsPaydayReady());
+
+		int credits = PlayerData15.Instance().GetNumCredits();
+		int points = PlayerData15.Instance().GetPoints();
+		bool continued = false;
+		DialogManager.Instance().ShowProtectionMissionSuccess(city, () => continued = true);
+		Assert.Equal(credits + 3, PlayerData15.Instance().GetNumCredits());
+		Assert.Equal(points + 5000, PlayerData15.Instance().GetPoints());
+		Assert.Equal("City", GameObject.Find("DialogManager/ProtectSuccess/LocationLabel").GetComponent<UILabel>().text);
+		Assert.False(city.IsPaydayReady());
+		Assert.True(city.IsProtectionMission());
+		GameObject success = GameObject.Find("DialogManager/ProtectSuccess");
+		success.SendMessage("OnContinueClicked");
+		Assert.True(continued);
+		Assert.False(success.active);
+
+		city.Infect(0.5f);
+		float left = city.GetProtectionMissionTime();
+		outbreaks.SendMessage("OnApplyTimeLapse", 60.0f);
+		Assert.Equal(left, city.GetProtectionMissionTime());
+	}
+
+	[Fact]
+	public void TheSideMissionBriefAcceptsCancelsOrOnlyShows()
+	{
+		SideMissionCreator creator = CreateWorld();
+		AddProtectionAndDialogs();
+		GlobeLocationData city = GlobeDataController.Instance().GetLocationData(0);
+		GlobeLocationData site = GlobeDataController.Instance().GetLocationData(1);
+		city.Infect(0.5f);
+		creator.SendMessage("OnApplyTimeLapse", 61.0f);
+		Assert.True(site.IsSideMissionActive());
+
+		Transform brief = GameObject.Find("DialogManager").transform.Find("SideMissionBrief");
+		bool? answer = null;
+		DialogManager.Instance().ShowSideMissionBrief(site, a => answer = a);
+		Assert.Equal("NEARSITE", brief.Find("LocationLabel").GetComponent<UILabel>().text);
+		Assert.True(brief.Find("CanAcceptState").gameObject.active);
+		Assert.False(brief.Find("ViewOnlyState").gameObject.active);
+		brief.SendMessage("OnAcceptClicked");
+		Assert.True(answer);
+		Assert.False(brief.gameObject.active);
+
+		DialogManager.Instance().ShowSideMissionBrief(site, a => answer = a);
+		brief.SendMessage("OnCancelClicked");
+		Assert.False(answer);
+
+		// brief only, from the narrative: no accept buttons
+		DialogManager.Instance().ShowSideMissionBrief(site);
+		Assert.False(brief.Find("CanAcceptState").gameObject.active);
+		Assert.True(brief.Find("ViewOnlyState").gameObject.active);
+
+		// out of time with no helicopter on its way: it can no longer be accepted
+		DialogManager.Instance().ShowSideMissionBrief(site, a => answer = a);
+		GlobeSideMissionDataController.Instance().GetActiveMission(0).ApplyTimeLapse(31 * 60.0f);
+		Run(0.1f);
+		Assert.False(brief.Find("CanAcceptState").gameObject.active);
+		Assert.True(brief.Find("ViewOnlyState").gameObject.active);
+	}
 }

@@ -38,7 +38,7 @@ public class J16_MetaGameTutorial : GameTest
 		Run(2.0f);
 		tutorial.SendMessage("OnStartMetaGameTutorial");
 		Assert.Equal(used, time.GetAvailableTimeAcceleration());
-		Assert.Null(DialogManager.Instance());
+		Assert.True(DialogManager.Instance() == null);
 
 		// The mission started from the tutorial is made easy.
 		SigslotController.SendSignal("OnMissionStarted");

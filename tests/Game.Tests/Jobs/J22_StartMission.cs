@@ -152,15 +152,31 @@ public class J22_StartMission : GameTest
 		}
 	}
 
+	// A block the locale scene holds under its LevelCreator: 3 x 3 grid spaces; each exit is the middle space of row 0 (opens
+	// south) or row 2 (north).
+	private static List<WorldGridBlock> Block(LevelCreator creator, string name, params int[] exitRows)
+	{
+		WorldGridBlockSpec spec = Child(creator.gameObject, name).AddComponent<WorldGridBlockSpec>();
+		for (int i = 0; i < 9; ++i)
+		{
+			spec.m_gridSpaceBlocks.Add(new Coords(i % 3, i / 3));
+		}
+		foreach (int row in exitRows)
+		{
+			spec.m_exitCoords.Add(new ExitCoords { m_Coords = new Coords(1, row) });
+		}
+		spec.gameObject.AddComponent<WorldGridBlock>().m_spec = spec;
+		return new List<WorldGridBlock> { spec.GetComponent<WorldGridBlock>() };
+	}
+
 	[Fact]
 	public void LevelBootupPlacesTheSquadAndStartsTheChosenMode()
 	{
 		Object.Destroy(CreateMissionScene(eMode.RESCUE).transform.parent.gameObject);
-		Create<CivilianController>("Civilians");
 		Create<AnalyticsTracker>("Analytics", null, Create<ProfileManager>("ProfileManager", p => p.enabled = false).transform);
 		CreateSoldierAssets();
 		CurrentMissionSetup setup = CurrentMissionSetup.Instance();
-		setup.Init(3, 1, eLocale.CITY, eMode.RESCUE, eTimeOfDay.DAY, Create<MissionSpec>("Rescue", s => { s.m_mode = eMode.RESCUE; s.m_enemies = s.m_spawnEnemies = new EnemyProgressionSpec[0]; }), 0.5f, null, null);
+		setup.Init(3, 1, eLocale.CITY, eMode.RESCUE, eTimeOfDay.DAY, Create<MissionSpec>("Rescue", s => { s.m_mode = eMode.RESCUE; s.m_enemies = s.m_spawnEnemies = new EnemyProgressionSpec[0]; s.m_numCivilians = new IntCurveProgression(1, 1, 0, 6); }), 0.5f, null, null);
 		for (int i = 0; i < 2; ++i)
 		{
 			setup.AddSoldier(Create<SoldierData>("Soldier" + i, d =>
@@ -178,11 +194,30 @@ public class J22_StartMission : GameTest
 		Assert.Contains(setup.GetLevelSpec().m_localeName, Engine.LevelsRequested);
 		Assert.False(bootup.IsReady());
 		Assert.Null(bootup.GetComponent<SearchAndRescueMode>());
-		// the locale scene's level creator; nothing in src/ runs its generation, so the grid is marked ready here
-		Create<LevelCreator>("LevelCreator", c => { c.m_doorFillerBlocks = new List<DoorPlacementSpec>(); c.m_doors = new List<DoorPlacementSpec>(); });
-		WorldGrid.Instance().SetReady();
+		// the locale scene's level creator with its blocks (a spawn room, a two-door room that can hide scientists) and scientist
+		Asset("Gameplay/GapNavigationHelper");
+		Civilian scientist = Asset("Test/Scientist", c => { c.AddComponent<Civilian>(); AddCharacterParts(c); }).GetComponent<Civilian>();
+		Create<LevelCreator>("LevelCreator", c =>
+		{
+			c.m_spawnBlocks = Block(c, "SpawnBlock", 2);
+			Child(c.m_spawnBlocks[0].gameObject, "SpawnPoint").AddComponent<PlayerSpawnPoint>().transform.position = new Vector3(3, 0, 3);
+			Child(c.m_spawnBlocks[0].gameObject, "ExtractionArea").AddComponent<ExtractionArea>();
+			c.m_blocks = Block(c, "Room", 0, 2);
+			c.m_blocks[0].m_spec.m_canBeUsedAsCivilianHideout = true;
+			c.m_rescueBlocks = c.m_sceneryGapBlocks = new List<WorldGridBlock>();
+			c.m_groundPlanes = new List<GameObject>();
+			c.m_civilians = new List<Civilian> { scientist };
+			c.m_doorFillerBlocks = c.m_doors = new List<DoorPlacementSpec>();
+		});
 		Run(0.5f);
 
+		// the bootup ran the generation: the spawn room in the grid's middle, a line of rooms, the scientist in the last
+		WorldGrid grid = WorldGrid.Instance();
+		Assert.True(grid.IsReady());
+		Assert.Equal(new Vector3(400, 0, 400), grid.m_playerSpawnBlocks[0].transform.position);
+		Assert.Equal(grid.m_blocks.Count - 1, grid.m_blockJoins.Count);
+		Assert.Single(grid.m_civilianHideouts);
+		Assert.Same(grid.m_civilianHideouts[0], grid.m_blocks[grid.GetRoomIndex(((Component)Object.FindObjectOfType(typeof(Civilian))).transform.position)]);
 		Assert.True(bootup.IsReady());
 		Assert.NotNull(bootup.GetComponent<SearchAndRescueMode>());
 		Assert.Null(Object.FindObjectOfType(typeof(LevelCreator)));
@@ -192,10 +227,10 @@ public class J22_StartMission : GameTest
 		LocalSoldierController squad = LocalSoldierController.Instance();
 		LocalPlayer[] soldiers = squad.GetComponentsInChildren<LocalPlayer>();
 		Assert.Equal(2, soldiers.Length);
-		Assert.Equal(new Vector3(0, 0, 20), soldiers[1].transform.position);
+		Assert.Equal(new Vector3(403, 0, 403), soldiers[1].transform.position);
 		Assert.Equal("MP5", soldiers[0].GetComponent<PlayerGunManager>().GetPrimaryName());
 		Assert.Equal(DifficultySettings.Instance().m_numGrenadesPerSoldier, soldiers[0].GetComponentInChildren<LocalGrenadeLauncher>().GetAmmo());
-		Assert.Equal(new Vector3(30, 15, 50), GameObject.Find("Drone(Clone)").transform.position);
+		Assert.Equal(new Vector3(433, 15, 433), GameObject.Find("Drone(Clone)").transform.position);
 		Assert.NotNull(GameObject.Find("PlayerCamera(Clone)"));
 		Assert.NotNull(GameObject.Find("HUD15(Clone)"));
 		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));

@@ -12,6 +12,9 @@ public class J24_Enemies : GameTest
 		Create<DifficultySettings>("Difficulty");
 		Create<EnemyUpdateController>("EnemyUpdate");
 		Create<ZombieEnemyController>("Zombies");
+		SigslotController.ResisterSignal("OnMissionFinished", SigslotController.SignatureType.SIGNATURE_GLOBELOCATIONDATA);
+		Create<GameStateDataController>("GameState");
+		Create<InGameProgressionData>("Progression");
 		GameObject mission = new GameObject("CurrentMission");
 		mission.AddComponent<LevelSpec>();
 		mission.AddComponent<CurrentMissionSetup>();

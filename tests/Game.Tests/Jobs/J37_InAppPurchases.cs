@@ -8,18 +8,9 @@ namespace GameTests;
 
 public class J37_InAppPurchases : GameTest
 {
-	private const string CSV = "Product ID,Published State,Purchase Type,Auto Translate,Locale; Title; Description,Auto Fill Prices,Price\n"
-		+ "credits_pack_1,published,managed_by_android,false,\"en_US; Pile of credits; A few credits\",false,\"US; 990000; GB; 690000\"\n"
-		+ "mystery_pack,published,managed_by_android,false,\"en_US; Mystery; Not a product\",false,\"US; 1990000\"\n";
-
-	// The product list as a text asset under a Resources folder, the store objects and a busy dialog as the front end holds them.
+	// The store objects (the product list is the game's own, under src/Resources) and a busy dialog as the front end holds them.
 	private BusyDialog CreateStore(R2Server server)
 	{
-		string resources = Path.Combine(m_dataPath, "Resources");
-		Directory.CreateDirectory(Path.Combine(resources, "InAppPurchases"));
-		File.WriteAllText(Path.Combine(resources, "InAppPurchases", "in_app_products_com_obrerel_globaloutbreak.csv.csv"), CSV);
-		Engine.ResourceRoots.Add(resources);
-
 		Create<R2Settings>("R2Settings", s => { s.MAIN_PRODUCTION_URL = server.BaseUrl; s.PRODUCTION_DEV_TOKEN = "dev"; s.GAME_TOKEN = "game"; });
 		Create<InAppPurchaseParams>("InAppPurchaseParams");
 		Create<Purchases>("Purchases");
@@ -53,9 +44,9 @@ public class J37_InAppPurchases : GameTest
 		Purchases purchases = Purchases.Instance();
 		Assert.NotNull(purchases);
 		Assert.Equal("credits_pack_1", purchases.GetProductID(Purchases.eProduct.CREDITS_PACK_1));
-		Assert.Equal("Pile of credits", purchases.GetProductTitle(Purchases.eProduct.CREDITS_PACK_1));
+		Assert.Equal("Credits Pack 1", purchases.GetProductTitle(Purchases.eProduct.CREDITS_PACK_1));
 		Assert.Equal(0.99f, purchases.GetProductPrice(Purchases.eProduct.CREDITS_PACK_1), 3);
-		Assert.Contains("ID: mystery_pack = ?", Engine.Log);
+		Assert.Equal(Purchases.eProduct.NUM_PRODUCTS, Purchases.GetProductEnum("mystery_pack"));
 
 		// The store reports a paid purchase with its receipt: the game asks its server, which verifies no receipt.
 		busy.StartBeingBusy("Please wait...");

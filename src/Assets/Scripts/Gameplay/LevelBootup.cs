@@ -81,6 +81,14 @@ public class LevelBootup : MonoBehaviour
 			levelSetup = FindObjectOfType(typeof(LevelCreator)) as LevelCreator;
 		}
 		
+		while(!levelSetup.IsReady())
+		{
+			yield return 0;
+		}
+		levelSetup.CreateProceduralLevel();
+		levelSetup.Finalise();
+		WorldGrid.Instance().SetReady();
+		
 		while(WorldGrid.Instance() == null || !WorldGrid.Instance().IsReady() )
 		{
 			yield return 0;

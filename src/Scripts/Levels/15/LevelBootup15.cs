@@ -48,6 +48,14 @@ public class LevelBootup15 : MonoBehaviour
 			levelSetup = FindObjectOfType(typeof(LevelCreator)) as LevelCreator;
 		}
 		
+		while(!levelSetup.IsReady())
+		{
+			yield return 0;
+		}
+		levelSetup.CreateProceduralLevel();
+		levelSetup.Finalise();
+		WorldGrid.Instance().SetReady();
+		
 		while(WorldGrid.Instance() == null || !WorldGrid.Instance().IsReady() )
 		{
 			yield return 0;

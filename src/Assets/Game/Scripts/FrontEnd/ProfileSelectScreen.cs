@@ -13,7 +13,8 @@ public class ProfileSelectScreen : MonoBehaviour
 	
 	void Awake()
 	{
-		m_nameEntry = gameObject.AddComponent<FrontEndTextEntryPopup>();
+		m_nameEntry = new GameObject("NameEntry").AddComponent<FrontEndTextEntryPopup>();
+		m_nameEntry.transform.parent = transform;
 		m_difficultyPopup = m_difficultySelect.GetComponent<FrontEndOptionPopup>();
 		
 		gameObject.active = false;

@@ -23,8 +23,8 @@ internal class ShootableCredit : MonoBehaviour
 	
 	private void 	OnKilled(bool killedByPlayer)
 	{
-		gameObject.active = false;
 		PlayDeathAnimation();
+		gameObject.active = false;
 	}
 
 	private void 	PlayDeathAnimation()

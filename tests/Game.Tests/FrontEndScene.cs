@@ -1,0 +1,90 @@
+// The front end's dialog layer the tests share: DialogManager with the dialogs its Start finds, the help popup,
+// and the singletons they read (made only when the test has not made them already).
+using UnityEngine;
+using static GameTests.GameTest;
+
+namespace GameTests;
+
+internal static class FrontEndScene
+{
+	public static DialogManager CreateDialogManager()
+	{
+		if (GameStateDataController.Instance() == null)
+		{
+			Create<GameStateDataController>("GameStateDataController");
+		}
+		if (CalbemexParams.Instance() == null)
+		{
+			Create<CalbemexParams>("CalbemexParams");
+		}
+		if (TimeData.Instance() == null)
+		{
+			Create<TimeData>("TimeData");
+		}
+		if (R2TimeSync.Instance() == null)
+		{
+			Create<R2TimeSync>("R2TimeSync", s => s.enabled = false);
+		}
+		if (FETimeManager.Instance() == null)
+		{
+			Create<FETimeManager>("FETimeManager");
+		}
+		if (OverlayPauseButton.Instance() == null)
+		{
+			Create<OverlayPauseButton>("OverlayPauseButton");
+		}
+		return Create<DialogManager>("DialogManager", d =>
+		{
+			GameObject root = d.gameObject;
+			Child(Dialog<YesNoDialog>(root, "YesNo", "MessageLabel"), "InfectionLevel").AddComponent<UISlider>();
+			Dialog<FillSpeedUpBarDialog>(root, "FillSpeedUp", "ZomberriesLabel");
+			Dialog<FillHelicopterFuelDialog>(root, "Refuel", "ZomberriesLabel");
+			Dialog<ContinueDialog>(root, "Continue", "MessageLabel");
+			GameObject options = Dialog<OptionsDialog>(root, "Options", "MessageLabel");
+			GameObject button = Child(options, "OptionButtonPrefab");
+			button.AddComponent<UIButtonMessage>().target = options;
+			Child(button, "Label").AddComponent<UILabel>();
+			GameObject success = Dialog<ProtectMissionSuccessDialog>(root, "ProtectSuccess", "LocationLabel");
+			Child(success, "Unlock_Item");
+			foreach (string name in new[] { "PointsLabel", "CreditsLabel", "ResearchLabel", "R2Label" })
+			{
+				Child(success, name).AddComponent<UILabel>().gameObject.AddComponent<UILabelNumberTicker>();
+			}
+			Child(Dialog<ProtectionMissionDetailsDialog>(root, "ProtectDetails", "TimeLabel", "LocationLabel", "ResearchLabel", "PointsLabel", "CreditsLabel", "R2Label", "BriefingLabel"), "Unlock_Item");
+			GameObject brief = Dialog<SideMissionDetailsDialog>(root, "SideMissionBrief", "TimeLabel", "LocationLabel", "BriefingLabel");
+			Child(brief, "CanAcceptState");
+			Child(brief, "ViewOnlyState");
+			Dialog<MissionRewardsDetailsWidget>(brief, "Rewards", "CreditsLabel", "ResearchLabel", "R2Label");
+			foreach (string name in new[] { "Character", "CharacterSmall" })
+			{
+				GameObject character = Dialog<CharacterDialog>(root, name, "MessageLabel");
+				Child(character, "ContinueButton");
+				Child(Child(character, "GotoButton"), "Label").AddComponent<UILabel>();
+			}
+			Child(Dialog<PauseDialog>(root, "Pause"), "QuitCampainButton");
+			foreach (GameObject report in new[] { Dialog<HelicopterAssignDialog>(root, "HelicopterAssign", "MessageLabel"), Dialog<GroundReportDialog>(root, "GroundReport") })
+			{
+				Child(Dialog<GroundReportWidget>(report, "Report", "ReportLabel", "LocationLabel"), "InfectionLevel").AddComponent<UISlider>();
+			}
+			Dialog<ConfirmQuitDialog>(root, "ConfirmQuit", "MessageLabel");
+			Child(root, "Shared");
+			GameObject help = Dialog<HelpManager>(root, "Help", "MessageLabel", "NoButton");
+			help.AddComponent<UIPanel>();
+			Child(help, "Collision").AddComponent<BoxCollider>();
+			Child(help, "Line").AddComponent<LineRenderer>();
+			Child(Child(help, "YesButton"), "Label").AddComponent<UILabel>();
+		});
+	}
+
+	// A child holding T, with a child UILabel under each name given.
+	static GameObject Dialog<T>(GameObject parent, string name, params string[] labels) where T : Component
+	{
+		GameObject go = Child(parent, name);
+		foreach (string label in labels)
+		{
+			Child(go, label).AddComponent<UILabel>();
+		}
+		go.AddComponent<T>();
+		return go;
+	}
+}
