@@ -144,4 +144,121 @@ public class J03_Profiles : GameTest
 		Run(0.5f);
 		Assert.False(manager.ProfileExists(0));
 	}
+
+	// The older case front end: ProfileSelectScreen over the name keyboard, the difficulty and confirm popups; a new profile starts the intro.
+	[Fact]
+	public void OldProfileScreenMakesAHardcoreProfileAndDeletesIt()
+	{
+		ResetFileNames();
+		Create<R2Settings>("R2Settings");
+		Create<LocationController>("LocationController");
+		Create<AnalyticsTracker>("AnalyticsTracker");
+		Create<GlobalSettings>("GlobalSettings");
+		GameObject data = new GameObject("ExtractionData");
+		data.active = false;
+		data.AddComponent<ExtractionData>();
+		ProfileManager manager = data.AddComponent<ProfileManager>();
+		data.AddComponent<LeaderboardData>();
+		data.AddComponent<EquipmentDatabase>();
+		data.AddComponent<HelicopterDataController>();
+		data.AddComponent<GameData>();
+		PlayerData player = Child(data, "PlayerData").AddComponent<PlayerData>();
+		Child(data, "InGameProgressionData").AddComponent<InGameProgressionData>();
+		Child(data, "LoadScene").AddComponent<LoadScene>();
+		MissionData missions = Child(data, "MissionData").AddComponent<MissionData>();
+		missions.m_numFavelaMissionsProgression = AnimationCurve.Linear(0, 0, 30, 0);
+		missions.m_numSwampMissionsProgression = AnimationCurve.Linear(0, 0, 30, 0);
+		Child(missions.gameObject, "RESCUE").AddComponent<MissionSpec>().m_mode = eMode.RESCUE;
+		GameObject petty = Child(data, "PettyData");
+		petty.AddComponent<PersistantGameObject>();
+		petty.AddComponent<PettyData>();
+		data.active = true;
+		foreach (string path in new[] { "FrontEnd/Prefabs/FE_Loading_Screen_Panel", "FrontEnd/Prefabs/FE_Loading_Screen_Intro" })
+		{
+			GameObject panel = new GameObject(path);
+			Child(panel, "Image").AddComponent<MeshRenderer>();
+			Engine.RegisterPrefab(path, panel);
+		}
+		Create<LoadingScreen>("LoadingScreen", l =>
+		{
+			Child(l.gameObject, "Camera").AddComponent<Camera>();
+			foreach (string label in new[] { "LabelBriefingGoals", "LabelTips", "LabelLoading" })
+			{
+				Child(l.gameObject, label).AddComponent<SpriteText>();
+			}
+		});
+		Create<FrontEndFlow>("FE_Flow");
+		Create<PlayerPreferences>("PlayerPreferences");
+		Create<MusicManager>("MusicManager");
+		Create<FrontEndAudioManager>("FrontEndAudioManager", a => { a.m_confirmButtonPress = new SFXClip(); a.m_cancelButtonPress = new SFXClip(); });
+		Create<FrontEndAnimations>("FrontEndAnimations", a =>
+		{
+			a.m_cameraNode = Child(a.gameObject, "CameraNode").transform;
+			a.m_cameraNode.gameObject.AddComponent<Animation>().clip = new AnimationClip { length = 3.0f };
+			a.m_sliderOpenAnim = Child(a.gameObject, "Slider").AddComponent<Animation>();
+			a.m_sliderOpenAnim.AddClip(new AnimationClip { length = 1.0f }, "FECase_SlidingLid");
+		});
+		FrontEndConfirmPopup confirm = Create<FrontEndConfirmPopup>("Confirm", c => c.m_promptText = Child(c.gameObject, "Prompt").AddComponent<SpriteText>());
+		FrontEndOptionPopup difficulty = Create<FrontEndOptionPopup>("Difficulty", d => { d.m_option1 = Child(d.gameObject, "Normal"); d.m_option2 = Child(d.gameObject, "Hardcore"); });
+		ProfileSelectScreen screen = Create<ProfileSelectScreen>("ProfileSelectScreen", s =>
+		{
+			s.m_profileLabels = new SpriteText[3];
+			s.m_deleteButtons = new GameObject[3];
+			for (int i = 0; i < 3; ++i)
+			{
+				s.m_profileLabels[i] = Child(s.gameObject, "Profile" + (i + 1)).AddComponent<SpriteText>();
+				s.m_deleteButtons[i] = Child(s.gameObject, "Delete" + (i + 1));
+			}
+			s.m_difficultySelect = difficulty.gameObject;
+		});
+		Run(0.1f);
+		manager.CreateProfile(0, "Hunter");
+		manager.Save(false);
+		GlobalSettings.Instance().m_profileNames[0] = "Hunter";
+		Run(0.5f);
+
+		// The start screen's thumb scan shows the saved slot with its delete button; a delete asks first and only a yes removes it.
+		screen.gameObject.active = true;
+		Run(0.1f);
+		Assert.True(screen.gameObject.active);
+		Assert.Equal("Hunter", screen.m_profileLabels[0].Text);
+		Assert.True(screen.m_deleteButtons[0].active);
+		screen.OnButtonPressed("Delete1");
+		Assert.True(confirm.gameObject.active);
+		confirm.OnButtonPressed("No");
+		Run(0.1f);
+		Assert.True(manager.ProfileExists(0));
+		screen.OnButtonPressed("Delete1");
+		confirm.OnButtonPressed("Yes");
+		Run(0.1f);
+		Assert.False(confirm.gameObject.active);
+		Assert.False(manager.ProfileExists(0));
+		Assert.Equal("Empty", screen.m_profileLabels[0].Text);
+		Assert.False(screen.m_deleteButtons[0].active);
+
+		// An empty name leaves the slot empty; a typed one shows as it is typed and then asks for the difficulty.
+		screen.OnButtonPressed("Profile1");
+		iPhoneKeyboard.current.done = true;
+		Run(0.1f);
+		Assert.True(screen.gameObject.active);
+		Assert.Equal("Empty", screen.m_profileLabels[0].Text);
+		Assert.False(difficulty.gameObject.active);
+		screen.OnButtonPressed("Profile1");
+		iPhoneKeyboard.current.text = "Ana";
+		Run(0.1f);
+		Assert.Equal("Ana", screen.m_profileLabels[0].Text);
+		iPhoneKeyboard.current.done = true;
+		Run(0.1f);
+		Assert.Equal("Ana", GlobalSettings.Instance().m_profileNames[0]);
+		Assert.True(difficulty.gameObject.active);
+
+		// Hardcore is kept on the player, the profile saved, and a player new to the game goes to the intro.
+		difficulty.OnButtonPressed("Hardcore");
+		Run(0.5f);
+		Assert.True(player.IsHardcoreMode());
+		Assert.True(manager.ProfileExists(0));
+		Assert.Equal("CharacterScreen", FrontEndFlow.Instance().m_firstScreenType);
+		Assert.Equal("IntroScene", Application.loadedLevelName);
+		Assert.Empty(Engine.Log.FindAll(l => l.Contains("Exception")));
+	}
 }
