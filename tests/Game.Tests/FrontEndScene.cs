@@ -87,4 +87,21 @@ internal static class FrontEndScene
 		go.AddComponent<T>();
 		return go;
 	}
+
+	// The IAP dialogs' GameCurrencyController with the dialogs it finds when it wakes.
+	public static void CreateGameCurrency()
+	{
+		GameObject iap = new GameObject("GameCurrency");
+		iap.active = false;
+		Child(Child(iap, "ConfirmIAP").AddComponent<ConfirmIAPDialog>().gameObject, "MessageLabel").AddComponent<UILabel>();
+		GameObject dialog = Child(iap, "IAPDialog");
+		dialog.AddComponent<IAPDialog>();
+		Child(dialog, "Grid").AddComponent<SRUIGrid>();
+		Child(dialog, "EarnButton");
+		Child(iap, "Shared");
+		Child(iap, "GoldSuccess");
+		Child(iap, "OfferWall");
+		iap.AddComponent<GameCurrencyController>();
+		iap.active = true;
+	}
 }

@@ -50,18 +50,7 @@ public class J13_OutpostsAndHelicopters : GameTest
 		CreateEquipment("Outpost", 300, equipment.transform, e => e.gameObject.AddComponent<TowerEquipment>().m_towerDataPrefab = outpostData);
 		CreateEquipment("CleanUpHeli", 400, equipment.transform, e => e.gameObject.AddComponent<HelicopterEquipment>().m_helicopterDataPrefab = heliData);
 
-		GameObject iap = new GameObject("GameCurrency");
-		iap.active = false;
-		Child(Child(iap, "ConfirmIAP").AddComponent<ConfirmIAPDialog>().gameObject, "MessageLabel").AddComponent<UILabel>();
-		GameObject dialog = Child(iap, "IAPDialog");
-		dialog.AddComponent<IAPDialog>();
-		Child(dialog, "Grid").AddComponent<SRUIGrid>();
-		Child(dialog, "EarnButton");
-		Child(iap, "Shared");
-		Child(iap, "GoldSuccess");
-		Child(iap, "OfferWall");
-		iap.AddComponent<GameCurrencyController>();
-		iap.active = true;
+		FrontEndScene.CreateGameCurrency();
 
 		new GameObject("FrontEnd").AddComponent<FrontEndStateController>();
 		foreach (string name in new[] { "LocationSearchScreen", "MissionScreen", "HelicopterSelectScreen" })

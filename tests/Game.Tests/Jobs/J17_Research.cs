@@ -52,18 +52,7 @@ public class J17_Research : GameTest
 		Run(0.1f);
 		data.BroadcastMessage("OnResetProfile");
 
-		GameObject iap = new GameObject("GameCurrency");
-		iap.active = false;
-		Child(Child(iap, "ConfirmIAP").AddComponent<ConfirmIAPDialog>().gameObject, "MessageLabel").AddComponent<UILabel>();
-		GameObject dialog = Child(iap, "IAPDialog");
-		dialog.AddComponent<IAPDialog>();
-		Child(dialog, "Grid").AddComponent<SRUIGrid>();
-		Child(dialog, "EarnButton");
-		Child(iap, "Shared");
-		Child(iap, "GoldSuccess");
-		Child(iap, "OfferWall");
-		iap.AddComponent<GameCurrencyController>();
-		iap.active = true;
+		FrontEndScene.CreateGameCurrency();
 		Run(0.1f);
 		return database;
 	}

@@ -29,18 +29,7 @@ public class J20_RosterAndRecruiting : GameTest
 		SoldierRoster roster = Create<SoldierRoster>("SoldierRoster", r => { r.m_soldierPrefab = Activate(soldier); r.m_costPerLevel = new[] { 100, 150, 200 }; }, data.transform);
 		roster.SendMessage("OnResetProfile");
 
-		GameObject iap = new GameObject("GameCurrency");
-		iap.active = false;
-		Child(Child(iap, "ConfirmIAP").AddComponent<ConfirmIAPDialog>().gameObject, "MessageLabel").AddComponent<UILabel>();
-		GameObject dialog = Child(iap, "IAPDialog");
-		dialog.AddComponent<IAPDialog>();
-		Child(dialog, "Grid").AddComponent<SRUIGrid>();
-		Child(dialog, "EarnButton");
-		Child(iap, "Shared");
-		Child(iap, "GoldSuccess");
-		Child(iap, "OfferWall");
-		iap.AddComponent<GameCurrencyController>();
-		iap.active = true;
+		FrontEndScene.CreateGameCurrency();
 		Run(0.1f);
 		return roster;
 	}

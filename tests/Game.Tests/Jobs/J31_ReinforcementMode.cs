@@ -28,29 +28,6 @@ public class J31_ReinforcementMode : GameTest
 		go.active = true;
 	}
 
-	// A pooled zombie as its prefab holds it: body, health, steering, the animated model and its sight cone.
-	private static GameObject PooledZombie(int i)
-	{
-		return Create<ZombieEnemy>("Zombie" + i, z =>
-		{
-			GameObject go = z.gameObject;
-			go.layer = LayerMask.NameToLayer("Enemy");
-			go.AddComponent<Rigidbody>().useGravity = false;
-			go.AddComponent<SphereCollider>().radius = 0.5f;
-			go.AddComponent<Health>();
-			go.AddComponent<CanBeShotByPlayer>();
-			go.AddComponent<CanBeAttackedByEnemy>();
-			go.AddComponent<CharacterSteering>();
-			go.AddComponent<Enemy>();
-			Animation model = Child(go, "Model").AddComponent<Animation>();
-			Clips(model, "Idle1", "Idle2", "Idle3", "walk", "run", "run_fast", "Attack1", "Attack2", "hit reaction1", "hit reaction2", "hit reaction3", "die");
-			DeathBehaviour death = model.gameObject.AddComponent<DeathBehaviour>();
-			death.m_animatedChild = model;
-			death.m_owner = go;
-			Child(go, "Sight").AddComponent<EnemySight>().m_distance = 20.0f;
-		}).gameObject;
-	}
-
 	// The reinforcement scene: the mission scene, the mode's spec (3 soldiers, 2 waves of 2), soldier markers and enemy spawners
 	// in the grid, the enemy pool, the squad's guns, the drone and the map camera.
 	private static LocalPlayer CreateReinforcementScene()

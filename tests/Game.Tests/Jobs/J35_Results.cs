@@ -41,18 +41,7 @@ public class J35_Results : GameTest
 		soldier.active = true;
 		SoldierRoster roster = Create<SoldierRoster>("SoldierRoster", r => { r.m_soldierPrefab = soldier; r.m_costPerLevel = new[] { 100, 150 }; }, data.transform);
 
-		GameObject iap = new GameObject("GameCurrency");
-		iap.active = false;
-		Child(Child(iap, "ConfirmIAP").AddComponent<ConfirmIAPDialog>().gameObject, "MessageLabel").AddComponent<UILabel>();
-		GameObject dialog = Child(iap, "IAPDialog");
-		dialog.AddComponent<IAPDialog>();
-		Child(dialog, "Grid").AddComponent<SRUIGrid>();
-		Child(dialog, "EarnButton");
-		Child(iap, "Shared");
-		Child(iap, "GoldSuccess");
-		Child(iap, "OfferWall");
-		iap.AddComponent<GameCurrencyController>();
-		iap.active = true;
+		FrontEndScene.CreateGameCurrency();
 
 		FlowController flow = Create<FlowController>("FlowController");
 		GameObject loading = new GameObject("LoadingScreenWidget");
