@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -47,5 +48,161 @@ public class J16_MetaGameTutorial : GameTest
 		Assert.Equal(0.05f, spec.m_enemyCoverage);
 		Assert.Equal(50, spec.m_maxNumRespawns);
 		Assert.Equal(120.0f, spec.m_timeBetweenRespawns);
+	}
+
+	// The front end's screens with the buttons the tutorial locks and unlocks, the globe with its camera, the HUD's
+	// battle log and the arrow it points with.
+	private static void CreateFrontEnd()
+	{
+		GameObject mission = Create<FrontEndScreen>("MissionScreen").gameObject;
+		Child(Child(mission, "BuildButtons"), "BuildButton_Available").AddComponent<BoxCollider>();
+		foreach (string name in new[] { "ZomberriesButton", "TimeAcceleratorWidget", "OptionsButton" })
+		{
+			Child(mission, name).AddComponent<BoxCollider>();
+		}
+		Create<FrontEndScreen>("LocationSearchScreen");
+		Child(Create<FrontEndScreen>("SquadSelectScreen").gameObject, "ConfirmButton").AddComponent<BoxCollider>();
+		foreach (string name in new[] { "OutPostControlScreen", "BuildScreen", "TowerPurchaseScreen", "HelicopterSelectScreen" })
+		{
+			GameObject screen = Create<FrontEndScreen>(name).gameObject;
+			Child(Child(screen, "CancelButton"), "Background").AddComponent<UISprite>();
+			Child(screen, "StartMissionButton").AddComponent<BoxCollider>();
+		}
+		Create<FrontEndStateController>("FrontEndStateController");
+		GameObject camera = new GameObject("GlobeCamera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.AddComponent<GlobeCamera>();
+		Create<GlobeController>("GlobeController", c =>
+		{
+			c.gameObject.AddComponent<SphereCollider>();
+			camera.transform.parent = c.transform;
+		});
+		Create<BattleLogWidget>("BattleLog", b =>
+		{
+			Child(b.gameObject, "BattleLogLabel").AddComponent<UILabel>().gameObject.AddComponent<UILabelTicker>();
+			Child(b.gameObject, "TimeLabel").AddComponent<UILabel>();
+			Child(b.gameObject, "ButtonView");
+			GameObject dialog = Child(b.gameObject, "CharacterSmall");
+			Child(dialog, "MessageLabel").AddComponent<UILabel>();
+			Child(dialog, "ContinueButton");
+			Child(Child(dialog, "GotoButton"), "Label").AddComponent<UILabel>();
+			dialog.AddComponent<CharacterDialog>();
+		});
+		Engine.RegisterPrefab("Frontend15/MapObjects/ArrowMapObject", new GameObject("ArrowMapObject"));
+	}
+
+	// Answers the character dialog once it shows (as its continue button does) and returns its text.
+	private static string Answer()
+	{
+		for (int i = 0; i < 600 && !DialogManager.Instance().IsShowing(); ++i)
+		{
+			Run(1.0f / 30.0f);
+		}
+		CharacterDialog dialog = DialogManager.Instance().transform.Find("Character").GetComponent<CharacterDialog>();
+		Assert.True(dialog.gameObject.active);
+		string text = dialog.transform.Find("MessageLabel").GetComponent<UILabelTicker>().GetText();
+		dialog.SendMessage("OnContinueClicked");
+		return text;
+	}
+
+	[Fact]
+	public void TutorialPicksTheOutbreakGuardsItAndLeadsThePlayerToBuildAnOutpost()
+	{
+		using var server = new R2Server(0, null, null);
+		server.Start();
+		SigslotController.ResisterSignal("OnMissionFinished", SigslotController.SignatureType.SIGNATURE_GLOBELOCATIONDATA);
+		SigslotController.ResisterSignal("OnMissionStarted", SigslotController.SignatureType.SIGNATURE_GLOBELOCATIONDATA);
+		GlobeScene.Build(server.BaseUrl, c =>
+		{
+			if (c is GlobeDataController)
+			{
+				c.gameObject.AddComponent<TowerLocationDataController>();
+			}
+			if (c is R2Settings settings)
+			{
+				settings.BI_PRODUCTION_URL = settings.BI_STAGING_URL = server.BaseUrl;
+			}
+		});
+		GlobeDataController globe = GlobeDataController.Instance();
+		TowerLocationDataController towers = TowerLocationDataController.Instance();
+		// A tower site beside each link between the cities, and one more away from them.
+		for (int i = 0; i < 5; ++i)
+		{
+			Quaternion coords = Globe.Instance().GetCoordsQuat(i < 4 ? i * 10.0f + 5.0f : 60.0f, i < 4 ? 44.0f : 30.0f);
+			globe.FindOrCreateGlobeLocationData(5 + i, "Site" + i, eLocale.CITY, coords, Globe.Instance().GetPosition(coords)).SetLocationType(GlobeLocationData.eLocationType.TOWER);
+			GlobeTowerLocationData site = towers.FindOrCreateGlobeTowerLocationData(5 + i);
+			if (i < 4)
+			{
+				site.AddTowerTargetLink(globe.GetLocationLinks()[i]);
+			}
+		}
+		EquipmentDatabase equipment = Create<EquipmentDatabase>("Equipment");
+		GameObject turret = new GameObject("TurretData");
+		turret.active = false;
+		turret.AddComponent<GlobeTowerData>();
+		turret.AddComponent<GlobeGunTurretTowerData>();
+		turret.active = true;
+		Create<Equipment>("GunTurretL1Tower", e => { e.m_type = Equipment.eType.TOWER; TowerEquipment tower = e.gameObject.AddComponent<TowerEquipment>(); tower.m_towerDataPrefab = turret; tower.m_minutesToBuild = 60.0f; }, equipment.transform);
+		Create<Equipment>("OutpostTower", e => { e.m_type = Equipment.eType.TOWER; e.m_cost = 300; }, equipment.transform);
+		Create<ProfileManager>("ProfileManager", p => p.enabled = false);
+		Create<LocationController>("LocationController");
+		Create<AnalyticsTracker>("AnalyticsTracker");
+		TutorialState tutorial = Create<TutorialState>("TutorialState");
+		CreateFrontEnd();
+		FrontEndScene.CreateDialogManager();
+		Create<FENarrativeDirector>("FENarrativeDirector");
+		Run(0.1f);
+		GameObjectUtils.SendMessageToChildren(ExtractionData.Instance().transform, "OnResetProfile", true);
+		// The tutorial stage's own start sets the doomsday clock.
+		tutorial.SendMessage("OnStartScenario");
+
+		tutorial.SendMessage("OnStartMetaGameTutorial");
+		Assert.Equal("TEXT_Welcome_Back", Answer());
+		// The narrative is held back, the battle log off, the screens' buttons locked.
+		Assert.False(FENarrativeDirector.Instance().enabled);
+		FrontEndScreen mission = FrontEndStateController.Instance().FindScreen("MissionScreen");
+		Assert.All(mission.GetComponentsInChildren<Collider>(true), c => Assert.False(c.enabled));
+		Assert.False(FrontEndStateController.Instance().FindScreen("BuildScreen").GetComponentsInChildren<UISprite>(true)[0].enabled);
+
+		// A city is made the potential outbreak, and a turret is built on each of its links.
+		GlobeLocationData outbreak = globe.GetLocations().Find(l => l.IsOutbreakWaiting());
+		Assert.NotNull(outbreak);
+		List<GlobeLocationLinkData> links = new List<GlobeLocationLinkData>();
+		outbreak.AddLinksToList(ref links);
+		Assert.All(links, l => Assert.True(towers.IsATowerOnLink(l)));
+		Assert.Equal(links.Count, towers.GetNumActiveTowers());
+
+		Assert.Equal("TEXT_Reports_Of_Virus", Answer());
+		Assert.Equal("TEXT_Assemble_Team", Answer());
+		// The build button is unlocked; once the player is at the build screen the arrow points to the closest free site
+		// and the player has the outpost's credits.
+		Assert.True(mission.transform.Find("BuildButtons/BuildButton_Available").collider.enabled);
+		Assert.False(mission.transform.Find("ZomberriesButton").collider.enabled);
+		Run(1.0f);
+		Assert.True(HelpManager.Instance().IsOpen());
+		FrontEndStateController.Instance().TransitionToNewScreen("BuildScreen");
+		Run(0.5f);
+		Assert.False(HelpManager.Instance().IsOpen());
+		Assert.Equal("TEXT_Green_Markers", Answer());
+		GlobeTowerLocationData closest = towers.FindClosestFreeTower(outbreak);
+		Assert.Equal(1, closest.transform.childCount);
+		GameObject arrow = closest.transform.GetChild(0).gameObject;
+		Assert.True(arrow.active);
+		Assert.Equal(300, PlayerData15.Instance().GetNumCredits());
+
+		// The player buys a gun turret there instead: the tutorial cancels it and sends the player back to build an outpost.
+		FrontEndStateController.Instance().TransitionToNewScreen("TowerPurchaseScreen");
+		Run(0.5f);
+		Assert.False(arrow.active);
+		Assert.Same(tutorial.transform, arrow.transform.parent);
+		towers.BuildTower(closest.GetLocationID(), EquipmentDatabase.Instance().FindEquipment("GunTurretL1Tower"));
+		FrontEndStateController.Instance().TransitionToNewScreen("MissionScreen");
+		Assert.True(towers.IsBuilding());
+		Run(3.5f);
+		Assert.Equal("TEXT_Wrong_Tower_Built", Answer());
+		Assert.False(towers.IsBuilding());
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("BuildScreen"));
+		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
 	}
 }
