@@ -203,6 +203,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			Time.Reset();
 			Physics.Reset();
+			Input.Reset();
 			Application.Reset();
 			PlayerPrefs.Reload();
 		}

@@ -75,6 +75,19 @@ namespace UnityEngine
 
 		// Host side
 
+		internal static void Reset()
+		{
+			g_keys.Clear();
+			for (int i = 0; i < g_mouseButtons.Length; ++i)
+			{
+				g_mouseButtons[i] = new ButtonState();
+			}
+			g_touches = new Touch[0];
+			g_inputString = "";
+			g_inputStringFrame = -1;
+			mousePosition = Vector3.zero;
+		}
+
 		public static void SetKey(KeyCode key, bool held)
 		{
 			Key(key).Set(held);
