@@ -152,6 +152,7 @@ public class J16_MetaGameTutorial : GameTest
 		CreateFrontEnd();
 		FrontEndScene.CreateDialogManager();
 		Create<FENarrativeDirector>("FENarrativeDirector");
+		TimeData.Instance().SendMessage("OnResetScenario");	// the doomsday clock is set before the globe's time runs
 		Run(0.1f);
 		GameObjectUtils.SendMessageToChildren(ExtractionData.Instance().transform, "OnResetProfile", true);
 		// The tutorial stage's own start sets the doomsday clock.
