@@ -196,12 +196,17 @@ public class J22_StartMission : GameTest
 		Assert.Null(bootup.GetComponent<SearchAndRescueMode>());
 		// the locale scene's level creator with its blocks (a spawn room, a two-door room that can hide scientists) and scientist
 		Asset("Gameplay/GapNavigationHelper");
+		Create<PathGridComponent>("PathGrid", p => { p.m_numberOfRows = p.m_numberOfColumns = 400; p.m_cellSize = 2; });
 		Civilian scientist = Asset("Test/Scientist", c => { c.AddComponent<Civilian>(); AddCharacterParts(c); }).GetComponent<Civilian>();
 		Create<LevelCreator>("LevelCreator", c =>
 		{
 			c.m_spawnBlocks = Block(c, "SpawnBlock", 2);
 			Child(c.m_spawnBlocks[0].gameObject, "SpawnPoint").AddComponent<PlayerSpawnPoint>().transform.position = new Vector3(3, 0, 3);
 			Child(c.m_spawnBlocks[0].gameObject, "ExtractionArea").AddComponent<ExtractionArea>();
+			GameObject wall = Child(c.m_spawnBlocks[0].gameObject, "Wall");
+			wall.layer = LayerMask.NameToLayer("World");
+			wall.AddComponent<BoxCollider>().size = new Vector3(6, 2, 0.5f);
+			wall.transform.position = new Vector3(3, 0, 5);
 			c.m_blocks = Block(c, "Room", 0, 2);
 			c.m_blocks[0].m_spec.m_canBeUsedAsCivilianHideout = true;
 			c.m_rescueBlocks = c.m_sceneryGapBlocks = new List<WorldGridBlock>();
@@ -221,6 +226,11 @@ public class J22_StartMission : GameTest
 		Assert.True(bootup.IsReady());
 		Assert.NotNull(bootup.GetComponent<SearchAndRescueMode>());
 		Assert.Null(Object.FindObjectOfType(typeof(LevelCreator)));
+		// the spawn room's wall is solid in the soldiers' and civilians' path grid, the floor beside it is open
+		SimpleAI.Navigation.PathGrid path = ((PathGridComponent)Object.FindObjectOfType(typeof(PathGridComponent))).PathGrid;
+		Assert.True(grid.IsSimplePathComplete());
+		Assert.True(path.IsBlocked(path.GetCellIndex(new Vector3(403, 0, 405))));
+		Assert.False(path.IsBlocked(path.GetCellIndex(new Vector3(403, 0, 401))));
 		// the squad stays hidden in the landing chopper until it lands
 		((Component)Object.FindObjectOfType(typeof(OspreyDropOff))).SendMessage("OnLanded");
 		Run(1.0f);

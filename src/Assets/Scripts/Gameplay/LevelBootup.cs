@@ -87,6 +87,7 @@ public class LevelBootup : MonoBehaviour
 		}
 		levelSetup.CreateProceduralLevel();
 		levelSetup.Finalise();
+		WorldGrid.Instance().CreateSimplePath();
 		WorldGrid.Instance().SetReady();
 		
 		while(WorldGrid.Instance() == null || !WorldGrid.Instance().IsReady() )

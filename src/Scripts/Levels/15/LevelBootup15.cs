@@ -54,6 +54,7 @@ public class LevelBootup15 : MonoBehaviour
 		}
 		levelSetup.CreateProceduralLevel();
 		levelSetup.Finalise();
+		WorldGrid.Instance().CreateSimplePath();
 		WorldGrid.Instance().SetReady();
 		
 		while(WorldGrid.Instance() == null || !WorldGrid.Instance().IsReady() )
