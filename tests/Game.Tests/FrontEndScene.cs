@@ -104,4 +104,23 @@ internal static class FrontEndScene
 		iap.AddComponent<GameCurrencyController>();
 		iap.active = true;
 	}
+
+	// The soldier prefab the roster copies: SoldierData and its five stats (four levels, 1000 to 3000 XP an upgrade).
+	public static GameObject CreateSoldierPrefab()
+	{
+		GameObject soldier = new GameObject("Soldier");
+		soldier.active = false;
+		soldier.AddComponent<SoldierData>();
+		for (int i = 0; i < 5; ++i)
+		{
+			SoldierStat stat = Child(soldier, ((eSoldierStat)i).ToString()).AddComponent<SoldierStat>();
+			stat.m_type = (eSoldierStat)i;
+			stat.m_xpToUpgrade.m_maxX = 4;
+			stat.m_xpToUpgrade.m_minY = 1000;
+			stat.m_xpToUpgrade.m_maxY = 3000;
+		}
+		Engine.RegisterPrefab("Test/Soldier", soldier);
+		soldier.active = true;
+		return soldier;
+	}
 }

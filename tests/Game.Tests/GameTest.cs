@@ -72,4 +72,15 @@ public abstract class GameTest : IDisposable
 			Engine.Step(frame);
 		}
 	}
+
+	// Steps the engine with real time passing too (answers from the server stand-in), until done or the seconds are up.
+	public static void RunUntil(Func<bool> done, float seconds = 10.0f)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		while (!done() && DateTime.UtcNow < end)
+		{
+			Engine.Step(1.0f / 30.0f);
+			System.Threading.Thread.Sleep(5);
+		}
+	}
 }

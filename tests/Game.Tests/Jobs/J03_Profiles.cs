@@ -15,16 +15,6 @@ public class J03_Profiles : GameTest
 		typeof(GlobalSettings).GetField("m_filename", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "Settings.sav");
 	}
 
-	private static void RunUntil(Func<bool> done, float seconds = 10.0f)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-		while (!done() && DateTime.UtcNow < end)
-		{
-			Engine.Step(1.0f / 30.0f);
-			System.Threading.Thread.Sleep(5);
-		}
-	}
-
 	// Types a name on the keyboard the entry opened (a click opens it) and waits for the server's answer.
 	private static void EnterName(ProfileSelectPopup popup, string name)
 	{

@@ -21,15 +21,6 @@ public class J06_TweakFiles : GameTest
 		return param;
 	}
 
-	private static void RunUntil(Func<bool> done)
-	{
-		for (int i = 0; i < 200 && !done(); ++i)
-		{
-			Engine.Step(1.0f / 30.0f);
-			Thread.Sleep(10);
-		}
-	}
-
 	[Fact]
 	public void TweakFileIsDownloadedLoadedAndItsVersionKept()
 	{

@@ -127,19 +127,7 @@ public class J15_FrontEndScreens : GameTest
 		data.AddComponent<ExtractionData>();
 		Create<MetaGameParams>("MetaGameParams", null, data.transform);
 		Create<PlayerData15>("PlayerData", null, data.transform).SendMessage("OnResetProfile");
-		GameObject soldier = new GameObject("Soldier");
-		soldier.active = false;
-		soldier.AddComponent<SoldierData>();
-		for (int i = 0; i < 5; ++i)
-		{
-			SoldierStat stat = Child(soldier, ((eSoldierStat)i).ToString()).AddComponent<SoldierStat>();
-			stat.m_type = (eSoldierStat)i;
-			stat.m_xpToUpgrade.m_maxX = 4;
-			stat.m_xpToUpgrade.m_minY = 1000;
-			stat.m_xpToUpgrade.m_maxY = 3000;
-		}
-		Engine.RegisterPrefab("Test/Soldier", soldier);
-		soldier.active = true;
+		GameObject soldier = FrontEndScene.CreateSoldierPrefab();
 		SoldierRoster roster = Create<SoldierRoster>("SoldierRoster", r => { r.m_soldierPrefab = soldier; r.m_costPerLevel = new[] { 100, 150 }; }, data.transform);
 		roster.SendMessage("OnResetProfile");
 		GlobeDataController globe = Create<GlobeDataController>("GlobeData", null, data.transform);

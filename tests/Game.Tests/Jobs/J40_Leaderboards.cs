@@ -10,16 +10,6 @@ namespace GameTests;
 
 public class J40_Leaderboards : GameTest
 {
-	private static void RunUntil(Func<bool> done, float seconds = 10.0f)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-		while (!done() && DateTime.UtcNow < end)
-		{
-			Engine.Step(1.0f / 30.0f);
-			System.Threading.Thread.Sleep(5);
-		}
-	}
-
 	// Another player already on the board: identified and a score sent from London.
 	private static void SeedPlayer(R2Server server, string name, int warPoints)
 	{

@@ -7,16 +7,6 @@ namespace GameTests;
 
 public class J41_ServerInventory : GameTest
 {
-	private static void RunUntil(Func<bool> done, float seconds = 10.0f)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-		while (!done() && DateTime.UtcNow < end)
-		{
-			Engine.Step(1.0f / 30.0f);
-			System.Threading.Thread.Sleep(5);
-		}
-	}
-
 	// ExtractionData15's objects the inventory talks to, with R2Settings pointed at the server stand-in.
 	private static PlayerData15 CreateData(R2Server server, bool enforceLocal)
 	{

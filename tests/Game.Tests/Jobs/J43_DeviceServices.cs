@@ -24,16 +24,6 @@ public class J43_DeviceServices : GameTest
 		base.Dispose();
 	}
 
-	private static void RunUntil(Func<bool> done, float seconds = 10.0f)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-		while (!done() && DateTime.UtcNow < end)
-		{
-			Engine.Step(1.0f / 30.0f);
-			System.Threading.Thread.Sleep(5);
-		}
-	}
-
 	[Fact]
 	public void SyncingDialogShowsUntilTheServerTimeIsSyncedAndAsksForANetConnectionMeanwhile()
 	{
