@@ -4,24 +4,17 @@ using UnityEngine;
 
 public class SpriteText : MonoBehaviour
 {
+	// row * 3 + column of the anchor point on the text block
 	public enum Anchor_Pos
 	{
-		Upper_Left,
-		Upper_Center,
-		Upper_Right,
-		Middle_Left,
-		Middle_Center,
-		Middle_Right,
-		Lower_Left,
-		Lower_Center,
-		Lower_Right,
+		Upper_Left = 0,
+		Middle_Center = 4,
 	}
 
 	public enum Alignment_Type
 	{
 		Left,
 		Center,
-		Right,
 	}
 
 	public Color color = Color.white;

@@ -6,9 +6,6 @@ public class Localization : MonoBehaviour
 {
 	static Localization mInstance;
 
-	public string startingLanguage = "English";
-	public TextAsset[] languages;
-
 	string mLanguage;
 	Dictionary<string, string> mDictionary = new Dictionary<string, string>();
 
@@ -36,7 +33,7 @@ public class Localization : MonoBehaviour
 		{
 			if (mLanguage == null)
 			{
-				currentLanguage = PlayerPrefs.GetString("Language", startingLanguage);
+				currentLanguage = PlayerPrefs.GetString("Language", "English");
 			}
 			return mLanguage;
 		}
@@ -50,22 +47,7 @@ public class Localization : MonoBehaviour
 			mDictionary.Clear();
 			if (!string.IsNullOrEmpty(value))
 			{
-				TextAsset asset = null;
-				if (languages != null)
-				{
-					foreach (TextAsset a in languages)
-					{
-						if (a != null && a.name == value)
-						{
-							asset = a;
-							break;
-						}
-					}
-				}
-				if (asset == null)
-				{
-					asset = Resources.Load(value, typeof(TextAsset)) as TextAsset;
-				}
+				TextAsset asset = Resources.Load(value, typeof(TextAsset)) as TextAsset;
 				if (asset != null)
 				{
 					Load(asset.text);

@@ -31,13 +31,8 @@ public static class NGUIMath
 		return WidgetBounds(trans, null);
 	}
 
-	// Bounds of all widgets under child, in root's local space.
-	internal static Bounds CalculateRelativeWidgetBounds(Transform root, Transform child)
-	{
-		return WidgetBounds(child, root);
-	}
-
-	static Bounds WidgetBounds(Transform trans, Transform space)
+	// Bounds of all widgets under trans, in space's local space (world space when null).
+	internal static Bounds WidgetBounds(Transform trans, Transform space)
 	{
 		UIWidget[] widgets = trans.GetComponentsInChildren<UIWidget>();
 		if (widgets.Length == 0)

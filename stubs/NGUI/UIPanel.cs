@@ -28,7 +28,7 @@ public class UIDraggablePanel : MonoBehaviour
 			if (!mCalculatedBounds)
 			{
 				mCalculatedBounds = true;
-				mBounds = NGUIMath.CalculateRelativeWidgetBounds(transform, transform);
+				mBounds = NGUIMath.WidgetBounds(transform, transform);
 			}
 			return mBounds;
 		}

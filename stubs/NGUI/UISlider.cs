@@ -4,7 +4,6 @@ using UnityEngine;
 public class UISlider : MonoBehaviour
 {
 	public GameObject eventReceiver;
-	public string functionName = "OnSliderChange";
 
 	float mValue = 1f;
 
@@ -19,9 +18,9 @@ public class UISlider : MonoBehaviour
 				return;
 			}
 			mValue = v;
-			if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+			if (eventReceiver != null)
 			{
-				eventReceiver.SendMessage(functionName, mValue, SendMessageOptions.DontRequireReceiver);
+				eventReceiver.SendMessage("OnSliderChange", mValue, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}

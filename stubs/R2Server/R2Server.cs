@@ -62,11 +62,6 @@ public class R2Server : IDisposable
 		get { return "http://127.0.0.1:" + m_port; }
 	}
 
-	public int Port
-	{
-		get { return m_port; }
-	}
-
 	// added to the server's clock when it answers a time sync
 	public TimeSpan ClockOffset { get; set; }
 

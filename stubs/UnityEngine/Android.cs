@@ -9,10 +9,6 @@ namespace UnityEngine
 		{
 		}
 
-		public void Call(string methodName, params object[] args)
-		{
-		}
-
 		public ReturnType Call<ReturnType>(string methodName, params object[] args)
 		{
 			return Answer<ReturnType>(methodName);
@@ -21,10 +17,6 @@ namespace UnityEngine
 		public FieldType Get<FieldType>(string fieldName)
 		{
 			return Answer<FieldType>(fieldName);
-		}
-
-		public void CallStatic(string methodName, params object[] args)
-		{
 		}
 
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)

@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		Default = 0,
 		Once = 1,
-		Clamp = 1,
 		Loop = 2,
 		PingPong = 4,
 		ClampForever = 8
@@ -303,15 +302,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			foreach (AnimationState state in States())
-			{
-				state.Stop();
-			}
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState state = this[name];
-			if (state != null)
 			{
 				state.Stop();
 			}

@@ -56,19 +56,10 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_keys.Count; } }
-
-		public Keyframe this[int index] { get { return m_keys[index]; } }
-
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 
 		public int AddKey(Keyframe key)
@@ -118,17 +109,6 @@ namespace UnityEngine
 		{
 			float dt = b.time - a.time;
 			return dt != 0f ? (b.value - a.value) / dt : 0f;
-		}
-
-		public void RemoveKey(int index)
-		{
-			m_keys.RemoveAt(index);
-		}
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			m_keys.RemoveAt(index);
-			return AddKey(key);
 		}
 
 		public float Evaluate(float time)

@@ -43,18 +43,6 @@ namespace UnityEngine
 			m_Extents += new Vector3(amount, amount, amount);
 		}
 
-		public void Expand(Vector3 amount)
-		{
-			m_Extents += amount * 0.5f;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
 		public bool Intersects(Bounds bounds)
 		{
 			Vector3 lo = min;
@@ -62,60 +50,6 @@ namespace UnityEngine
 			Vector3 olo = bounds.min;
 			Vector3 ohi = bounds.max;
 			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			Vector3 d = Vector3.Max(Vector3.zero, Vector3.Max(min - point, point - max));
-			return d.sqrMagnitude;
-		}
-
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			// Slab test; distance is where the ray enters the box (0 when it starts inside).
-			float tMin = float.NegativeInfinity;
-			float tMax = float.PositiveInfinity;
-			Vector3 lo = min;
-			Vector3 hi = max;
-			for (int i = 0; i < 3; i++)
-			{
-				float o = ray.origin[i];
-				float d = ray.direction[i];
-				if (Math.Abs(d) < 1e-8f)
-				{
-					if (o < lo[i] || o > hi[i])
-					{
-						distance = 0f;
-						return false;
-					}
-				}
-				else
-				{
-					float t1 = (lo[i] - o) / d;
-					float t2 = (hi[i] - o) / d;
-					if (t1 > t2)
-					{
-						float tmp = t1;
-						t1 = t2;
-						t2 = tmp;
-					}
-					tMin = Math.Max(tMin, t1);
-					tMax = Math.Min(tMax, t2);
-				}
-			}
-			if (tMax < tMin || tMax < 0f)
-			{
-				distance = 0f;
-				return false;
-			}
-			distance = Math.Max(tMin, 0f);
-			return true;
 		}
 
 		public static bool operator ==(Bounds lhs, Bounds rhs)

@@ -41,12 +41,6 @@ namespace UnityEngine
 			get { return GetShape().GetBounds(); }
 		}
 
-		public Vector3 ClosestPointOnBounds(Vector3 position)
-		{
-			Bounds b = bounds;
-			return Vector3.Min(Vector3.Max(position, b.min), b.max);
-		}
-
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
 		{
 			hitInfo = new RaycastHit();
@@ -91,12 +85,6 @@ namespace UnityEngine
 		Vector3 m_center = Vector3.zero;
 		float m_radius = 0.5f;
 
-		public Vector3 center
-		{
-			get { return m_center; }
-			set { m_center = value; }
-		}
-
 		public float radius
 		{
 			get { return m_radius; }
@@ -140,31 +128,6 @@ namespace UnityEngine
 		float m_radius = 0.5f;
 		float m_height = 2f;
 		int m_direction = 1;
-
-		public Vector3 center
-		{
-			get { return m_center; }
-			set { m_center = value; }
-		}
-
-		public float radius
-		{
-			get { return m_radius; }
-			set { m_radius = value; }
-		}
-
-		public float height
-		{
-			get { return m_height; }
-			set { m_height = value; }
-		}
-
-		// 0, 1, 2: the capsule's length runs along local X, Y or Z.
-		public int direction
-		{
-			get { return m_direction; }
-			set { m_direction = value; }
-		}
 
 		internal override PhysicsShape GetShape()
 		{

@@ -46,11 +46,6 @@ namespace UnityEngine
 			set { m_gameObject.tag = value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_gameObject.CompareTag(tag);
-		}
-
 		public Component GetComponent(Type type)
 		{
 			return m_gameObject.GetComponent(type);
@@ -59,16 +54,6 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : Component
 		{
 			return m_gameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(string type)
-		{
-			return m_gameObject.GetComponent(type);
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return m_gameObject.GetComponents(type);
 		}
 
 		public T[] GetComponents<T>() where T : Component
@@ -84,16 +69,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() where T : Component
 		{
 			return m_gameObject.GetComponentInChildren<T>();
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return m_gameObject.GetComponentsInChildren(type);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			return m_gameObject.GetComponentsInChildren(type, includeInactive);
 		}
 
 		public T[] GetComponentsInChildren<T>() where T : Component
@@ -154,41 +129,6 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName)
 		{
 			m_gameObject.BroadcastMessage(methodName);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			m_gameObject.BroadcastMessage(methodName, parameter);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			m_gameObject.BroadcastMessage(methodName, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			m_gameObject.BroadcastMessage(methodName, parameter, options);
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			m_gameObject.SendMessageUpwards(methodName);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			m_gameObject.SendMessageUpwards(methodName, value);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			m_gameObject.SendMessageUpwards(methodName, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			m_gameObject.SendMessageUpwards(methodName, value, options);
 		}
 	}
 

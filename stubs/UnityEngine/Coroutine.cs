@@ -41,11 +41,6 @@ namespace UnityEngine
 		{
 			get { return m_isDone; }
 		}
-
-		public float progress
-		{
-			get { return m_isDone ? 1.0f : 0.0f; }
-		}
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -58,8 +53,6 @@ namespace UnityEngine
 		}
 
 		internal readonly MonoBehaviour m_owner;
-		internal readonly IEnumerator m_routine;
-		internal readonly string m_methodName;
 		internal bool m_finished;
 		readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 
@@ -70,11 +63,9 @@ namespace UnityEngine
 		float m_resumeTime;
 		internal object m_waitOn;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_owner = owner;
-			m_routine = routine;
-			m_methodName = methodName;
 			m_stack.Push(routine);
 		}
 

@@ -52,31 +52,11 @@ namespace UnityEngine
 			Write("Exception: " + exception);
 		}
 
-		public static void Assert(bool condition)
-		{
-			if (!condition)
-			{
-				LogError("Assertion failed");
-			}
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition)
-			{
-				LogError("Assertion failed: " + message);
-			}
-		}
-
 		public static void DrawLine(Vector3 start, Vector3 end)
 		{
 		}
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
 		{
 		}
 	}

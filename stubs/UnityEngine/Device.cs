@@ -34,13 +34,6 @@ namespace UnityEngine
 	public enum iPhoneKeyboardType
 	{
 		Default,
-		ASCIICapable,
-		NumbersAndPunctuation,
-		URL,
-		NumberPad,
-		PhonePad,
-		NamePhonePad,
-		EmailAddress
 	}
 
 	// The keyboard a script opened; the host types into it through current.text and ends it with done.

@@ -10,13 +10,6 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		internal sealed class PendingInvoke
-		{
-			public string m_methodName;
-			public float m_time;
-			public float m_repeatRate;
-		}
-
 		sealed class PendingDestroy
 		{
 			public Object m_target;
@@ -107,7 +100,7 @@ namespace UnityEngine
 			return s_prefabs.TryGetValue(path, out prefab) && prefab ? prefab : null;
 		}
 
-		// One frame: fixed steps, Start, Update, coroutines, Invokes, LateUpdate, end of frame, destroys, level loads.
+		// One frame: fixed steps, Start, Update, coroutines, LateUpdate, end of frame, destroys, level loads.
 		public static void Step(float deltaTime)
 		{
 			Time.BeginFrame(deltaTime);
@@ -134,7 +127,6 @@ namespace UnityEngine
 					Call(mb, "Update");
 				}
 			}
-			RunInvokes();
 			RunCoroutines(Coroutine.Phase.AfterUpdate);
 			foreach (MonoBehaviour mb in Running())
 			{
@@ -402,10 +394,6 @@ namespace UnityEngine
 			PendingDestroy d = new PendingDestroy();
 			d.m_target = obj;
 			d.m_time = delay > 0.0f ? Time.time + delay : -1.0f;
-			if (delay <= 0.0f)
-			{
-				obj.m_destroyPending = true;
-			}
 			s_destroys.Add(d);
 		}
 
@@ -443,7 +431,6 @@ namespace UnityEngine
 						if (mb != null)
 						{
 							Disable(mb, true);
-							mb.m_invokes.Clear();
 						}
 					}
 				}
@@ -492,7 +479,6 @@ namespace UnityEngine
 				if (mb != null)
 				{
 					Disable(mb, true);
-					mb.m_invokes.Clear();
 					if (mb.m_awoken)
 					{
 						Call(mb, "OnDestroy");
@@ -515,7 +501,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Coroutines and Invoke
+		// Coroutines
 
 		internal static void AddCoroutine(Coroutine c)
 		{
@@ -553,49 +539,6 @@ namespace UnityEngine
 				if (c.m_waitOn == finished && !c.m_finished && !c.m_owner.m_destroyed && c.m_owner.gameObject.activeInHierarchy)
 				{
 					c.Advance();
-				}
-			}
-		}
-
-		internal static void AddInvoke(MonoBehaviour mb, string methodName, float delay, float repeatRate)
-		{
-			PendingInvoke inv = new PendingInvoke();
-			inv.m_methodName = methodName;
-			inv.m_time = Time.time + delay;
-			inv.m_repeatRate = repeatRate;
-			mb.m_invokes.Add(inv);
-		}
-
-		static void RunInvokes()
-		{
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
-			{
-				if (mb.m_invokes.Count == 0 || mb.m_destroyed || mb.gameObject.m_isAsset)
-				{
-					continue;
-				}
-				foreach (PendingInvoke inv in mb.m_invokes.ToArray())
-				{
-					if (!mb.m_invokes.Contains(inv) || inv.m_time > Time.time || mb.m_destroyed)
-					{
-						continue;
-					}
-					if (inv.m_repeatRate > 0.0f)
-					{
-						inv.m_time += inv.m_repeatRate;
-					}
-					else
-					{
-						mb.m_invokes.Remove(inv);
-					}
-					MethodInfo m = FindMethod(mb.GetType(), inv.m_methodName, 0);
-					if (m == null)
-					{
-						Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + inv.m_methodName + " couldn't be called.");
-						mb.m_invokes.Remove(inv);
-						continue;
-					}
-					CallMethod(mb, m, null);
 				}
 			}
 		}

@@ -74,11 +74,6 @@ namespace UnityEngine
 			set { m_tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_tag == tag;
-		}
-
 		// Unity 4 semantics of the old property: reads whether it is active in the hierarchy, writes its own state.
 		public bool active
 		{
@@ -128,17 +123,6 @@ namespace UnityEngine
 			return (T)AddComponent(typeof(T));
 		}
 
-		public Component AddComponent(string className)
-		{
-			Type t = Engine.FindComponentType(className);
-			if (t == null)
-			{
-				Debug.LogError("AddComponent: no script class named '" + className + "'");
-				return null;
-			}
-			return AddComponent(t);
-		}
-
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in m_components)
@@ -160,13 +144,6 @@ namespace UnityEngine
 		{
 			Type t = Engine.FindComponentType(type);
 			return t == null ? null : GetComponent(t);
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> result = new List<Component>();
-			CollectComponents(type, result);
-			return result.ToArray();
 		}
 
 		public T[] GetComponents<T>() where T : Component
@@ -216,18 +193,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> result = new List<Component>();
-			CollectInChildren(transform, type, includeInactive, result);
-			return result.ToArray();
 		}
 
 		public T[] GetComponentsInChildren<T>() where T : Component
@@ -345,21 +310,6 @@ namespace UnityEngine
 			return received;
 		}
 
-		public void SendMessageUpwards(string methodName)
-		{
-			SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			SendMessageUpwards(methodName, null, options);
-		}
-
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -428,30 +378,6 @@ namespace UnityEngine
 				t = t.parent;
 			}
 			return !fromRoot || t == null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] found = FindGameObjectsWithTag(tag);
-			return found.Length > 0 ? found[0] : null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> result = new List<GameObject>();
-			foreach (GameObject go in Engine.SceneObjects())
-			{
-				if (go.activeInHierarchy && go.m_tag == tag)
-				{
-					result.Add(go);
-				}
-			}
-			return result.ToArray();
 		}
 	}
 }

@@ -136,7 +136,6 @@ namespace UnityEngine
 	{
 		Disable,
 		Enable,
-		ForceEnable
 	}
 
 	public static class QualitySettings

@@ -13,7 +13,6 @@ namespace UnityEngine
 		int m_instanceId = ++s_nextId;
 		string m_name = "";
 		internal bool m_destroyed;
-		internal bool m_destroyPending;
 
 		public virtual string name
 		{
@@ -191,7 +190,6 @@ namespace UnityEngine
 			Object copy = (Object)MemberwiseClone();
 			copy.m_instanceId = ++s_nextId;
 			copy.m_destroyed = false;
-			copy.m_destroyPending = false;
 			copy.m_name = m_name + "(Clone)";
 			return copy;
 		}

@@ -51,13 +51,9 @@ namespace UnityEngine
 	{
 		internal Vector3 m_Point;
 		internal Vector3 m_Normal;
-		internal Collider m_ThisCollider;
-		internal Collider m_OtherCollider;
 
 		public Vector3 point { get { return m_Point; } }
 		public Vector3 normal { get { return m_Normal; } }
-		public Collider thisCollider { get { return m_ThisCollider; } }
-		public Collider otherCollider { get { return m_OtherCollider; } }
 	}
 
 	public class Collision
@@ -65,9 +61,7 @@ namespace UnityEngine
 		internal Rigidbody m_Rigidbody;
 		internal Collider m_Collider;
 		internal ContactPoint[] m_Contacts;
-		internal Vector3 m_RelativeVelocity;
 
-		public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
 		public Rigidbody rigidbody { get { return m_Rigidbody; } }
 		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Rigidbody != null ? m_Rigidbody.transform : m_Collider.transform; } }
@@ -120,15 +114,6 @@ namespace UnityEngine
 				}
 			}
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= 32)
-			{
-				return "";
-			}
-			return g_layerNames[layer] ?? "";
 		}
 	}
 
@@ -224,19 +209,6 @@ namespace UnityEngine
 			float y = Mathf.Clamp(Vector3.Dot(d, ax1), -half.y, half.y);
 			float z = Mathf.Clamp(Vector3.Dot(d, ax2), -half.z, half.z);
 			return center + ax0 * x + ax1 * y + ax2 * z;
-		}
-
-		// Closest point of the whole shape (core grown by radius) to p; p itself when inside.
-		public Vector3 ClosestPoint(Vector3 p)
-		{
-			Vector3 c = CoreClosest(p);
-			Vector3 d = p - c;
-			float dist = d.magnitude;
-			if (dist <= radius)
-			{
-				return p;
-			}
-			return c + d / dist * radius;
 		}
 
 		public float Distance(Vector3 p)
@@ -665,12 +637,6 @@ namespace UnityEngine
 			public bool m_trigger;
 		}
 
-		public static Vector3 gravity
-		{
-			get { return g_gravity; }
-			set { g_gravity = value; }
-		}
-
 		public static void IgnoreLayerCollision(int layer1, int layer2)
 		{
 			IgnoreLayerCollision(layer1, layer2, true);
@@ -685,15 +651,6 @@ namespace UnityEngine
 			}
 			g_ignoreLayers[layer1, layer2] = ignore;
 			g_ignoreLayers[layer2, layer1] = ignore;
-		}
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			if (layer1 < 0 || layer1 >= 32 || layer2 < 0 || layer2 >= 32)
-			{
-				return false;
-			}
-			return g_ignoreLayers[layer1, layer2];
 		}
 
 		// The colliders queries and steps see: enabled, on active objects, not destroyed.
@@ -743,60 +700,15 @@ namespace UnityEngine
 			return hits.Count > 0;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction)
-		{
-			RaycastHit hit;
-			return First(origin, direction, 0f, Mathf.Infinity, DefaultRaycastLayers, out hit);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance)
-		{
-			RaycastHit hit;
-			return First(origin, direction, 0f, distance, DefaultRaycastLayers, out hit);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask)
-		{
-			RaycastHit hit;
-			return First(origin, direction, 0f, distance, layerMask, out hit);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
-		{
-			return First(origin, direction, 0f, Mathf.Infinity, DefaultRaycastLayers, out hitInfo);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
-		{
-			return First(origin, direction, 0f, distance, DefaultRaycastLayers, out hitInfo);
-		}
-
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			return First(origin, direction, 0f, distance, layerMask, out hitInfo);
-		}
-
-		public static bool Raycast(Ray ray)
-		{
-			RaycastHit hit;
-			return First(ray.origin, ray.direction, 0f, Mathf.Infinity, DefaultRaycastLayers, out hit);
-		}
-
-		public static bool Raycast(Ray ray, float distance)
-		{
-			RaycastHit hit;
-			return First(ray.origin, ray.direction, 0f, distance, DefaultRaycastLayers, out hit);
 		}
 
 		public static bool Raycast(Ray ray, float distance, int layerMask)
 		{
 			RaycastHit hit;
 			return First(ray.origin, ray.direction, 0f, distance, layerMask, out hit);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-		{
-			return First(ray.origin, ray.direction, 0f, Mathf.Infinity, DefaultRaycastLayers, out hitInfo);
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
@@ -809,31 +721,10 @@ namespace UnityEngine
 			return First(ray.origin, ray.direction, 0f, distance, layerMask, out hitInfo);
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
-		{
-			return Cast(ray.origin, ray.direction, 0f, distance, layerMask, true).ToArray();
-		}
-
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask)
-		{
-			return Cast(origin, direction, 0f, distance, layerMask, true).ToArray();
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end)
-		{
-			RaycastHit hit;
-			return Linecast(start, end, out hit, DefaultRaycastLayers);
-		}
-
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask)
 		{
 			RaycastHit hit;
 			return Linecast(start, end, out hit, layerMask);
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
-		{
-			return Linecast(start, end, out hitInfo, DefaultRaycastLayers);
 		}
 
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask)
@@ -853,16 +744,6 @@ namespace UnityEngine
 			return First(ray.origin, ray.direction, radius, distance, layerMask, out hitInfo);
 		}
 
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
-		{
-			return First(origin, direction, radius, distance, layerMask, out hitInfo);
-		}
-
-		public static Collider[] OverlapSphere(Vector3 position, float radius)
-		{
-			return OverlapSphere(position, radius, AllLayers);
-		}
-
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
 		{
 			List<Collider> result = new List<Collider>();
@@ -874,11 +755,6 @@ namespace UnityEngine
 				}
 			}
 			return result.ToArray();
-		}
-
-		public static bool CheckSphere(Vector3 position, float radius)
-		{
-			return CheckSphere(position, radius, DefaultRaycastLayers);
 		}
 
 		public static bool CheckSphere(Vector3 position, float radius, int layerMask)
@@ -998,10 +874,8 @@ namespace UnityEngine
 					}
 					else
 					{
-						Vector3 velA = bodyA != null ? bodyA.velocity : Vector3.zero;
-						Vector3 velB = bodyB != null ? bodyB.velocity : Vector3.zero;
-						Queue(messages, receivers, a, "OnCollision" + phase, MakeCollision(a, b, point, normal, velA - velB));
-						Queue(messages, receivers, b, "OnCollision" + phase, MakeCollision(b, a, point, -normal, velB - velA));
+						Queue(messages, receivers, a, "OnCollision" + phase, MakeCollision(b, point, normal));
+						Queue(messages, receivers, b, "OnCollision" + phase, MakeCollision(a, point, -normal));
 					}
 				}
 			}
@@ -1024,8 +898,8 @@ namespace UnityEngine
 				}
 				else
 				{
-					Queue(messages, receivers, s.m_a, "OnCollisionExit", MakeCollision(s.m_a, s.m_b, Vector3.zero, Vector3.zero, Vector3.zero));
-					Queue(messages, receivers, s.m_b, "OnCollisionExit", MakeCollision(s.m_b, s.m_a, Vector3.zero, Vector3.zero, Vector3.zero));
+					Queue(messages, receivers, s.m_a, "OnCollisionExit", MakeCollision(s.m_b, Vector3.zero, Vector3.zero));
+					Queue(messages, receivers, s.m_b, "OnCollisionExit", MakeCollision(s.m_a, Vector3.zero, Vector3.zero));
 				}
 			}
 			g_contacts = current;
@@ -1053,17 +927,14 @@ namespace UnityEngine
 			receivers.Add(receiver);
 		}
 
-		static Collision MakeCollision(Collider self, Collider other, Vector3 point, Vector3 normal, Vector3 relativeVelocity)
+		static Collision MakeCollision(Collider other, Vector3 point, Vector3 normal)
 		{
 			Collision collision = new Collision();
 			collision.m_Collider = other;
 			collision.m_Rigidbody = other.attachedRigidbody;
-			collision.m_RelativeVelocity = relativeVelocity;
 			ContactPoint contact = new ContactPoint();
 			contact.m_Point = point;
 			contact.m_Normal = normal;
-			contact.m_ThisCollider = self;
-			contact.m_OtherCollider = other;
 			collision.m_Contacts = new ContactPoint[] { contact };
 			return collision;
 		}

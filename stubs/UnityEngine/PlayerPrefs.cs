@@ -100,11 +100,6 @@ namespace UnityEngine
 			return Values.ContainsKey(key);
 		}
 
-		public static void DeleteKey(string key)
-		{
-			Values.Remove(key);
-		}
-
 		public static void DeleteAll()
 		{
 			Values.Clear();
@@ -135,11 +130,6 @@ namespace UnityEngine
 		{
 			object v;
 			return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value)
-		{
-			Values[key] = value;
 		}
 
 		public static string GetString(string key)

@@ -64,41 +64,5 @@ namespace UnityEngine
 			}
 			return min;
 		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				float z = Range(-1f, 1f);
-				float angle = Range(0f, Mathf.PI * 2f);
-				float r = Mathf.Sqrt(Math.Max(0f, 1f - z * z));
-				return new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), z);
-			}
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); }
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float angle = Range(0f, Mathf.PI * 2f);
-				float r = Mathf.Sqrt(value);
-				return new Vector2(r * Mathf.Cos(angle), r * Mathf.Sin(angle));
-			}
-		}
-
-		public static Quaternion rotation
-		{
-			get
-			{
-				Quaternion q = new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-				float n = Mathf.Sqrt(Quaternion.Dot(q, q));
-				return n > 1e-6f ? new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n) : Quaternion.identity;
-			}
-		}
 	}
 }

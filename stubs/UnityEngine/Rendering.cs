@@ -222,12 +222,6 @@ namespace UnityEngine
 			m_floats[propertyName] = value;
 		}
 
-		public float GetFloat(string propertyName)
-		{
-			float value;
-			return m_floats.TryGetValue(propertyName, out value) ? value : 0f;
-		}
-
 		// Readies the material for GL drawing; nothing is drawn, so there is always a pass to set.
 		public bool SetPass(int pass)
 		{

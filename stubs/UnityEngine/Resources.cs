@@ -19,11 +19,6 @@ namespace UnityEngine
 		{
 			get { return Encoding.UTF8.GetString(m_bytes); }
 		}
-
-		public byte[] bytes
-		{
-			get { return m_bytes; }
-		}
 	}
 
 	public static class Resources

@@ -15,13 +15,4 @@ public class CSVLogger
 	{
 		m_writer.WriteLine(line);
 	}
-
-	public void Close()
-	{
-		if (m_writer != null)
-		{
-			m_writer.Close();
-			m_writer = null;
-		}
-	}
 }

@@ -100,7 +100,7 @@ public class SRUIGrid : MonoBehaviour
 		}
 		else if ( sorted )
 		{
-			items.Sort( SortByName );
+			items.Sort( GameObjectUtils.SortByName<Transform> );
 		}
 
 		int x = 0;
@@ -123,10 +123,5 @@ public class SRUIGrid : MonoBehaviour
 				++y;
 			}
 		}
-	}
-
-	static int SortByName( Transform a, Transform b )
-	{
-		return string.Compare( a.name, b.name, System.StringComparison.Ordinal );
 	}
 }

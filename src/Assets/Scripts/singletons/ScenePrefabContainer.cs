@@ -26,22 +26,18 @@ public class ScenePrefabContainer : MonoBehaviour
 		}
 	}
 
-	public GameObject GetPrefab( string prefabName )
-	{
-		foreach ( GameObject prefab in m_prefabs )
-		{
-			if ( prefab != null && prefab.name == prefabName )
-			{
-				return prefab;
-			}
-		}
-		return null;
-	}
-
 	// A switched-on copy of the named prefab, placed under the parent with the given local position, rotation and scale.
 	public GameObject Instantiate( string prefabName, Transform parent, Vector3 localPosition, Quaternion localRotation, Vector3 localScale )
 	{
-		GameObject prefab = GetPrefab( prefabName );
+		GameObject prefab = null;
+		foreach ( GameObject candidate in m_prefabs )
+		{
+			if ( candidate != null && candidate.name == prefabName )
+			{
+				prefab = candidate;
+				break;
+			}
+		}
 		if ( prefab == null )
 		{
 			Debug.LogError( "ScenePrefabContainer " + name + " has no prefab called " + prefabName );

@@ -108,29 +108,19 @@ public class AIController : MonoBehaviour
 		if ( bestStart == null )
 		{
 			// No links: stand on the closest lone way point, if any.
-			bestStart = GetClosestWayPoint( position );
+			foreach ( AIWayPoint wayPoint in m_wayPoints )
+			{
+				float distanceSq = ( wayPoint.transform.position - position ).sqrMagnitude;
+				if ( distanceSq < bestDistanceSq )
+				{
+					bestDistanceSq = distanceSq;
+					bestStart = wayPoint;
+				}
+			}
 			bestEnd = bestStart;
 		}
 
 		tracker.SetLink( bestStart, bestEnd, bestT );
-	}
-
-	public AIWayPoint GetClosestWayPoint( Vector3 position )
-	{
-		EnsureBuilt();
-
-		AIWayPoint best = null;
-		float bestDistanceSq = float.PositiveInfinity;
-		foreach ( AIWayPoint wayPoint in m_wayPoints )
-		{
-			float distanceSq = ( wayPoint.transform.position - position ).sqrMagnitude;
-			if ( distanceSq < bestDistanceSq )
-			{
-				bestDistanceSq = distanceSq;
-				best = wayPoint;
-			}
-		}
-		return best;
 	}
 
 	// Shortest route (Dijkstra) from either end of a link, reached at the given costs, to the way point closest to the

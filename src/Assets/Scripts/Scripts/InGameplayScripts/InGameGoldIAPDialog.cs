@@ -28,12 +28,6 @@ class InGameGoldIAPDialog : MonoBehaviour
 			return true;
 		}
 
-		Show();
-		return false;
-	}
-
-	void Show()
-	{
 		if ( !IsShowing() )
 		{
 			m_timeScaleWhenOpened = Time.timeScale;
@@ -54,6 +48,7 @@ class InGameGoldIAPDialog : MonoBehaviour
 		}
 
 		Time.timeScale = 0.0f;
+		return false;
 	}
 
 	public bool IsShowing()

@@ -12,7 +12,6 @@ public class CurrentMissionResults : MonoBehaviour
 		public float		m_health;		// at the end; 0 or less is down (the results screen may revive or abandon him)
 		public float		m_startHealth;
 		public int			m_xp;
-		public int			m_numKills;		// the soldier's kill count when the mission ended
 	}
 
 	public List<SoldierResult>	m_soldierResults = new List<SoldierResult>(4);
@@ -101,7 +100,6 @@ public class CurrentMissionResults : MonoBehaviour
 		result.m_health = health;
 		result.m_startHealth = soldier.GetHealth();
 		result.m_xp = xp;
-		result.m_numKills = numKills;
 		m_soldierResults.Add( result );
 	}
 
@@ -157,11 +155,6 @@ public class CurrentMissionResults : MonoBehaviour
 	public int GetPickupResearchPoints()
 	{
 		return ResearchPot.Instance() != null ? m_numResearchPickups * ResearchPot.Instance().m_researchPointsPerPickup : 0;
-	}
-
-	public int GetPickupWarPoints()
-	{
-		return WarPointParams.Instance() != null ? m_numWarPointsPickups * WarPointParams.Instance().m_warPointsPerPickup : 0;
 	}
 
 	//-------------------------------------------------------------
@@ -239,7 +232,7 @@ public class CurrentMissionResults : MonoBehaviour
 		int credits = GetPickupCredits();
 		int researchPoints = GetPickupResearchPoints();
 		int calbemex = GetPickupCalbemex();
-		int warPoints = GetPickupWarPoints();
+		int warPoints = WarPointParams.Instance() != null ? m_numWarPointsPickups * WarPointParams.Instance().m_warPointsPerPickup : 0;
 
 		// The mission's own rewards, scaled by how much of the mode was done, unless the mode failed.
 		CurrentMissionSetup missionSetup = CurrentMissionSetup.Instance();
@@ -253,7 +246,15 @@ public class CurrentMissionResults : MonoBehaviour
 			{
 				playerData.AwardZomberries( rewards.m_zomberries, "Mission Reward" );
 			}
-			UnlockEquipment( rewards.m_equipmentUnlock );
+			EquipmentDatabase database = EquipmentDatabase.Instance();
+			if ( !string.IsNullOrEmpty( rewards.m_equipmentUnlock ) && database != null && !database.IsOwned( rewards.m_equipmentUnlock ) )
+			{
+				Equipment equipment = database.FindEquipment( rewards.m_equipmentUnlock );
+				if ( equipment != null )
+				{
+					database.MakeOwned( equipment );
+				}
+			}
 		}
 
 		if ( credits > 0 )
@@ -271,20 +272,6 @@ public class CurrentMissionResults : MonoBehaviour
 		if ( warPoints > 0 )
 		{
 			playerData.AwardPoints( warPoints );
-		}
-	}
-
-	private void UnlockEquipment( string equipmentName )
-	{
-		EquipmentDatabase database = EquipmentDatabase.Instance();
-		if ( string.IsNullOrEmpty( equipmentName ) || database == null || database.IsOwned( equipmentName ) )
-		{
-			return;
-		}
-		Equipment equipment = database.FindEquipment( equipmentName );
-		if ( equipment != null )
-		{
-			database.MakeOwned( equipment );
 		}
 	}
 }
