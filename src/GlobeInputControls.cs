@@ -64,6 +64,11 @@ class GlobeInputControls : MonoBehaviour
 		}
 	}
 
+	private void OnDrag( Vector2 delta )
+	{
+		OnDragged( delta );
+	}
+
 	private void OnZoomed( float delta )
 	{
 		if( m_enabled )

@@ -55,7 +55,7 @@ public class GlobeGunTurretTowerData : MonoBehaviour
 	}
 	public bool IsDamaged()
 	{
-		return false;
+		return m_health.IsDamaged();
 	}
 	public float GetAmmoStateScale()
 	{

@@ -99,6 +99,7 @@ public class J07_StartStage : GameTest
 	{
 		ExtractionData data = GlobeScene.Build("http://127.0.0.1:9");
 		Run(0.2f);
+		data.LoadNewStage(0);	// picked after the tutorial stage: only the new stage starts
 		data.LoadNewStage(1);
 		Run(0.2f);
 		GameStateDataController state = GameStateDataController.Instance();

@@ -6,6 +6,25 @@ namespace GameTests;
 
 public class J08_TimeOnTheGlobe : GameTest
 {
+	// The MissionScreen's acceleration bar (its own collider and slider) and its uber button, routed by its UIButtonMessages.
+	private static GameObject CreateAcceleratorWidget()
+	{
+		GameObject widget = new GameObject("TimeAcceleratorWidget");
+		widget.AddComponent<BoxCollider>();
+		Child(widget, "Bar").AddComponent<UISlider>();
+		GameObject uber = Child(widget, "UberButton");
+		uber.AddComponent<BoxCollider>();
+		foreach (UIButtonMessage.Trigger trigger in new[] { UIButtonMessage.Trigger.OnPress, UIButtonMessage.Trigger.OnRelease })
+		{
+			UIButtonMessage message = uber.AddComponent<UIButtonMessage>();
+			message.target = widget;
+			message.trigger = trigger;
+			message.functionName = trigger == UIButtonMessage.Trigger.OnPress ? "OnUberPressed" : "OnUberReleased";
+		}
+		widget.AddComponent<TimeAcceleratorWidget>();
+		return widget;
+	}
+
 	[Fact]
 	public void TimeSyncsWithTheServerAndTheBarAcceleratesTime()
 	{
@@ -17,23 +36,30 @@ public class J08_TimeOnTheGlobe : GameTest
 		Assert.True(R2TimeSync.Instance().HasSynced());
 		Assert.InRange(R2TimeSync.Instance().GetLocalTimeDelta(), 7195.0f, 7205.0f);
 		data.LoadNewStage(1);
+		GameObject widget = CreateAcceleratorWidget();
+		GameObject uber = widget.transform.Find("UberButton").gameObject;
 
 		TimeData time = TimeData.Instance();
 		float before = time.GetTimeRemaining();
 		Run(1.0f);
 		Assert.InRange(before - time.GetTimeRemaining(), 0.9f, 1.1f);
 
-		time.StartTimeAcceleration();
+		// the player holds the bar
+		widget.SendMessage("OnPress", true);
 		Assert.True(time.IsAccelerating());
 		before = time.GetTimeRemaining();
 		Run(1.0f);
-		// 30 frames, each a time lapse of at most 20 seconds; the 24 hour bar drains by as much
+		// 30 frames, each a time lapse of at most 20 seconds; the 24 hour bar drains by as much, and shows it
 		Assert.InRange(before - time.GetTimeRemaining(), 590.0f, 610.0f);
 		Assert.InRange(time.GetAvailableTimeAcceleration(), 0.9929f, 0.9933f);
-		time.StartUberAcceleration();
-		time.StopUberAcceleration();
-		Assert.True(time.IsAccelerating());
-		time.StopTimeAcceleration();
+		Assert.InRange(widget.GetComponentInChildren<UISlider>().sliderValue, 0.9929f, 0.9933f);
+		// and holds the uber button too
+		uber.SendMessage("OnPress", true);
+		Run(0.5f);
+		Assert.True(time.GetTimeScale() > 60.0f * time.m_minutesPerSecondSpeedUp);
+		uber.SendMessage("OnPress", false);
+		Assert.Equal(60.0f * time.m_minutesPerSecondSpeedUp, time.GetTimeScale());
+		widget.SendMessage("OnPress", false);
 		Assert.False(time.IsAccelerating());
 	}
 
@@ -43,15 +69,24 @@ public class J08_TimeOnTheGlobe : GameTest
 		using var server = new R2Server(0, null, null);
 		server.Start();
 		ExtractionData data = GlobeScene.Build(server.BaseUrl, c => { if (c is TimeData t) t.m_hoursPerBar = 0.1f; });
+		DialogManager dialogs = FrontEndScene.CreateDialogManager();
 		GlobeScene.Sync();
 		data.LoadNewStage(1);
 		TimeData time = TimeData.Instance();
+		GameObject widget = CreateAcceleratorWidget();
 
-		time.StartTimeAcceleration();
+		widget.SendMessage("OnPress", true);
 		Run(1.0f);
 		Assert.False(time.IsAccelerating());
 		Assert.False(time.IsTimeAccelerationAvailable());
 		Assert.InRange(time.GetTimeToReplenish(), 3500.0f, 3600.0f);
+		// a press on the empty bar offers to fill it
+		widget.SendMessage("OnPress", false);
+		Assert.False(dialogs.IsShowing());
+		widget.SendMessage("OnPress", true);
+		Assert.True(dialogs.transform.Find("FillSpeedUp").gameObject.active);
+		Assert.False(time.IsAccelerating());
+		widget.SendMessage("OnPress", false);
 
 		// back from a pause an hour later by the server's clock: the first segment is there again
 		server.ClockOffset = TimeSpan.FromMinutes(61);

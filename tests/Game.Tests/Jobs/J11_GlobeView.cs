@@ -98,7 +98,7 @@ public class J11_GlobeView : GameTest
 		globe.SendMessage("OnPress", true);
 		Run(0.5f);
 		Input.SetMousePosition(new Vector3(Screen.width * 0.5f + 40.0f, Screen.height * 0.5f, 0.0f));
-		globe.SendMessage("OnDragged", new Vector3(40.0f, 0.0f, 0.0f));
+		globe.SendMessage("OnDrag", new Vector2(40.0f, 0.0f));
 		globe.SendMessage("OnPress", false);
 		Run(0.5f);
 		Assert.Equal(-1, FrontEndStateController.Instance().GetSelectedLocation());

@@ -117,13 +117,21 @@ public class J12_TowersAndTurrets : GameTest
 		GlobeTowerHealthData health = tower.GetComponent<GlobeTowerHealthData>();
 		GlobeLocationData site = GlobeDataController.Instance().GetLocationData(2);
 
-		SigslotController.SendSignal("OnLinkFullyInfected", GlobeDataController.Instance().GetLocationLinks()[0]);
+		GlobeLocationLinkData link = GlobeDataController.Instance().GetLocationLinks()[0];
+		SigslotController.SendSignal("OnLinkFullyInfected", link);
 		Assert.True(health.IsDamaged());
 		Assert.True(site.IsRepairMissionAvailable());
 
+		// a damaged turret holds its fire at a passing node until repaired
+		Assert.True(link.CreateInfectionNode(0, 1, 1.0f, 0.0f, false));
+		InfectionNodeData node = InfectionNodeDataController.Instance().GetNode(0);
+		data.BroadcastMessage("OnApplyFixedTimeLapse", 0.2f);
+		Assert.Equal(1.0f, node.GetInfection());
 		health.Repair();
 		Assert.False(health.IsDamaged());
 		Assert.False(site.IsRepairMissionAvailable());
+		data.BroadcastMessage("OnApplyFixedTimeLapse", 0.2f);
+		Assert.True(node.GetInfection() < 1.0f);
 
 		// selling the tower (or cancelling a build) leaves the site free
 		towers.RemoveTower(2);

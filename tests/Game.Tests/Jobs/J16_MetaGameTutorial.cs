@@ -141,6 +141,7 @@ public class J16_MetaGameTutorial : GameTest
 		GameObject turret = new GameObject("TurretData");
 		turret.active = false;
 		turret.AddComponent<GlobeTowerData>();
+		turret.AddComponent<GlobeTowerHealthData>();
 		turret.AddComponent<GlobeGunTurretTowerData>();
 		turret.active = true;
 		Create<Equipment>("GunTurretL1Tower", e => { e.m_type = Equipment.eType.TOWER; TowerEquipment tower = e.gameObject.AddComponent<TowerEquipment>(); tower.m_towerDataPrefab = turret; tower.m_minutesToBuild = 60.0f; }, equipment.transform);

@@ -67,6 +67,7 @@ public class GameStateDataController : MonoBehaviour
 	{
 		if (m_stageObject != null)
 		{
+			m_stageObject.transform.parent = null;
 			Destroy(m_stageObject);
 			m_stageObject = null;
 		}
