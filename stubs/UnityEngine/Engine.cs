@@ -122,7 +122,7 @@ namespace UnityEngine
 			RunStarts();
 			foreach (MonoBehaviour mb in Running())
 			{
-				if (mb.m_started)
+				if (mb.m_started && mb.m_enabledCalled)
 				{
 					Call(mb, "Update");
 				}
@@ -130,7 +130,7 @@ namespace UnityEngine
 			RunCoroutines(Coroutine.Phase.AfterUpdate);
 			foreach (MonoBehaviour mb in Running())
 			{
-				if (mb.m_started)
+				if (mb.m_started && mb.m_enabledCalled)
 				{
 					Call(mb, "LateUpdate");
 				}

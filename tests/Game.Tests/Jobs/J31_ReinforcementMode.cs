@@ -44,7 +44,7 @@ public class J31_ReinforcementMode : GameTest
 		Create<ZombieEnemyController>("Zombies");
 		Create<WarPointParams>("WarPointParams");
 		Create<InGameMapCamera>("MapCamera", c => { c.gameObject.AddComponent<Camera>(); c.enabled = false; });
-		Create<Drone>("Drone", d => d.enabled = false).m_specialWeaponAmmo = new[] { 2, 2, 2, 2 };
+		Create<Drone>("Drone", d => d.enabled = false).m_specialWeaponAmmo = new[] { 1, 0, 0, 0 };
 		foreach (string name in new[] { "Primary", "Secondary" })
 		{
 			GameObject gun = Child(soldier.gameObject, name);
@@ -77,6 +77,11 @@ public class J31_ReinforcementMode : GameTest
 		return soldier;
 	}
 
+	private static int EnemiesPerWave(ReinforcementMode mode)
+	{
+		return (int)typeof(ReinforcementMode).GetField("m_numEnemiesPerWave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mode);
+	}
+
 	[Fact]
 	public void SoldiersHoldOffTheWavesAndTheSquadIsExtracted()
 	{
@@ -87,6 +92,7 @@ public class J31_ReinforcementMode : GameTest
 		Run(0.5f);
 		Assert.Equal(3, mode.GetTotalNumSoldiers());
 		Assert.Equal(2, mode.GetTotalNumOfWaves());
+		Assert.Equal(2, EnemiesPerWave(mode));	// one special weapon: no extra enemies
 
 		// after the start delay the zombies come in waves from the spawners; the soldiers' guns cut them down
 		Run(9.0f);
@@ -105,6 +111,32 @@ public class J31_ReinforcementMode : GameTest
 		Assert.True(results.m_teamExtracted);
 		Assert.IsType<ExterminationResults>(results.m_modeResults);
 		Assert.Contains("ResultsScreen15", Engine.LevelsRequested);
+		Assert.DoesNotContain(Engine.Log, line => line.Contains("Exception"));
+	}
+
+	[Fact]
+	public void ASquadLostInTheFirstWaveEndsTheMissionWithItsResults()
+	{
+		LocalPlayer soldier = CreateReinforcementScene();
+		soldier.SetData(new GameObject("SoldierData").AddComponent<SoldierData>());
+		CreateTutorialHud();
+		Drone.Instance().m_specialWeaponAmmo = new[] { 1, 1, 1, 1 };
+		ReinforcementMode mode = Create<ReinforcementMode>("Mode");
+		Run(0.5f);
+		((Component)Object.FindObjectOfType(typeof(OspreyDropOff))).SendMessage("OnLanded");
+		Run(0.5f);
+		Assert.Equal(17, EnemiesPerWave(mode));	// four special weapons: 15 extra enemies a wave
+
+		// the squad falls in the first wave and isn't revived: the results come without a chopper, graded on the waves held
+		Run(9.0f);
+		Assert.Equal(1, mode.GetWaveNum());
+		soldier.GetComponent<Health>().Damage(soldier.gameObject, 2.0f, true);
+		LocalSoldierController.Instance().SoldierNotRevived(0);
+		Run(5.0f);
+		Assert.Contains("ResultsScreen15", Engine.LevelsRequested);
+		CurrentMissionResults results = CurrentMissionResults.Instance();
+		Assert.False(results.m_teamExtracted);
+		Assert.Equal(0.5f, ((ExterminationResults)results.m_modeResults).GetRewardPercentage(), 3);
 		Assert.DoesNotContain(Engine.Log, line => line.Contains("Exception"));
 	}
 }

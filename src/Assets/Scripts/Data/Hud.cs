@@ -464,11 +464,81 @@ internal class Hud : MonoBehaviour
 
 	private float BidForScreenTouchCallback(Vector2 screenPosition)
 	{
+		if (PauseMenu.Instance().IsPaused() || InGameMapHud.Instance().IsShowing() || CharacterUpgradePanel.Instance().IsShowing())
+		{
+			return 1.0f;
+		}
+
+		if (GetItemAt(screenPosition) != eSelectedItem.NONE || m_specialWeapons.BidForScreenTouch(screenPosition) > 0.0f)
+		{
+			return 1.0f;
+		}
+
 		return -1.0f;
 	}
 
 	private void BeginScreenTouchCallback(Vector2 screenPosition)
 	{
+		if (PauseMenu.Instance().IsPaused())
+		{
+			PauseMenu.Instance().BeginTouch(screenPosition);
+			return;
+		}
+
+		if (InGameMapHud.Instance().IsShowing())
+		{
+			InGameMapHud.Instance().BeginTouch(screenPosition);
+			return;
+		}
+
+		if (CharacterUpgradePanel.Instance().IsShowing())
+		{
+			return;
+		}
+
+		m_selectedItem = GetItemAt(screenPosition);
+
+		if (m_selectedItem == eSelectedItem.GRENADE)
+		{
+			GameObjectUtils.EnableRecursive(m_grenadeDragIcon, true);
+		}
+	}
+
+	private eSelectedItem GetItemAt(Vector2 screenPosition)
+	{
+		if (m_grenadeButton.IsInside(screenPosition))
+		{
+			return eSelectedItem.GRENADE;
+		}
+		else if (m_primaryWeaponButton.IsInside(screenPosition))
+		{
+			return eSelectedItem.PRIMARY_WEAPON;
+		}
+		else if (m_secondaryWeaponButton.IsInside(screenPosition))
+		{
+			return eSelectedItem.SECONDARY_WEAPON;
+		}
+		else if (m_extractionIcon.gameObject.active && m_extractionButton.IsInside(screenPosition))
+		{
+			return eSelectedItem.EXTRACTION;
+		}
+		else if (m_characterUpgradeIcon.gameObject.active && m_characterUpgradeButton.IsInside(screenPosition))
+		{
+			return eSelectedItem.CHARACTER_UPGRADE;
+		}
+		else if (m_pauseButton.IsInside(screenPosition))
+		{
+			return eSelectedItem.PAUSE;
+		}
+		else if (m_mapButton.IsInside(screenPosition))
+		{
+			return eSelectedItem.MAP;
+		}
+		else if (m_specialWeaponPaneButton.IsInside(screenPosition))
+		{
+			return eSelectedItem.SPECIAL_WEAPON_PANE;
+		}
+		return eSelectedItem.NONE;
 	}
 
 	private void UpdateScreenTouchCallback(Vector2 screenPosition)

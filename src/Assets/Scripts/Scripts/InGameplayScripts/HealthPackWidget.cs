@@ -80,7 +80,7 @@ internal class HealthPackWidget : MonoBehaviour
 	private void OnClick()
 	{
 		// If we have any packs, and we can apply them, do so.
-		if (LocalSoldierController.Instance().CanApplyHealthPack())
+		if (PlayerData15.Instance().GetNumHealthPacks() > 0 && LocalSoldierController.Instance().CanApplyHealthPack())
 		{
 			PlayerData15.Instance().SpendHealthPack();
 			LocalSoldierController.Instance().ApplyHealthPack();

@@ -85,7 +85,7 @@ public class ReinforcementMode : MonoBehaviour
         m_totalNumWaves = Mathf.Max(2, modeSpec.m_numOfWaves.Evaluate(playerProgression));
         m_numEnemiesPerWave = modeSpec.m_numEnemiesPerWaves.Evaluate(playerProgression);
         m_numEnemiesPerWave = (int)((float)m_numEnemiesPerWave * Mathf.Lerp(1f, 1.2f, difficulty));
-        float specialWeaponScale = Mathf.InverseLerp(Drone.Instance().GetTotalAmmo(), 1f, 4f);
+        float specialWeaponScale = Mathf.InverseLerp(1f, 4f, Drone.Instance().GetTotalAmmo());
         m_numEnemiesPerWave += (int)(15f * specialWeaponScale);
         m_timeBetweenSpawns = modeSpec.m_timeBetweenSpawns.Evaluate(playerProgression);
         m_timeBetweenSpawns -= 0.5f * specialWeaponScale;
@@ -191,7 +191,7 @@ public class ReinforcementMode : MonoBehaviour
         if (m_finished)
         {
             m_resultsTimer -= Time.deltaTime;
-            if (!m_shownResults && m_resultsTimer < 0f && m_extractionLogic.HasHelicopterTakenOff() && m_extractionLogic.GetTimeSinceHelicopterTakeOff() > 2.5f)
+            if (!m_shownResults && m_resultsTimer < 0f && (m_waveState != eWaveState.COMPLETE || (m_extractionLogic.HasHelicopterTakenOff() && m_extractionLogic.GetTimeSinceHelicopterTakeOff() > 2.5f)))
             {
                 float progression = 1f - (float)m_wave / (float)m_totalNumWaves;
                 ExterminationResults missionResult = new ExterminationResults(CurrentMissionSetup.Instance().GetInfectionLevel(), progression * CurrentMissionSetup.Instance().GetInfectionLevel());
