@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -49,5 +50,72 @@ public class J37_InAppPurchases : GameTest
 		Assert.Contains("c2lnbmF0dXJl", call.Body);
 		Assert.Contains(FlurryBinding.loggedEvents, e => e.name == "IAP VALIDATION False");
 		Assert.Equal("TEXT_Store_Fail", GameObjectUtils.GetChildComponent<UILabel>(busy.transform, "BusyDialog").text);
+	}
+
+	// The starter pack's screen over the store, a profile and the front end, shown as the front end shows it.
+	private SpecialOfferScreen ShowOfferScreen(R2Server server, out SpecialOfferData offer, out FrontEndStateController controller)
+	{
+		CreateStore(server);
+		new GameObject("ProfileManager").AddComponent<ProfileManager>();
+		Create<LocationController>("LocationController");
+		Create<AnalyticsTracker>("AnalyticsTracker");
+		Create<GameStateDataController>("GameStateDataController");
+		Create<TimeData>("TimeData");
+		Create<PlayerData15>("PlayerData15").SendMessage("OnResetProfile");
+		offer = Create<SpecialOfferData>("SpecialOfferData", o => o.m_starterPack = new SpecialOfferData.OfferDetails { m_productID = Purchases.eProduct.OFFER_PACK_2, m_gold = 30, m_credits = 50, m_rp = 7 });
+		Create<FrontEndScreen>("LocationSearchScreen");
+		Create<FrontEndScreen>("MissionScreen");
+		SpecialOfferScreen screen = Create<SpecialOfferScreen>("SpecialOfferScreen", s => s.gameObject.AddComponent<FrontEndScreen>());
+		controller = Create<FrontEndStateController>("FrontEndStateController");
+		Run(0.1f);
+		controller.TransitionToNewScreen("SpecialOfferScreen");
+		Run(0.1f);
+		return screen;
+	}
+
+	private static int[] Goods()
+	{
+		PlayerData15 player = PlayerData15.Instance();
+		return new[] { player.GetNumZomberries(), player.GetNumCredits(), player.GetNumResearchPoints() };
+	}
+
+	// The anti-piracy check stays in force here, so the buy is refused before any payment: nothing is given; "no thanks" marks the offer seen.
+	[Fact]
+	public void AnUnpaidStarterPackGivesNothingAndNoThanksMarksItSeen()
+	{
+		using R2Server server = new R2Server(0, null, "dev");
+		server.Start();
+		SpecialOfferScreen screen = ShowOfferScreen(server, out SpecialOfferData offer, out FrontEndStateController controller);
+		int[] before = Goods();
+
+		screen.SendMessage("OnBuyClicked");
+		RunUntil(() => controller.IsAtScreen("MissionScreen"));
+		Assert.True(controller.IsAtScreen("MissionScreen"));
+		Assert.Equal(before, Goods());
+		Assert.True(offer.IsOfferWaiting());
+
+		controller.TransitionToNewScreen("SpecialOfferScreen");
+		Run(0.1f);
+		screen.SendMessage("OnNoThanksClicked");
+		Run(0.1f);
+		Assert.True(controller.IsAtScreen("MissionScreen"));
+		Assert.False(offer.IsOfferWaiting());
+		Assert.Equal(before, Goods());
+	}
+
+	// No purchase gets past the anti-piracy check here, so the test answers the buy as the store does after a paid one: the offer's goods exactly.
+	[Fact]
+	public void APaidStarterPackGivesTheOffersGoods()
+	{
+		using R2Server server = new R2Server(0, null, "dev");
+		server.Start();
+		SpecialOfferScreen screen = ShowOfferScreen(server, out SpecialOfferData offer, out FrontEndStateController controller);
+		int[] before = Goods();
+
+		typeof(SpecialOfferScreen).GetMethod("PurchaseCallback", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { Purchases.eProduct.OFFER_PACK_2, true });
+		Run(0.1f);
+		Assert.True(controller.IsAtScreen("MissionScreen"));
+		Assert.Equal(new[] { before[0] + 30, before[1] + 50, before[2] + 7 }, Goods());
+		Assert.False(offer.IsOfferWaiting());
 	}
 }

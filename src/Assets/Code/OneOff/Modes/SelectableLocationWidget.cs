@@ -33,6 +33,7 @@ internal class SelectableLocationWidget : MonoBehaviour
 	public void Add(RegionData region, bool playerHasScoreInRegion)
 	{
 		GameObject gameObject = Object.Instantiate(m_buttonPrefab) as GameObject;
+		gameObject.SetActiveRecursively(true);
 		RegionButton component = gameObject.GetComponent<RegionButton>();
 		m_usedRegionButtons.Add(component);
 		component.SetRegion(region, playerHasScoreInRegion);
