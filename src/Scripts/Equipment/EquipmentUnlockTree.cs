@@ -20,6 +20,7 @@ public class EquipmentUnlockTree : MonoBehaviour {
 	IEnumerator Start () 
 	{
 		yield return 0; //<- can't find EquipmentData as its order of execution is undefined, so wait one frame...
+		m_authoredAssetTree.SetActiveRecursively( gameObject.active );
 		
 		EquipmentData equipmentData = GameData.GetEquipmentData();
 		

@@ -30,6 +30,9 @@ public class J19_OldUpgradeTree : GameTest
 		Inventory inventory = Child(root, "Inventory").AddComponent<Inventory>();
 		inventory.m_primary = mp5;
 		inventory.m_secondary = g18;
+		GameObject trees = Child(root, "ResearchTrees");
+		trees.AddComponent<ResearchTreeContainer>();
+		Child(trees, "MP5_ResearchTree").AddComponent<ResearchTree>().m_equipmentID = "MP5";
 		root.active = true;
 
 		Create<FrontEndScreens>("FrontEndScreens", s => s.m_screens = new GameObject[0]);
@@ -38,6 +41,7 @@ public class J19_OldUpgradeTree : GameTest
 			a.m_purchaseUpgradeButtonPress = new SFXClip();
 			a.m_purchaseWeaponButtonPress = new SFXClip();
 			a.m_changeWeaponButtonPress = new SFXClip();
+			a.m_confirmButtonPress = new SFXClip();
 		});
 		Create<FrontEndConfirmPopup>("ConfirmPopup", p => p.m_promptText = Child(p.gameObject, "Prompt").AddComponent<SpriteText>());
 		return root.GetComponent<GameData>();
@@ -96,6 +100,56 @@ public class J19_OldUpgradeTree : GameTest
 		Assert.Equal(100, GameData.GetPlayerData().GetMoney());
 		Assert.Equal(1, GameData.GetEquipmentData().GetEquipment("MissileDrone").GetComponent<MissileDroneStats>().GetDamageStat());
 		Assert.Equal(0.5f, GameData.GetEquipmentData().GetEquipment("MissileDrone").GetComponent<MissileDroneStats>().GetStatsBarDamageValue());
+	}
+
+	// The old research tree screen as its scene holds it (the unlock tree below it, its node tree a prefab), opened for the first time.
+	[Fact]
+	public void ResearchTreeShowsItsNodesOnTheFirstOpeningAndATapOpensAnUpgradeTree()
+	{
+		CreateData();
+		GameObject nodes = new GameObject("UnlockTreeAsset");
+		foreach (string name in new[] { "MP5_Node", "AK47_Node" })
+		{
+			GameObject node = Child(nodes, name);
+			node.AddComponent<MeshRenderer>();
+			Child(node, "Padlock").AddComponent<MeshRenderer>();
+		}
+		Engine.RegisterPrefab("ResearchTree/UnlockTreeAsset", nodes);
+		GameObject title = new GameObject("GunTitleText");
+		Child(title, "Text").AddComponent<SpriteText>();
+		Engine.RegisterPrefab("ResearchTree/GunTitleText", title);
+		ResearchTreeScreen screen = Create<ResearchTreeScreen>("ResearchTreeScreen", s =>
+		{
+			Create<EquipmentUnlockTree>("UnlockTree", t =>
+			{
+				t.m_authoredAssetTree = nodes;
+				t.m_padLockPrefab = Child(t.gameObject, "PadlockPrefab");
+				t.m_buySignPrefab = Child(t.gameObject, "BuySignPrefab");
+			}, s.transform);
+			s.m_upgradeTreeParentObject = Child(s.gameObject, "UpgradeTreeParent");
+			s.m_upgradeTreeParentObject.AddComponent<ChildDragNavigator>();
+			s.m_upgradeTreeScreenObject = Child(s.gameObject, "UpgradeTreeScreen");
+			s.m_infoPanel = Child(s.gameObject, "InfoPanel").AddComponent<MeshRenderer>();
+			s.m_equipmentIcons = new MeshRenderer[0];
+			s.m_statsBars = new GameObject[0];
+			s.m_statsLabels = new SpriteText[0];
+			s.m_instructions = new GameObject[0];
+		});
+		Assert.False(screen.gameObject.active);
+
+		screen.gameObject.active = true;
+		Run(0.1f);
+		Transform mp5 = screen.transform.Find("UnlockTree/UnlockTreeAsset(Clone)/MP5_Node");
+		Assert.True(mp5.gameObject.active);
+		Assert.Equal("MP5 Sub", mp5.GetComponentInChildren<SpriteText>().Text);
+		Assert.False(mp5.Find("Padlock").renderer.enabled);
+		Assert.True(screen.transform.Find("UnlockTree/UnlockTreeAsset(Clone)/AK47_Node/Padlock").renderer.enabled);
+
+		// a tap on the owned gun's node opens its upgrade tree in place of the unlock tree
+		mp5.gameObject.SendMessage("OnPressed");
+		Assert.False(mp5.gameObject.active);
+		Assert.True(screen.m_upgradeTreeScreenObject.active);
+		Assert.NotNull(screen.transform.Find("UpgradeTreeParent/MP5_ResearchTree"));
 	}
 
 	[Fact]

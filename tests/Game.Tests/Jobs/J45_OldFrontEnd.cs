@@ -96,4 +96,87 @@ public class J45_OldFrontEnd : GameTest
 		Run(0.1f);
 		Assert.True(FrontEndAnimations.Instance().IsCameraMoving());
 	}
+
+	// A tap as the front end's input manager reads it: a touch that begins and ends on the screen point of the given object.
+	static void Tap(Camera camera, Transform target)
+	{
+		Vector2 point = camera.WorldToScreenPoint(target.position);
+		Input.SetTouches(new Touch { position = point, phase = TouchPhase.Began });
+		Engine.Step(1.0f / 30.0f);
+		Input.SetTouches(new Touch { position = point, phase = TouchPhase.Ended });
+		Engine.Step(1.0f / 30.0f);
+		Input.SetTouches();
+	}
+
+	// The map screen with its mission map (map asset and blip prefabs) and mission panel, over the old GameData's missions.
+	[Fact]
+	public void TappingAMissionBlipShowsItsPanelAndItsConfirmPicksThatMission()
+	{
+		SigslotController.ResisterSignal("OnMissionFinished");
+		GameObject root = new GameObject("GameData");
+		root.active = false;
+		root.AddComponent<GameData>();
+		Child(root, "InGameProgressionData").AddComponent<InGameProgressionData>();
+		Child(root, "DifficultySettings").AddComponent<DifficultySettings>();
+		Child(root, "LoadScene").AddComponent<LoadScene>();
+		GameObject data = Child(root, "MissionData");
+		MissionData missions = data.AddComponent<MissionData>();
+		missions.m_numFavelaMissionsProgression = AnimationCurve.Linear(0, 1, 30, 1);
+		MissionSpec spec = Child(data, "RESCUE").AddComponent<MissionSpec>();
+		spec.m_mode = eMode.RESCUE;
+		spec.m_enemies = new EnemyProgressionSpec[0];
+		spec.m_spawnEnemies = new EnemyProgressionSpec[0];
+		root.active = true;
+
+		int frontEnd = LayerMask.NameToLayer("FrontEnd");
+		Prefab("FrontEnd/Prefabs/MissionMapAsset", go =>
+		{
+			GameObject level = Child(go, "Level1");
+			Child(level, "Overlay1");
+			Child(Child(level, "FavelaLocations1"), "Location1");
+		});
+		foreach (string mode in new[] { "Rescue", "Escort", "Repair", "Exterminate", "Reinforcement" })
+		{
+			Prefab("FrontEnd/Prefabs/RadarBlob_" + mode, go => { go.layer = frontEnd; go.AddComponent<SphereCollider>(); });
+		}
+		Prefab("FrontEnd/Prefabs/Map_Radar", go => { });
+		Create<FrontEndAudioManager>("FrontEndAudioManager", a => { a.m_missionNodeSelected = new SFXClip(); a.m_confirmButtonPress = new SFXClip(); });
+		Create<FrontEndAnimations>("FrontEndAnimations", a => (a.m_cameraNode = Child(a.gameObject, "CameraNode").transform).gameObject.AddComponent<Animation>().clip = new AnimationClip());
+		Camera camera = Create<Camera>("FrontEndCamera", c => c.transform.position = new Vector3(0.0f, 0.0f, -10.0f));
+
+		MissionPanel panel = null;
+		GameObject map = Screen<MapScreen>("MapScreen", go =>
+		{
+			Child(go, "MissionMap").AddComponent<MissionMap>().gameObject.AddComponent<ChildDragNavigator>();
+			panel = Child(go, "MissionPanel").AddComponent<MissionPanel>();
+			panel.m_favelaImages = panel.m_swampImages = panel.m_prisonImages = new MeshRenderer[0];
+			panel.m_rescueImages = panel.m_escortImages = panel.m_repairImages = panel.m_containmentImages = panel.m_reinforcementImages = new MeshRenderer[0];
+			Child(panel.gameObject, "MissionGoal").AddComponent<SpriteText>();
+			GameObject confirm = Child(panel.gameObject, "MissionConfirm");
+			confirm.layer = frontEnd;
+			confirm.transform.position = new Vector3(3.0f, -2.0f, 0.0f);
+			confirm.AddComponent<MeshFilter>();
+			confirm.AddComponent<BoxCollider>();
+			confirm.AddComponent<FrontEndButton>();
+		});
+		Create<FrontEndScreens>("FrontEndScreens", s => s.m_screens = new[] { map });
+		map.active = true;
+		Create<FrontEndInputManager>("FrontEndInputManager");
+		Run(0.1f);
+
+		// The map opens with the mission on its node's blip and no panel.
+		map.active = true;
+		Run(0.2f);
+		Assert.Equal(1, missions.GetNumMissions());
+		Transform blip = GameObjectUtils.FindActiveChildTransform(map.transform, "Rescue");
+		Assert.Equal(missions.GetMission(0), blip.parent.GetComponent<MissionMapNode>().m_mission);
+		Assert.False(panel.transform.Find("MissionGoal").gameObject.active);
+
+		// A tap on the blip shows the panel with the mission's goal; its confirm picks the mission.
+		Tap(camera, blip);
+		Assert.True(panel.transform.Find("MissionGoal").gameObject.active);
+		Assert.StartsWith("Objective: Rescue", panel.transform.Find("MissionGoal").GetComponent<SpriteText>().Text);
+		Tap(camera, panel.transform.Find("MissionConfirm"));
+		Assert.Equal(missions.GetMission(0), missions.GetCurrentMission());
+	}
 }

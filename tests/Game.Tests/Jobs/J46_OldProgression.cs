@@ -13,7 +13,7 @@ public class J46_OldProgression : GameTest
 		root.active = false;
 		root.AddComponent<GameData>();
 		PlayerData player = Child(root, "PlayerData").AddComponent<PlayerData>();
-		player.m_reputationMultiplier = new[] { 1.0f, 1.1f, 1.2f, 1.3f, 1.4f, 1.5f };
+		player.m_reputationMultiplier = new[] { 1.0f, 1.05f, 1.2f, 1.3f, 1.4f, 1.5f };
 		Child(root, "StatsData").AddComponent<StatsData>();
 		root.active = true;
 		Create<LevelSpec>("LevelSpec", s => s.m_ModeType = eMode.RESCUE);
@@ -33,17 +33,17 @@ public class J46_OldProgression : GameTest
 		Assert.Equal(money + 11000, player.GetMoney());
 		Assert.Equal(1, player.GetReputationLevel());
 
-		// the next complete success pays the reputation bonus (10% of the primary money at one star)
+		// the next complete success pays the reputation bonus (the whole 5% of the primary money at one star)
 		results = new MissionResults(1, 2, 0, 0, 0f, 0f, true, true);
-		Assert.Equal(300, results.m_reputationBonus);
-		Assert.Equal(3300, results.m_moneyEarnt);
+		Assert.Equal(150, results.m_reputationBonus);
+		Assert.Equal(3150, results.m_moneyEarnt);
 
 		// not extracted: a failure, no complete success bonus, and reputation drops back
 		results = new MissionResults(1, 2, 0, 0, 0f, 0f, false, true);
 		Assert.False(results.IsSuccess());
 		GameData.Instance().MissionFinished(results);
 		Assert.Equal(0, player.GetReputationLevel());
-		Assert.Equal(money + 11000 + 3300, player.GetMoney());
+		Assert.Equal(money + 11000 + 3150, player.GetMoney());
 	}
 
 	// MissionData under the old GameData (with the progression, difficulty and scene loader it uses) fills the map from its mission specs.

@@ -56,7 +56,7 @@ public class MissionResults
 		}
 		PlayerData playerData = GameData.GetPlayerData();
 		float multiplier = (playerData != null) ? playerData.GetMoneyMultiplier() : 1f;
-		m_reputationBonus = (playerData != null) ? UnityEngine.Mathf.FloorToInt(money * (playerData.GetReputationMultiplier() - 1f)) : 0;
+		m_reputationBonus = (playerData != null) ? UnityEngine.Mathf.RoundToInt(money * (playerData.GetReputationMultiplier() - 1f)) : 0;
 		if (IsCompleteSuccess())
 		{
 			money += levelSpec.m_moneyForCompleteSuccess;

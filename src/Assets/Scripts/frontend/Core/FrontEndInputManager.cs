@@ -106,6 +106,10 @@ public class FrontEndInputManager : MonoBehaviour
 					button.EndTouch();
 				}
 			}
+			else if( (button == null) && (state == eTouchState.END) )
+			{
+				hit.collider.gameObject.SendMessageUpwards("OnChildColliderPressed", hit.collider.gameObject, SendMessageOptions.DontRequireReceiver);
+			}
 		}
 
 		if(state == eTouchState.END)
