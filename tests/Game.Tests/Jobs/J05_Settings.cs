@@ -31,7 +31,7 @@ public class J05_Settings : GameTest
 	}
 
 	// The data scene's root (ExtractionData with the ProfileManager) and the title screen with its pop-ups, flags and labels.
-	private static TitleScreen15 CreateTitleScene()
+	internal static TitleScreen15 CreateTitleScene()
 	{
 		Create<R2Settings>("R2Settings");
 		Create<LocationController>("LocationController");

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
 
@@ -101,7 +103,53 @@ public class J43_DeviceServices : GameTest
 		Assert.Equal(AnisotropicFiltering.Disable, QualitySettings.anisotropicFiltering);
 	}
 
-	// Posting a notification needs the device's own javabridge library, which only a phone holds: the test sees how far the code gets.
+	[DllImport("libc")]
+	private static extern int dup(int fd);
+	[DllImport("libc")]
+	private static extern int dup2(int fd, int to);
+
+	// The lines the javabridge stand-in prints on the process's standard output while the action runs.
+	private static string DeviceCalls(Action action)
+	{
+		string path = Path.GetTempFileName();
+		int saved = dup(1);
+		using (FileStream file = File.OpenWrite(path))
+		{
+			dup2((int)file.SafeFileHandle.DangerousGetHandle(), 1);
+			action();
+			dup2(saved, 1);
+		}
+		string calls = File.ReadAllText(path);
+		File.Delete(path);
+		return calls;
+	}
+
+	// The title screen, once the time is synced and no expansion is pending, asks for the rating dialog and the location; the BI ads start on that location.
+	[Fact]
+	public void TitleScreenStartsAppiraterAndTheLocationAndTheBIAdsStartOnIt()
+	{
+		using R2Server server = new R2Server(0, null, "dev");
+		server.Start();
+		J05_Settings.CreateTitleScene();
+		R2Settings.Instance().MAIN_PRODUCTION_URL = server.BaseUrl;
+		R2Settings.Instance().PRODUCTION_DEV_TOKEN = "dev";
+		Create<R2TimeSync>("R2TimeSync");
+		Create<FlowController>("FlowController");
+		GameObject camera = new GameObject("GlobeCamera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<GlobeCamera>();
+		Create<GlobeController>("GlobeController", c => { c.gameObject.AddComponent<SphereCollider>(); camera.transform.parent = c.transform; });
+		Create<DownloadObb>("DownloadObb");
+		Create<AssetBundleManager>("AssetBundleManager", a => a.m_bundlesBuilt = true);
+		Create<R2BIAds>("R2BIAds");
+		UICamera.ignoreInput = false;	// an earlier loading screen may have left it on
+
+		string calls = DeviceCalls(() => RunUntil(() => LocationController.Instance().GetStatus() == LocationController.eStatus.FAILED));
+		Assert.Equal(LocationController.eStatus.FAILED, LocationController.Instance().GetStatus());
+		Assert.Contains("javabridge: initAppirater()\njavabridge: biStartup(", calls);
+		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
+	}
+
 	[Fact]
 	public void NotificationsGoToTheDeviceOnlyWhenEnabledAndTheExpansionNeedsNoDownloadHere()
 	{
@@ -113,13 +161,12 @@ public class J43_DeviceServices : GameTest
 		Run(0.1f);
 
 		profiles.SetNotificationsEnabled(false);
-		NotificationManager.Instance().SetBarSegmentRefillTime(600.0);
-		Engine.Log.Clear();
-		NotificationManager.Instance().SendMessage("OnApplicationPause", true);
-		Assert.DoesNotContain(Engine.Log, l => l.Contains("javabridge"));
+		NotificationManager.Instance().SetBarSegmentRefillTime(600.5);	// posted with the whole seconds left: 600
+		Assert.Equal("", DeviceCalls(() => NotificationManager.Instance().SendMessage("OnApplicationPause", true)));
 		profiles.SetNotificationsEnabled(true);
-		NotificationManager.Instance().SendMessage("OnApplicationPause", true);
-		Assert.Contains(Engine.Log, l => l.Contains("DllNotFoundException") && l.Contains("javabridge"));
+		string calls = DeviceCalls(() => NotificationManager.Instance().SendMessage("OnApplicationPause", true));
+		Assert.Contains("javabridge: cancelNotification(19)\njavabridge: postNotification(1, \"TEXT_Time_Bar_Refilled\", \"Global Outbreak\", \"TEXT_Segment_Refilled\", 600)\n", calls);
+		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
 
 		// The Play downloader is not running on Android here, so there is no expansion file to fetch.
 		Assert.False(obb.ExpansionNeedsDownloading());
