@@ -163,6 +163,24 @@ static class MissionScene
 		}).gameObject;
 	}
 
+	// The soldier's primary (MP5) and secondary (pistol) guns, each ammo set up as given.
+	public static void AddGuns(GameObject soldier, System.Action<GunAmmo> setup = null)
+	{
+		foreach (string name in new[] { "Primary", "Secondary" })
+		{
+			GameObject gun = Child(soldier, name);
+			gun.AddComponent<PlayerGunBase>();
+			GunAmmo ammo = gun.AddComponent<GunAmmo>();
+			if (setup != null)
+			{
+				setup(ammo);
+			}
+		}
+		PlayerGunManager guns = soldier.AddComponent<PlayerGunManager>();
+		guns.SetPrimary(soldier.transform.Find("Primary").gameObject, "MP5");
+		guns.SetSecondary(soldier.transform.Find("Secondary").gameObject, "Pistol");
+	}
+
 	public static void DontDestroy(Component c)
 	{
 		Object.DontDestroyOnLoad(c.gameObject);

@@ -36,18 +36,7 @@ public class J30_BossMode : GameTest
 		camera.AddComponent<Camera>();
 		camera.transform.position = new Vector3(0, 20, 10);
 		camera.transform.LookAt(new Vector3(0, 0, 20));
-		foreach (string name in new[] { "Primary", "Secondary" })
-		{
-			GameObject gun = Child(soldier.gameObject, name);
-			gun.AddComponent<PlayerGunBase>();
-			GunAmmo ammo = gun.AddComponent<GunAmmo>();
-			ammo.m_clipSize = 10;
-			ammo.m_startAmmo = 30;
-			gun.SendMessage("ApplySpec");
-		}
-		PlayerGunManager guns = soldier.gameObject.AddComponent<PlayerGunManager>();
-		guns.SetPrimary(soldier.transform.Find("Primary").gameObject, "MP5");
-		guns.SetSecondary(soldier.transform.Find("Secondary").gameObject, "Pistol");
+		AddGuns(soldier.gameObject, ammo => { ammo.m_clipSize = 10; ammo.m_startAmmo = 30; ammo.SendMessage("ApplySpec"); });
 		soldier.gameObject.AddComponent<Hints>();
 		soldier.SetData(new GameObject("SoldierData").AddComponent<SoldierData>());
 		Object.Destroy(Object.FindObjectOfType(typeof(LocalSoldierController)));

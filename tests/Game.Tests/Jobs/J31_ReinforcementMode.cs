@@ -45,15 +45,7 @@ public class J31_ReinforcementMode : GameTest
 		Create<WarPointParams>("WarPointParams");
 		Create<InGameMapCamera>("MapCamera", c => { c.gameObject.AddComponent<Camera>(); c.enabled = false; });
 		Create<Drone>("Drone", d => d.enabled = false).m_specialWeaponAmmo = new[] { 1, 0, 0, 0 };
-		foreach (string name in new[] { "Primary", "Secondary" })
-		{
-			GameObject gun = Child(soldier.gameObject, name);
-			gun.AddComponent<PlayerGunBase>();
-			gun.AddComponent<GunAmmo>();
-		}
-		PlayerGunManager guns = soldier.gameObject.AddComponent<PlayerGunManager>();
-		guns.SetPrimary(soldier.transform.Find("Primary").gameObject, "MP5");
-		guns.SetSecondary(soldier.transform.Find("Secondary").gameObject, "Pistol");
+		AddGuns(soldier.gameObject);
 
 		WorldGrid grid = WorldGrid.Instance();
 		for (int i = 0; i < 3; i++)

@@ -92,15 +92,7 @@ public class J34_MissionHUD : GameTest
 		inventory.m_primary = Child(data, "MP5").AddComponent<UnlockableEquipment>();
 		inventory.m_secondary = Child(data, "G18").AddComponent<UnlockableEquipment>();
 		data.active = true;
-		foreach (string name in new[] { "Primary", "Secondary" })
-		{
-			GameObject gun = Child(soldier.gameObject, name);
-			gun.AddComponent<PlayerGunBase>();
-			gun.AddComponent<GunAmmo>();
-		}
-		PlayerGunManager guns = soldier.gameObject.AddComponent<PlayerGunManager>();
-		guns.SetPrimary(soldier.transform.Find("Primary").gameObject, "MP5");
-		guns.SetSecondary(soldier.transform.Find("Secondary").gameObject, "Pistol");
+		AddGuns(soldier.gameObject);
 		soldier.gameObject.AddComponent<PlayerScore>();
 		GameObject grenade = new GameObject("Grenade");
 		grenade.active = false;

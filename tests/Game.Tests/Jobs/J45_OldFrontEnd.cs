@@ -112,21 +112,7 @@ public class J45_OldFrontEnd : GameTest
 	[Fact]
 	public void TappingAMissionBlipShowsItsPanelAndItsConfirmPicksThatMission()
 	{
-		SigslotController.ResisterSignal("OnMissionFinished");
-		GameObject root = new GameObject("GameData");
-		root.active = false;
-		root.AddComponent<GameData>();
-		Child(root, "InGameProgressionData").AddComponent<InGameProgressionData>();
-		Child(root, "DifficultySettings").AddComponent<DifficultySettings>();
-		Child(root, "LoadScene").AddComponent<LoadScene>();
-		GameObject data = Child(root, "MissionData");
-		MissionData missions = data.AddComponent<MissionData>();
-		missions.m_numFavelaMissionsProgression = AnimationCurve.Linear(0, 1, 30, 1);
-		MissionSpec spec = Child(data, "RESCUE").AddComponent<MissionSpec>();
-		spec.m_mode = eMode.RESCUE;
-		spec.m_enemies = new EnemyProgressionSpec[0];
-		spec.m_spawnEnemies = new EnemyProgressionSpec[0];
-		root.active = true;
+		MissionData missions = J46_OldProgression.CreateMissionData(1, 0, eMode.RESCUE);
 
 		int frontEnd = LayerMask.NameToLayer("FrontEnd");
 		Prefab("FrontEnd/Prefabs/MissionMapAsset", go =>

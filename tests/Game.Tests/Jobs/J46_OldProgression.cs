@@ -46,9 +46,8 @@ public class J46_OldProgression : GameTest
 		Assert.Equal(money + 11000 + 3150, player.GetMoney());
 	}
 
-	// MissionData under the old GameData (with the progression, difficulty and scene loader it uses) fills the map from its mission specs.
-	[Fact]
-	public void MissionDataCreatesMissionsAndStartingOneAsksForItsLevel()
+	// MissionData under the old GameData (with the progression, difficulty and scene loader it uses), with a mission spec for each mode given.
+	internal static MissionData CreateMissionData(int favelaMissions, int swampMissions, params eMode[] modes)
 	{
 		SigslotController.ResisterSignal("OnMissionFinished");
 		GameObject root = new GameObject("GameData");
@@ -59,9 +58,9 @@ public class J46_OldProgression : GameTest
 		Child(root, "LoadScene").AddComponent<LoadScene>();
 		GameObject data = Child(root, "MissionData");
 		MissionData missions = data.AddComponent<MissionData>();
-		missions.m_numFavelaMissionsProgression = AnimationCurve.Linear(0, 2, 30, 2);
-		missions.m_numSwampMissionsProgression = AnimationCurve.Linear(0, 1, 30, 1);
-		foreach (eMode mode in new[] { eMode.RESCUE, eMode.REINFORCEMENT })
+		missions.m_numFavelaMissionsProgression = AnimationCurve.Linear(0, favelaMissions, 30, favelaMissions);
+		missions.m_numSwampMissionsProgression = AnimationCurve.Linear(0, swampMissions, 30, swampMissions);
+		foreach (eMode mode in modes)
 		{
 			MissionSpec spec = Child(data, mode.ToString()).AddComponent<MissionSpec>();
 			spec.m_mode = mode;
@@ -69,6 +68,14 @@ public class J46_OldProgression : GameTest
 			spec.m_spawnEnemies = new EnemyProgressionSpec[0];
 		}
 		root.active = true;
+		return missions;
+	}
+
+	// MissionData fills the map from its mission specs.
+	[Fact]
+	public void MissionDataCreatesMissionsAndStartingOneAsksForItsLevel()
+	{
+		MissionData missions = CreateMissionData(2, 1, eMode.RESCUE, eMode.REINFORCEMENT);
 		Run(0.1f);
 
 		// Two favela missions (one per mode) and one swamp mission, each with its level spec kept out of sight until played.
