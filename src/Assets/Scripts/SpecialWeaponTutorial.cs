@@ -79,7 +79,7 @@ class SpecialWeaponTutorial : MonoBehaviour
 		}
 		else if (m_pendingPrompts > 0 && !HintBar.Instance().IsShowingMessage())
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 1; i <= 4; i++)
 			{
 				if ((m_pendingPrompts & (1 << i)) != 0 )
 				{

@@ -123,6 +123,8 @@ public class ResearchTreeScreen : MonoBehaviour
 
 			// don't disable since we want to go back to this screen
 		}
+		else if(buttonName == "CloseUpgradeTree")
+			OnCloseUpgradeTree();
 
 	}
 

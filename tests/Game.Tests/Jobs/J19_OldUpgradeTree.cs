@@ -47,11 +47,20 @@ public class J19_OldUpgradeTree : GameTest
 		return root.GetComponent<GameData>();
 	}
 
-	private static T Button<T>(GameObject parent, string name) where T : Component
+	// The front end's camera and the input manager that turns its touches into presses.
+	private static Camera CreateInput()
+	{
+		Create<FrontEndInputManager>("FrontEndInputManager");
+		return Create<Camera>("FrontEndCamera", c => c.transform.position = new Vector3(0.0f, 0.0f, -10.0f));
+	}
+
+	private static T Button<T>(GameObject parent, string name, float x) where T : Component
 	{
 		GameObject go = new GameObject(name);
 		go.active = false;
 		go.transform.parent = parent.transform;
+		go.transform.position = new Vector3(x, 0.0f, 0.0f);
+		go.AddComponent<BoxCollider>();
 		Child(go, "Padlock");
 		Child(go, "Dollar");
 		Child(go, "Text").AddComponent<SpriteText>();
@@ -62,11 +71,13 @@ public class J19_OldUpgradeTree : GameTest
 	public void BuyingTheDroneUnlocksItsUpgradeWhichIsBoughtWithCredits()
 	{
 		CreateData();
+		Camera camera = CreateInput();
 		GameObject tree = new GameObject("MissileDroneTree");
 		tree.AddComponent<ResearchTree>().m_equipmentID = "MissileDrone";
-		EquipmentPurchase purchase = Button<EquipmentPurchase>(tree, "Purchase");
+		tree.transform.parent = GameData.GetResearchTreeContainer().transform;	// its Start puts the trees on the UI layer
+		EquipmentPurchase purchase = Button<EquipmentPurchase>(tree, "Purchase", -2.0f);
 		purchase.m_equipmentToUnlock = tree.GetComponent<ResearchTree>();
-		EquipmentUpgrade upgrade = Button<EquipmentUpgrade>(tree, "DamageUpgrade");
+		EquipmentUpgrade upgrade = Button<EquipmentUpgrade>(tree, "DamageUpgrade", 2.0f);
 		upgrade.m_upgradeMessage = "Damage";
 		upgrade.m_cost = 600;
 		Create<UnlockLink>("Link", l => l.m_unlockRecievers = new[] { upgrade.gameObject }, purchase.transform);
@@ -80,7 +91,7 @@ public class J19_OldUpgradeTree : GameTest
 		purchase.SendMessage("OnUnlocked");
 		Assert.True(purchase.transform.Find("Dollar").gameObject.active);
 		Assert.True(purchase.CanBeBought());
-		purchase.SendMessage("OnPressed");
+		J45_OldFrontEnd.Tap(camera, purchase.transform);
 		Assert.Equal(500, GameData.GetPlayerData().GetMoney());
 		Assert.True(GameData.GetEquipmentData().IsOwned("MissileDrone"));
 		Assert.Equal("OWNED", purchase.GetComponentInChildren<SpriteText>().Text);
@@ -89,13 +100,13 @@ public class J19_OldUpgradeTree : GameTest
 
 		// the drone's link unlocked the upgrade; 500 credits is not enough for it
 		Assert.Equal(Color.red, upgrade.GetComponentInChildren<SpriteText>().color);
-		upgrade.SendMessage("OnPressed");
+		J45_OldFrontEnd.Tap(camera, upgrade.transform);
 		Assert.False(upgrade.HasBeenPurchased());
 		Assert.True(FrontEndConfirmPopup.Instance().gameObject.active);
 		Assert.StartsWith("You have not earned enough credits", FrontEndConfirmPopup.Instance().m_promptText.Text);
 
 		GameData.GetPlayerData().PurchaseMoney(200);
-		upgrade.SendMessage("OnPressed");
+		J45_OldFrontEnd.Tap(camera, upgrade.transform);
 		Assert.True(upgrade.HasBeenPurchased());
 		Assert.Equal(100, GameData.GetPlayerData().GetMoney());
 		Assert.Equal(1, GameData.GetEquipmentData().GetEquipment("MissileDrone").GetComponent<MissileDroneStats>().GetDamageStat());
@@ -107,10 +118,14 @@ public class J19_OldUpgradeTree : GameTest
 	public void ResearchTreeShowsItsNodesOnTheFirstOpeningAndATapOpensAnUpgradeTree()
 	{
 		CreateData();
+		Camera camera = CreateInput();
+		Create<FrontEndAnimations>("FrontEndAnimations", a => (a.m_cameraNode = Child(a.gameObject, "CameraNode").transform).gameObject.AddComponent<Animation>().clip = new AnimationClip());
 		GameObject nodes = new GameObject("UnlockTreeAsset");
 		foreach (string name in new[] { "MP5_Node", "AK47_Node" })
 		{
 			GameObject node = Child(nodes, name);
+			node.layer = LayerMask.NameToLayer("FrontEnd");
+			node.transform.localPosition = new Vector3(nodes.transform.childCount, 0.0f, 0.0f);
 			node.AddComponent<MeshRenderer>();
 			Child(node, "Padlock").AddComponent<MeshRenderer>();
 		}
@@ -134,6 +149,12 @@ public class J19_OldUpgradeTree : GameTest
 			s.m_statsBars = new GameObject[0];
 			s.m_statsLabels = new SpriteText[0];
 			s.m_instructions = new GameObject[0];
+			GameObject close = Child(s.gameObject, "CloseUpgradeTree");
+			close.layer = LayerMask.NameToLayer("FrontEnd");
+			close.transform.position = new Vector3(3.0f, -2.0f, 0.0f);
+			close.AddComponent<MeshFilter>();
+			close.AddComponent<BoxCollider>();
+			close.AddComponent<FrontEndButton>();
 		});
 		Assert.False(screen.gameObject.active);
 
@@ -145,11 +166,14 @@ public class J19_OldUpgradeTree : GameTest
 		Assert.False(mp5.Find("Padlock").renderer.enabled);
 		Assert.True(screen.transform.Find("UnlockTree/UnlockTreeAsset(Clone)/AK47_Node/Padlock").renderer.enabled);
 
-		// a tap on the owned gun's node opens its upgrade tree in place of the unlock tree
-		mp5.gameObject.SendMessage("OnPressed");
+		// a tap on the owned gun's node opens its upgrade tree in place of the unlock tree; the close button brings the unlock tree back
+		J45_OldFrontEnd.Tap(camera, mp5);
 		Assert.False(mp5.gameObject.active);
 		Assert.True(screen.m_upgradeTreeScreenObject.active);
 		Assert.NotNull(screen.transform.Find("UpgradeTreeParent/MP5_ResearchTree"));
+		J45_OldFrontEnd.Tap(camera, screen.transform.Find("CloseUpgradeTree"));
+		Assert.True(mp5.gameObject.active);
+		Assert.False(screen.m_upgradeTreeScreenObject.active);
 	}
 
 	[Fact]

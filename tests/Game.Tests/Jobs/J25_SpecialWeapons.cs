@@ -84,4 +84,16 @@ public class J25_SpecialWeapons : GameTest
 		Assert.Equal(LayerMask.NameToLayer("Enemy"), far.layer);
 		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
 	}
+
+	// The fourth slot's weapon dragged off the older HUD's special-weapon bar is dropped and shows its first-use prompt.
+	[Fact]
+	public void FourthSpecialWeaponDroppedFromTheHudShowsItsFirstUsePrompt()
+	{
+		LocalPlayer soldier;
+		Camera hudCamera = J34_MissionHUD.CreateHud(out soldier);
+		J34_MissionHUD.Touch(hudCamera, "HudButtons/DefectantDrone", true);
+		Assert.Equal(0, Drone.Instance().GetSpecialWeaponAmmo(4));
+		Run(0.1f);
+		Assert.True(SpecialWeaponTutorial.Instance().transform.Find("FirstUseDefectantDrone").gameObject.active);
+	}
 }

@@ -77,8 +77,8 @@ public class J34_MissionHUD : GameTest
 
 	// The older HUD as its prefab holds it (an orthographic camera; buttons, labels, icons and drag icons found by name, the
 	// special-weapon bar), the old game data it reads, the pause menu, the map HUD over the map, the upgrade panel, the
-	// special-weapon prompts, a drone with sentries in slot 1, and a soldier with guns, score and grenades.
-	private static Camera CreateHud(out LocalPlayer soldier)
+	// special-weapon prompts, a drone with sentries in slot 1 and a defectant drone in slot 4, and a soldier with guns, score and grenades.
+	internal static Camera CreateHud(out LocalPlayer soldier)
 	{
 		soldier = CreateMissionScene(eMode.EXTERMINATE);
 		Create<ProfileManager>("ProfileManager", p => p.enabled = false);
@@ -104,7 +104,10 @@ public class J34_MissionHUD : GameTest
 		GameObject sentry = new GameObject("Sentry");
 		sentry.AddComponent<DroneSpecialWeapon>();
 		Engine.RegisterPrefab("Test/Sentry", sentry);
-		Create<Drone>("Drone", d => { d.m_specialWeapons = new[] { sentry, null, null, null }; d.m_specialWeaponAmmo = new[] { 2, 0, 0, 0 }; });
+		GameObject defectant = new GameObject("Defectant");
+		defectant.AddComponent<DroneSpecialWeapon>().m_weaponType = DroneSpecialWeapon.eWeaponType.DEFECTANT_DRONE;
+		Engine.RegisterPrefab("Test/Defectant", defectant);
+		Create<Drone>("Drone", d => { d.m_specialWeapons = new[] { sentry, null, null, defectant }; d.m_specialWeaponAmmo = new[] { 2, 0, 0, 1 }; });
 		WorldGrid.Instance().Create(1, 1);
 		WorldGrid.Instance().m_gridToBlockIndex[0, 0] = 0;
 
@@ -114,7 +117,7 @@ public class J34_MissionHUD : GameTest
 			GameObject go = h.gameObject;
 			Child(go, "Camera").AddComponent<Camera>().orthographic = true;
 			go.AddComponent<HudSpecialWeaponBar>();
-			string[] buttons = { "Grenade", "PrimaryWeapon", "SecondaryWeapon", "Extraction", "CharacterUpgrade", "Pause", "Map", "HudInput1", "HudInput2", "SpecialWeaponPane", "SentryGun" };
+			string[] buttons = { "Grenade", "PrimaryWeapon", "SecondaryWeapon", "Extraction", "CharacterUpgrade", "Pause", "Map", "HudInput1", "HudInput2", "SpecialWeaponPane", "SentryGun", "DefectantDrone" };
 			GameObject buttonsNode = Child(go, "HudButtons");
 			for (int i = 0; i < buttons.Length; i++)
 			{
@@ -146,7 +149,7 @@ public class J34_MissionHUD : GameTest
 	}
 
 	// A finger pressed on a HUD button and dragged off it, or released on it, through the player controls.
-	private static void Touch(Camera hudCamera, string button, bool dragOff)
+	internal static void Touch(Camera hudCamera, string button, bool dragOff)
 	{
 		Vector2 on = hudCamera.WorldToScreenPoint(GameObject.Find(button).transform.position);
 		Vector2 end = dragOff ? new Vector2(512, 600) : on;

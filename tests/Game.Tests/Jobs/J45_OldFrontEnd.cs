@@ -98,7 +98,7 @@ public class J45_OldFrontEnd : GameTest
 	}
 
 	// A tap as the front end's input manager reads it: a touch that begins and ends on the screen point of the given object.
-	static void Tap(Camera camera, Transform target)
+	internal static void Tap(Camera camera, Transform target)
 	{
 		Vector2 point = camera.WorldToScreenPoint(target.position);
 		Input.SetTouches(new Touch { position = point, phase = TouchPhase.Began });

@@ -18,7 +18,7 @@ public class FrontEndInputManager : MonoBehaviour
 	void Start()
 	{
 		int layerID = LayerMask.NameToLayer("FrontEnd");
-		m_FrontEndLayers = 1 << layerID;
+		m_FrontEndLayers = (1 << layerID) | (1 << LayerMask.NameToLayer("UI"));
 
 		if(Application.isEditor)
 		{
@@ -109,6 +109,7 @@ public class FrontEndInputManager : MonoBehaviour
 			else if( (button == null) && (state == eTouchState.END) )
 			{
 				hit.collider.gameObject.SendMessageUpwards("OnChildColliderPressed", hit.collider.gameObject, SendMessageOptions.DontRequireReceiver);
+				hit.collider.gameObject.SendMessage("OnPressed", SendMessageOptions.DontRequireReceiver);
 			}
 		}
 
