@@ -7,6 +7,38 @@ namespace GameTests;
 
 internal static class FrontEndScene
 {
+	// GlobeHelicopterRenderer with the model it puts on the globe for each helicopter: animation, sound, the collider tapped.
+	public static GlobeHelicopterRenderer CreateHelicopterRenderer()
+	{
+		GameObject model = new GameObject("Helicopter01");
+		model.active = false;
+		HelicopterMapObject helicopter = model.AddComponent<HelicopterMapObject>();
+		helicopter.m_animatedChild = model.AddComponent<Animation>();
+		helicopter.m_attackGameObjects = new GameObject[0];
+		helicopter.m_chopperSound = model.AddComponent<GlobeAudioClip>();
+		model.AddComponent<SphereCollider>();
+		Engine.RegisterPrefab("Frontend15/HelicopterModels/Helicopter01", model);
+		model.active = true;
+		return Create<GlobeHelicopterRenderer>("Helicopters");
+	}
+
+	// The outpost's screen with the children its Awake finds and the lines it draws.
+	public static FrontEndScreen CreateOutPostControlScreen()
+	{
+		return Create<FrontEndScreen>("OutPostControlScreen", s =>
+		{
+			foreach (string child in new[] { "ReturnToBaseButton", "StartMissionButton", "SelectDestinationLabel" })
+			{
+				Child(s.gameObject, child);
+			}
+			Child(s.gameObject, "SquadName").AddComponent<UILabel>();
+			HelicopterLineRenderer lines = s.gameObject.AddComponent<HelicopterLineRenderer>();
+			lines.m_outpostMaterialPrefab = new Material(Shader.Find("Lines"));
+			lines.m_destinationMaterialPrefab = new Material(Shader.Find("Lines"));
+			s.gameObject.AddComponent<OutPostControlScreen>();
+		});
+	}
+
 	public static DialogManager CreateDialogManager()
 	{
 		if (GameStateDataController.Instance() == null)

@@ -54,6 +54,34 @@ internal static class GlobeScene
 		return data;
 	}
 
+	// The globe view's locations: a GlobeLocation for each location of the data, a line for each link.
+	public static GlobeLocationRenderer CreateLocations(System.Action<GlobeLocationRenderer> setup = null)
+	{
+		return GameTest.Create<GlobeLocationRenderer>("Locations", r =>
+		{
+			List<GlobeLocationData> cities = GlobeDataController.Instance().GetLocations();
+			GlobeLocation[] locations = new GlobeLocation[cities.Count];
+			for (int i = 0; i < cities.Count; ++i)
+			{
+				locations[i] = Child(r.gameObject, "City" + i).AddComponent<GlobeLocation>();
+				locations[i].transform.position = Globe.Instance().GetPosition(cities[i].GetCoords());
+			}
+			foreach (GlobeLocationLinkData data in System.Array.FindAll(GlobeDataController.Instance().GetLocationLinks(), l => l != null))
+			{
+				GameObject line = Child(r.gameObject, "Link" + data.GetID());
+				line.AddComponent<LineRenderer>().materials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
+				GlobeLocationLink link = line.AddComponent<GlobeLocationLink>();
+				link.m_locationA = locations[data.GetLocationA().GetID()];
+				link.m_locationB = locations[data.GetLocationB().GetID()];
+				link.m_linePoints = new[] { link.m_locationA.transform.position, link.m_locationB.transform.position };
+			}
+			if (setup != null)
+			{
+				setup(r);
+			}
+		});
+	}
+
 	// Steps the engine (real time passing too) until R2TimeSync has its answer from the server.
 	public static void Sync()
 	{

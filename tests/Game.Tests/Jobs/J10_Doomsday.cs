@@ -22,24 +22,8 @@ public class J10_Doomsday : GameTest
 				mesh.AddComponent<MeshFilter>();
 			}
 		});
-		Create<GlobeLocationRenderer>("Locations", r =>
+		GlobeScene.CreateLocations(r =>
 		{
-			List<GlobeLocationData> cities = GlobeDataController.Instance().GetLocations();
-			GlobeLocation[] locations = new GlobeLocation[cities.Count];
-			for (int i = 0; i < cities.Count; ++i)
-			{
-				locations[i] = Child(r.gameObject, "City" + i).AddComponent<GlobeLocation>();
-				locations[i].transform.position = Globe.Instance().GetPosition(cities[i].GetCoords());
-			}
-			for (int i = 0; i + 1 < cities.Count; ++i)
-			{
-				GameObject line = Child(r.gameObject, "Link" + i);
-				line.AddComponent<LineRenderer>().materials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
-				GlobeLocationLink link = line.AddComponent<GlobeLocationLink>();
-				link.m_locationA = locations[i];
-				link.m_locationB = locations[i + 1];
-				link.m_linePoints = new[] { locations[i].transform.position, locations[i + 1].transform.position };
-			}
 			foreach (float longC in new[] { 0.0f, 180.0f })
 			{
 				Globe.Instance().SetOnGlobe(longC, 45.0f, Child(r.gameObject, "Launch" + longC).AddComponent<GlobeDoomsdayMissileLocation>().transform);

@@ -53,22 +53,12 @@ public class J13_OutpostsAndHelicopters : GameTest
 		FrontEndScene.CreateGameCurrency();
 
 		new GameObject("FrontEnd").AddComponent<FrontEndStateController>();
-		foreach (string name in new[] { "LocationSearchScreen", "MissionScreen", "HelicopterSelectScreen" })
+		foreach (string name in new[] { "LocationSearchScreen", "HelicopterSelectScreen" })
 		{
 			new GameObject(name).AddComponent<FrontEndScreen>();
 		}
-		Create<FrontEndScreen>("OutPostControlScreen", s =>
-		{
-			foreach (string child in new[] { "ReturnToBaseButton", "StartMissionButton", "SelectDestinationLabel" })
-			{
-				Child(s.gameObject, child);
-			}
-			Child(s.gameObject, "SquadName").AddComponent<UILabel>();
-			HelicopterLineRenderer lines = s.gameObject.AddComponent<HelicopterLineRenderer>();
-			lines.m_outpostMaterialPrefab = new Material(Shader.Find("Lines"));
-			lines.m_destinationMaterialPrefab = new Material(Shader.Find("Lines"));
-			s.gameObject.AddComponent<OutPostControlScreen>();
-		});
+		new GameObject("MissionScreen").AddComponent<FrontEndScreen>().gameObject.AddComponent<MissionScreen>();
+		FrontEndScene.CreateOutPostControlScreen();
 		Create<FillHelicopterFuelDialog>("RefuelDialog", d => Child(d.gameObject, "ZomberriesLabel").AddComponent<UILabel>());
 		Run(0.1f);
 		GameObjectUtils.SendMessageToChildren(data.transform, "OnResetProfile", true);
@@ -83,9 +73,18 @@ public class J13_OutpostsAndHelicopters : GameTest
 		GlobeOutPostTowerData outpost = outpostTower.GetComponent<GlobeOutPostTowerData>();
 		Assert.Equal("Alpha Squad", outpost.GetSquadName());
 
-		FrontEndStateController.Instance().SetSelectedLocation(0);
-		FrontEndStateController.Instance().SetSelectedTower(outpostTower);
-		FrontEndStateController.Instance().TransitionToNewScreen("HelicopterSelectScreen");
+		FrontEndScene.CreateHelicopterRenderer();
+
+		// at the mission screen a tap on the new outpost opens its helicopter shop
+		FrontEndStateController.Instance().TransitionToNewScreen("MissionScreen");
+		Run(0.1f);
+		GameObject outpostObject = new GameObject("OutpostMapObject");
+		outpostObject.AddComponent<TowerOutPostMapObject>();
+		outpostObject.AddComponent<TowerMapObject>().Init(outpostTower);
+		outpostObject.SendMessage("OnClick");
+		Run(0.1f);
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("HelicopterSelectScreen"));
+		Assert.Same(outpostTower, FrontEndStateController.Instance().GetSelectedTower());
 		Equipment heliEquipment = EquipmentDatabase.Instance().FindEquipment("CleanUpHeli");
 		HelicopterSelectListItem item = new GameObject("HeliItem").AddComponent<HelicopterSelectListItem>();
 		item.SetHelicopter(heliEquipment.GetComponent<HelicopterEquipment>().m_helicopterDataPrefab.GetComponent<HelicopterData>(), heliEquipment, false, false);
@@ -102,7 +101,8 @@ public class J13_OutpostsAndHelicopters : GameTest
 		Assert.True(heli.IsAtBase());
 		Run(0.1f);
 		Assert.True(FrontEndStateController.Instance().IsAtScreen("OutPostControlScreen"));
-		Assert.Equal("Alpha Squad", GameObject.Find("OutPostControlScreen/SquadName").GetComponent<UILabel>().text);
+		UILabel squadName = GameObject.Find("OutPostControlScreen/SquadName").GetComponent<UILabel>();
+		Assert.Equal("Alpha Squad", squadName.text);
 
 		// on its way to the city it uses fuel; the screen offers the way home
 		GlobeLocationData city = GlobeDataController.Instance().GetLocationData(1);
@@ -123,6 +123,19 @@ public class J13_OutpostsAndHelicopters : GameTest
 			data.BroadcastMessage("OnApplyTimeLapse", 60.0f);
 		}
 		Assert.True(heli.IsAtBase());
+
+		// back at the mission screen a tap on the outpost, or on its helicopter, opens the outpost's screen
+		squadName.text = "";
+		outpostObject.SendMessage("OnClick");
+		Run(0.1f);
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("OutPostControlScreen"));
+		Assert.Equal("Alpha Squad", squadName.text);
+		FrontEndStateController.Instance().TransitionToNewScreen("MissionScreen");
+		Run(0.1f);
+		(Object.FindObjectOfType(typeof(HelicopterMapObject)) as HelicopterMapObject).OnHelicopterClicked();
+		Run(0.1f);
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("OutPostControlScreen"));
+		Assert.Same(heli, FrontEndStateController.Instance().GetSelectedHelicopter());
 
 		// a clean-up helicopter reaching a city with no infection turns for home by itself
 		heli.SendToMission(1, city.GetCoords());

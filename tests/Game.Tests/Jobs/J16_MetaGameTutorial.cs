@@ -54,19 +54,21 @@ public class J16_MetaGameTutorial : GameTest
 	// battle log and the arrow it points with.
 	private static void CreateFrontEnd()
 	{
-		GameObject mission = Create<FrontEndScreen>("MissionScreen").gameObject;
+		GameObject mission = Create<FrontEndScreen>("MissionScreen", s => s.gameObject.AddComponent<MissionScreen>()).gameObject;
 		Child(Child(mission, "BuildButtons"), "BuildButton_Available").AddComponent<BoxCollider>();
-		foreach (string name in new[] { "ZomberriesButton", "TimeAcceleratorWidget", "OptionsButton" })
+		Child(Child(mission, "TowerBuildingBar"), "ZomberriesButton").AddComponent<BoxCollider>();
+		foreach (string name in new[] { "TimeAcceleratorWidget", "OptionsButton" })
 		{
 			Child(mission, name).AddComponent<BoxCollider>();
 		}
+		Child(mission, "HelpNode");
 		Create<FrontEndScreen>("LocationSearchScreen");
 		Child(Create<FrontEndScreen>("SquadSelectScreen").gameObject, "ConfirmButton").AddComponent<BoxCollider>();
-		foreach (string name in new[] { "OutPostControlScreen", "BuildScreen", "TowerPurchaseScreen", "HelicopterSelectScreen" })
+		FrontEndScreen outpost = FrontEndScene.CreateOutPostControlScreen();
+		outpost.transform.Find("StartMissionButton").gameObject.AddComponent<BoxCollider>();
+		foreach (FrontEndScreen screen in new[] { outpost, Create<FrontEndScreen>("BuildScreen"), Create<FrontEndScreen>("TowerPurchaseScreen"), Create<FrontEndScreen>("HelicopterSelectScreen") })
 		{
-			GameObject screen = Create<FrontEndScreen>(name).gameObject;
-			Child(Child(screen, "CancelButton"), "Background").AddComponent<UISprite>();
-			Child(screen, "StartMissionButton").AddComponent<BoxCollider>();
+			Child(Child(screen.gameObject, "CancelButton"), "Background").AddComponent<UISprite>();
 		}
 		Create<FrontEndStateController>("FrontEndStateController");
 		GameObject camera = new GameObject("GlobeCamera");
@@ -101,13 +103,14 @@ public class J16_MetaGameTutorial : GameTest
 		}
 		CharacterDialog dialog = DialogManager.Instance().transform.Find("Character").GetComponent<CharacterDialog>();
 		Assert.True(dialog.gameObject.active);
-		string text = dialog.transform.Find("MessageLabel").GetComponent<UILabelTicker>().GetText();
+		UILabelTicker ticker = dialog.transform.Find("MessageLabel").GetComponent<UILabelTicker>();
+		string text = ticker.enabled ? ticker.GetText() : ticker.GetComponent<UILabel>().text;
 		dialog.SendMessage("OnContinueClicked");
 		return text;
 	}
 
 	[Fact]
-	public void TutorialPicksTheOutbreakGuardsItAndLeadsThePlayerToBuildAnOutpost()
+	public void TutorialPicksTheOutbreakGuardsItAndLeadsThePlayerFromBuildingAnOutpostToGivingTheSquadItsOrder()
 	{
 		using var server = new R2Server(0, null, null);
 		server.Start();
@@ -145,7 +148,27 @@ public class J16_MetaGameTutorial : GameTest
 		turret.AddComponent<GlobeGunTurretTowerData>();
 		turret.active = true;
 		Create<Equipment>("GunTurretL1Tower", e => { e.m_type = Equipment.eType.TOWER; TowerEquipment tower = e.gameObject.AddComponent<TowerEquipment>(); tower.m_towerDataPrefab = turret; tower.m_minutesToBuild = 60.0f; }, equipment.transform);
-		Create<Equipment>("OutpostTower", e => { e.m_type = Equipment.eType.TOWER; e.m_cost = 300; }, equipment.transform);
+		GameObject outpost = new GameObject("OutpostData");
+		outpost.active = false;
+		outpost.AddComponent<GlobeTowerData>();
+		outpost.AddComponent<GlobeOutPostTowerData>();
+		Engine.RegisterPrefab("Test/OutpostData", outpost);
+		outpost.active = true;
+		Create<Equipment>("OutpostTower", e => { e.m_type = Equipment.eType.TOWER; e.m_cost = 300; TowerEquipment tower = e.gameObject.AddComponent<TowerEquipment>(); tower.m_towerDataPrefab = outpost; tower.m_minutesToBuild = 60.0f; }, equipment.transform);
+		GameObject jetRanger = new GameObject("JetRangerData");
+		jetRanger.active = false;
+		HelicopterData jetRangerData = jetRanger.AddComponent<HelicopterData>();
+		jetRangerData.m_capacity = 2;
+		jetRangerData.m_speed = 50.0f;
+		Engine.RegisterPrefab("Test/JetRangerData", jetRanger);
+		jetRanger.active = true;
+		Create<Equipment>("JetRanger", e => { e.m_cost = 400; e.gameObject.AddComponent<HelicopterEquipment>().m_helicopterDataPrefab = jetRanger; }, equipment.transform);
+		Create<SoldierRoster>("SoldierRoster", r => r.m_soldierPrefab = FrontEndScene.CreateSoldierPrefab(), ExtractionData.Instance().transform);
+		Create<HelicopterDataController>("Helicopters", null, ExtractionData.Instance().transform);
+		Create<PettyData>("PettyData", null, ExtractionData.Instance().transform);
+		FrontEndScene.CreateGameCurrency();
+		GlobeScene.CreateLocations();
+		FrontEndScene.CreateHelicopterRenderer();
 		Create<ProfileManager>("ProfileManager", p => p.enabled = false);
 		Create<LocationController>("LocationController");
 		Create<AnalyticsTracker>("AnalyticsTracker");
@@ -180,7 +203,7 @@ public class J16_MetaGameTutorial : GameTest
 		// The build button is unlocked; once the player is at the build screen the arrow points to the closest free site
 		// and the player has the outpost's credits.
 		Assert.True(mission.transform.Find("BuildButtons/BuildButton_Available").collider.enabled);
-		Assert.False(mission.transform.Find("ZomberriesButton").collider.enabled);
+		Assert.False(mission.transform.Find("TowerBuildingBar/ZomberriesButton").collider.enabled);
 		Run(1.0f);
 		Assert.True(HelpManager.Instance().IsOpen());
 		FrontEndStateController.Instance().TransitionToNewScreen("BuildScreen");
@@ -205,6 +228,56 @@ public class J16_MetaGameTutorial : GameTest
 		Assert.Equal("TEXT_Wrong_Tower_Built", Answer());
 		Assert.False(towers.IsBuilding());
 		Assert.True(FrontEndStateController.Instance().IsAtScreen("BuildScreen"));
+
+		// An outpost there is kept, and the tutorial gives the gold to finish it at once.
+		FrontEndStateController.Instance().TransitionToNewScreen("TowerPurchaseScreen");
+		Run(0.5f);
+		towers.BuildTower(closest.GetLocationID(), EquipmentDatabase.Instance().FindEquipment("OutpostTower"));
+		FrontEndStateController.Instance().TransitionToNewScreen("MissionScreen");
+		Run(3.5f);
+		Assert.Equal("TEXT_Outpost_Building", Answer());
+		Assert.Equal("TEXT_Outpost_Speed_Up", Answer());
+		Assert.Equal(CalbemexParams.Instance().GetTowerBuildCost(), PlayerData15.Instance().GetNumZomberries());
+		towers.InstantFinishBuild();	// as the gold button's payment does
+		Assert.Equal("TEXT_Outpost_Ready", Answer());
+		Assert.Equal("TEXT_Buy_Heli", Answer());
+
+		// A tap on the outpost opens its helicopter shop; the helicopter bought, both soldiers are assigned.
+		GameObject outpostObject = new GameObject("OutpostMapObject");
+		outpostObject.AddComponent<TowerOutPostMapObject>();
+		outpostObject.AddComponent<TowerMapObject>().Init(closest.GetTower());
+		outpostObject.SendMessage("OnClick");
+		Run(0.1f);
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("HelicopterSelectScreen"));
+		HelicopterSelectListItem item = new GameObject("HeliItem").AddComponent<HelicopterSelectListItem>();
+		item.SetHelicopter(jetRangerData, EquipmentDatabase.Instance().FindEquipment("JetRanger"), false, false);
+		item.SendMessage("OnBuyClicked");
+		HelicopterData heli = closest.GetTower().GetComponent<GlobeOutPostTowerData>().GetHelicopter();
+		Assert.Equal("TEXT_Assign_Both_Soldiers", Answer());
+		Collider confirm = FrontEndStateController.Instance().FindScreen("SquadSelectScreen").GetComponentInChildren<Collider>();
+		Assert.False(confirm.enabled);
+		SoldierRoster.Instance().m_soldiers.ForEach(soldier => soldier.AssignToHelicopter(heli.GetID()));
+		Run(0.1f);
+		Assert.True(confirm.enabled);
+		FrontEndStateController.Instance().TransitionToNewScreen("OutPostControlScreen");	// the squad screen's confirm
+
+		// An outbreak: the squad is sent to it from the outpost's screen and the acceleration bar brings it there.
+		Assert.Equal("TEXT_Outbreak_Developed", Answer());
+		Assert.Equal("TEXT_Tap_Pod", Answer());
+		FrontEndStateController.Instance().OnInfectedNodeSelected(outbreak);
+		GameObject.Find("DialogManager/HelicopterAssign").SendMessage("OnYesClicked");
+		Assert.True(heli.IsOnRouteToMission());
+		Assert.Equal("TEXT_Heli_Speed_Up", Answer());
+		TimeData.Instance().StartTimeAcceleration();	// as a press on the acceleration bar does
+		Assert.Equal("TEXT_Squad_Arrived", Answer());
+		Assert.Equal("TEXT_Give_The_Order", Answer());
+
+		// A tap on the helicopter at the mission screen opens its outpost's screen, where the start button is unlocked.
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("MissionScreen"));
+		(Object.FindObjectOfType(typeof(HelicopterMapObject)) as HelicopterMapObject).OnHelicopterClicked();
+		Assert.Equal("TEXT_Click_The_Green_Button", Answer());
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("OutPostControlScreen"));
+		Assert.True(FrontEndStateController.Instance().FindScreen("OutPostControlScreen").transform.Find("StartMissionButton").collider.enabled);
 		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
 	}
 }
