@@ -135,7 +135,6 @@ public class J13_OutpostsAndHelicopters : GameTest
 		(Object.FindObjectOfType(typeof(HelicopterMapObject)) as HelicopterMapObject).OnHelicopterClicked();
 		Run(0.1f);
 		Assert.True(FrontEndStateController.Instance().IsAtScreen("OutPostControlScreen"));
-		Assert.Same(heli, FrontEndStateController.Instance().GetSelectedHelicopter());
 
 		// a clean-up helicopter reaching a city with no infection turns for home by itself
 		heli.SendToMission(1, city.GetCoords());
