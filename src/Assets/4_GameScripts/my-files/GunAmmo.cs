@@ -109,7 +109,7 @@ class GunAmmo : MonoBehaviour
 	
 	public void FireShot()
 	{
-		m_ammo -= Random.Range(1,m_bulletsUsedPerFire);
+		m_ammo -= Mathf.Max(1, m_bulletsUsedPerFire);
 		m_ammo =(SecureInt) Mathf.Max((int)m_ammo, 0);
 		
 		if ( m_ammo == 0 && (int)m_spareAmmoRemaining > 0 )
