@@ -250,9 +250,9 @@ internal class DroidPlacement : MonoBehaviour
         // Prune unneccessary nodes ( some of the navmesh paths include points we dont need because world grid is constrained to right angles )
         // We also check for safe paths here.
         int i = start;
-        while (i < pathList.Count - 1)
+        while (i < pathList.Count - 2)
         {
-            Vector3 direction = pathList[i + 1] - pathList[i];
+            Vector3 direction = pathList[i + 2] - pathList[i];
             m_ray.direction = direction;
             m_ray.origin = pathList[i] - m_ray.direction * 0.5f;                            
             float nodeDistance = Vector3.Dot( m_ray.direction, direction ) + 0.5f;
