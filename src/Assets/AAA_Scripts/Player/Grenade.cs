@@ -115,7 +115,7 @@ internal class Grenade : MonoBehaviour
     {
         if (m_flightT >= (m_hitT - 0.1f))
         {
-            if ((collision.collider.gameObject.layer & LayerManager.m_playerBulletCollisionLayers.value) == 0)
+            if (((1 << collision.collider.gameObject.layer) & LayerManager.m_playerBulletCollisionLayers.value) != 0)
             {
                 m_bounceBehaviour.enabled = true;
                 rigidbody.isKinematic = false;
