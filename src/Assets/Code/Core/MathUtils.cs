@@ -10,7 +10,7 @@ public class MathUtils
   public const float SECONDS_TO_HOURS   = 1.0f / 3600.0f;
   public const float SECONDS_TO_MINUTES = 1.0f / 60.0f;
   public const float MINUTES_TO_HOURS   = 1.0f / 60.0f;
-  public const float SECONDS_TO_MILLISECONDS = 0.001f;
+  public const float SECONDS_TO_MILLISECONDS = 1000.0f;
   public const float SECONDS_TO_DAYS = 1.0f / 86400.0f;
 
   public static string GetTimestamp( DateTime time )
