@@ -199,13 +199,13 @@ class TimeData : MonoBehaviour
 				
 				if (Time.realtimeSinceStartup > m_timeToCheckRefill)
 				{
+					double currentTime = CurrentTime.GetCurrentTimeInSeconds();
 					if (m_availableTimeAcceleration < 1.0f)
 					{
-						double currentTime = CurrentTime.GetCurrentTimeInSeconds();
 						float dTime = (float)((currentTime - m_lastReplenishTime)*m_replenishSpeed);
 						m_availableTimeAcceleration = Mathf.Min(m_availableTimeAcceleration + dTime, 1.0f);
-						m_lastReplenishTime = currentTime;
 					}
+					m_lastReplenishTime = currentTime;
 					
 					// Check again in 10 seconds
 					m_timeToCheckRefill = Time.realtimeSinceStartup + 10.0f;
@@ -218,6 +218,7 @@ class TimeData : MonoBehaviour
 			if (CurrentTime.GetCurrentTimeInSeconds() > m_firstSegmentReplenishTime)
 			{
 				m_availableTimeAcceleration = 0.25f;
+				m_lastReplenishTime = m_firstSegmentReplenishTime;
 				m_firstSegmentReplenishTime = -1.0d;
 			}
 		}
