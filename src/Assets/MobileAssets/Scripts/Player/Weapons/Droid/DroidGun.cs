@@ -65,6 +65,7 @@ internal class DroidGun : MonoBehaviour {
 						Vector3 targetPosition = m_target.transform.position;
 						targetPosition.y += 0.5f;
 						m_currentRecoil = m_recoilTime;
+						m_lastFireTime = Time.time;
 						m_muzzle.PlayAnimation();
 						Vector3 bulletPosition = m_muzzle.transform.position;
 						m_effect.Shoot(bulletPosition, transform.parent.position, targetPosition + transform.right * UnityEngine.Random.Range(-0.5f, 0.5f), new BulletHitCallback(OnBulletHitCallback));
