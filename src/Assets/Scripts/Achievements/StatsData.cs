@@ -143,7 +143,7 @@ public class StatsData : MonoBehaviour
             Achievements.UnlockAchievement(Achievements.eAcheivement.MONEY_BAGS, true);
         }
 
-        Leaderboards.Post(Leaderboards.eLeaderboard.CREDITS_EARNED, money);
+        Leaderboards.Post(Leaderboards.eLeaderboard.CREDITS_EARNED, m_moneyEarned);
     }
 
     public void OnSpecialWeaponDeployed(DroneSpecialWeapon.eWeaponType weapon)
