@@ -213,6 +213,11 @@ internal class Hud : MonoBehaviour
 
 	void Update()
 	{
+		if (m_playerGunManager == null)
+		{
+			return;
+		}
+
 		if (m_timer != null)
 		{
 			float remainingTime  = m_timer.GetTimeToExtraction();
@@ -445,6 +450,12 @@ internal class Hud : MonoBehaviour
 		if (xp != m_lastXP)
 		{
 			float percentageToNextLevel = 0;
+			
+			while (m_lastLevel < GameData.GetPlayerData().m_levelThresholds.Length - 1 &&
+			       xp >= GameData.GetPlayerData().m_levelThresholds[m_lastLevel + 1])
+			{
+				m_lastLevel++;
+			}
 			
 			if (m_lastLevel < GameData.GetPlayerData().m_levelThresholds.Length - 1)
 			{
