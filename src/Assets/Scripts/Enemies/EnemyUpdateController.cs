@@ -190,13 +190,13 @@ class EnemyUpdateController : MonoBehaviour
 
 	private void respawnEnemies()
 	{
-		if (m_enemiesAvailableForRespawning.Count <= 4 || m_maxNumRespawningEnemies <= 0)
+		if (m_enemiesAvailableForRespawning.Count == 0 || m_maxNumRespawningEnemies <= 0)
 			return;
 
 		m_nextEnemySpawnTime -= Time.deltaTime;
 		if (m_nextEnemySpawnTime < 0)
 		{
-			int enemyIndexToSpawn = Random.Range(2, m_enemiesAvailableForRespawning.Count);
+			int enemyIndexToSpawn = Random.Range(0, m_enemiesAvailableForRespawning.Count);
 			Enemy enemy = m_enemiesAvailableForRespawning[enemyIndexToSpawn];
 
 			if (enemy.m_allowRespawning)
