@@ -18,6 +18,7 @@ internal class FlyAbility : MonoBehaviour
 
 	private eState		m_state;
 	private float 	 	m_targetHeight;
+	private bool		m_flyRequested;
 	
 	private LocalPlayerMovement					m_playerMovement;
 
@@ -27,16 +28,24 @@ internal class FlyAbility : MonoBehaviour
 		m_playerMovement = gameObject.GetComponent<LocalPlayerMovement>();
 	}
 	
+	private void 		Update()
+	{
+		if (Input.GetMouseButtonDown(1))
+			m_flyRequested = true;
+	}
+	
     private void 		FixedUpdate()
 	{
 		if (m_state == eState.ON_GROUND)
 		{
-			if (Input.GetMouseButtonDown(1))
+			if (m_flyRequested)
 			{
 				m_state = eState.FLYING;	
 				m_targetHeight = transform.position.y + m_flightHeight;
 			}
 		}
+		
+		m_flyRequested = false;
 		
 		if (m_state == eState.FLYING)
 		{
