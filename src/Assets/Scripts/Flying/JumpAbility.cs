@@ -9,7 +9,7 @@ internal class JumpAbility : MonoBehaviour
 	{
 		if (Input.GetMouseButton(1))
 		{
-			rigidbody.AddForce(Vector3.up * m_thrustForce);
+			rigidbody.AddForce(Vector3.up * m_thrustForce * (Time.deltaTime / Time.fixedDeltaTime));
 		}
 	}
 }
