@@ -197,7 +197,7 @@ public class BombEnemy : MonoBehaviour
 		UpdateState();
 
         if ( m_state == eState.LOOKING_FOR_PREY 
-             && (m_nextTargetPositionChangeTime - Time.time) > 0.0f )
+             && (m_nextTargetPositionChangeTime - Time.time) < 0.0f )
         {
             CalculateNewWanderTarget();
         }
