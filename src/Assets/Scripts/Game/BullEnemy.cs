@@ -219,8 +219,10 @@ public class BullEnemy : MonoBehaviour
     {
         if ( m_animState == eAnimState.CHARGING )
         {
-            if (m_rigidBody.velocity.sqrMagnitude < 0.5f )
+            if (m_state == eState.IDLE && m_rigidBody.velocity.sqrMagnitude < 0.5f )
             {
+                m_animState = eAnimState.IDLE;
+
                 // randomly select an idle animation
                 switch (Random.Range(0,2))
                 {
