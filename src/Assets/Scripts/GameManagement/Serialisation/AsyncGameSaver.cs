@@ -128,7 +128,7 @@ public class AsyncGameSaver : MonoBehaviour
                     data.source.WriteTo(compressor);
                 }
 
-                data.dest = Encryption.Instance().EncryptToString(memOut.GetBuffer());
+                data.dest = Encryption.Instance().EncryptToString(memOut.ToArray());
             }
         }
  	}
