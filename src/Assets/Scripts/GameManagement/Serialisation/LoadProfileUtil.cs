@@ -105,14 +105,16 @@ public class LoadProfileUtil : BaseSerialiseProfileUtil
 
 	public void SerialiseValue(string valueName, ref SecureInt val)
 	{
-		int int_value = 0;
-		SerialiseValue(valueName, ref int_value);
-		val.SetValue(int_value);
+		object int_value = GetValue(valueName, typeof(int));
+		if (int_value != null)
+		{
+			val.SetValue((int)int_value);
+		}
 	}
 	
 	public void SerialiseValue(string valueName, ref SecureFloat val)
 	{			
-		float float_value = 0.0f;
+		float float_value = val.GetValue();
 		SerialiseValue(valueName, ref float_value);
 		val.SetValue(float_value);
 	}
