@@ -46,6 +46,8 @@ public class Civilian : MonoBehaviour
 
 	private bool m_hasBeenSeen = false;
 
+	private bool m_followingPath = false;
+
     static private Ray ray = new Ray();
 
     void Awake()
@@ -101,6 +103,7 @@ public class Civilian : MonoBehaviour
     public void FollowObject( Transform player )
     {
         m_followObjectComponent.FollowObject( player );
+        m_followingPath = false;
 		m_followObjectComponent.GetSteering().LookInVelocityDirection();
         m_state = eState.FOLLOWING_TRANSFORM;
 
@@ -112,6 +115,7 @@ public class Civilian : MonoBehaviour
 	public void FollowPath()
     {
 		m_followObjectComponent.StopFollowing();
+		m_followingPath = true;
 		m_followObjectComponent.GetSteering().LookInVelocityDirection();
         m_state = eState.FOLLOWING_TRANSFORM;
 
@@ -201,7 +205,7 @@ public class Civilian : MonoBehaviour
             UpdateAnimation();
         }
 
-        if (m_state == eState.FOLLOWING_TRANSFORM && !m_followObjectComponent.m_objectToFollow )
+        if (m_state == eState.FOLLOWING_TRANSFORM && !m_followingPath && !m_followObjectComponent.m_objectToFollow )
         {
             m_state = eState.STILL;
         }
