@@ -490,7 +490,7 @@ public class SoldierEnemy : MonoBehaviour
 
             if (isCollidingWithDoor)
             {
-                if (m_objectToAttack == null || m_objectToAttack != LocalPlayer.Instance().gameObject)
+                if (m_objectToAttack == null || m_objectToAttack.gameObject != LocalPlayer.Instance().gameObject)
                 {
                     Vector3 toCollider = collision.transform.position - transform.position;
                     Vector3 toTargetPosition = m_targetPosition - transform.position;
