@@ -90,7 +90,7 @@ public class GlobeLocationData : MonoBehaviour
     public void SetPopulation(float maxPopulation, float startPopulation)
     {
         m_maxPopulation = maxPopulation;
-        m_startPopulation = 0.6f;
+        m_startPopulation = startPopulation;
         m_currentPopulation = m_startPopulation;
     }
 
