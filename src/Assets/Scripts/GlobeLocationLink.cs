@@ -75,7 +75,7 @@ public class GlobeLocationLink : MonoBehaviour
 		
 		public void OnDoomsdayProtected()
 		{
-				UpdateLinkState();
+				UpdateLink();
 		}
 		
 		public void UpdateLink()
