@@ -649,7 +649,7 @@ public class LevelCreator : MonoBehaviour
             typesToCreate.Clear();
             for (int j = 0; j < enemies.Count; j++)
             {
-                if (enemies[j].m_maxCoverage >= 1.0f)
+                if (enemies[j].m_maxCoverage >= 1.0f && !(block.m_spec.m_isSmallRoom && !enemies[j].m_enemySpec.m_allowInSmallRooms))
                 {
                     typesToCreate.Add(j);
                 }
@@ -1379,16 +1379,19 @@ public class LevelCreator : MonoBehaviour
 			numReinforcementSpawns = 2;
 		}
 
-		while (numReinforcementSpawns > 0)
+		while (numReinforcementSpawns > 0 && m_availableExits.Count > 0)
 		{
 			int index = UnityEngine.Random.Range(0, m_availableExits.Count);
 			WorldGridBlock newBlock = CreateBlockOnExit(m_enemySpawnBlocks, m_availableExits[index]);
-			m_worldGrid.m_enemySpawnBlocks.Add(newBlock);
+			if (newBlock != null)
+			{
+				m_worldGrid.m_enemySpawnBlocks.Add(newBlock);
 			
-			EnemySpawner spawner = newBlock.GetComponentInChildren<EnemySpawner>() as EnemySpawner;
-			spawner.SetDirection(m_availableExits[index].GetWorldExitDirection() * -1.0f);
+				EnemySpawner spawner = newBlock.GetComponentInChildren<EnemySpawner>() as EnemySpawner;
+				spawner.SetDirection(m_availableExits[index].GetWorldExitDirection() * -1.0f);
+				numReinforcementSpawns--;
+			}
 			m_availableExits.RemoveAt(index);
-			numReinforcementSpawns--;
 		}
 
         for (int i = 0; i < m_availableExits.Count; i++)
@@ -1440,7 +1443,7 @@ public class LevelCreator : MonoBehaviour
             float distance = m_levelSpec.m_objectiveDistance - m_worldGrid.GetDistanceFromSpawnBlock(startBlock);
             ExitID outBlockExit;
             WorldGridBlock outLastProcedural = SpawnLinearRoomsForDistance(startBlock, validCorridorStartBlocks, ref createdBlocks, distance, blocksRemaining, out outBlockExit);
-            WorldGridBlock hideout = CreateBlockOnExit(validTemplateBlocks, outBlockExit);
+            WorldGridBlock hideout = outBlockExit != null ? CreateBlockOnExit(validTemplateBlocks, outBlockExit) : null;
 
             if(hideout == null)
             {
@@ -1638,7 +1641,7 @@ public class LevelCreator : MonoBehaviour
         m_availableExits.Clear();
         AddAvailableExits(currentBlock, m_availableExits);
         int exitIndex = UnityEngine.Random.Range(0, m_availableExits.Count);
-        exitIDAtDistance = m_availableExits[exitIndex];
+        exitIDAtDistance = m_availableExits.Count > 0 ? m_availableExits[exitIndex] : null;
 		return currentBlock;
     }
 
