@@ -290,12 +290,15 @@ class AudioManager : MonoBehaviour
 	// A sentry (or droid) fired a shot; the firing loop keeps going for m_sentryFiringHoldTime after the last one.
 	public void SetSentryFiring( Vector3 position )
 	{
-		m_sentryTimer = m_sentryFiringHoldTime;
 		float volume = 1.0f;
 		if ( LocalPlayer.Instance() != null )
 		{
 			float distance = ( position - LocalPlayer.Instance().transform.position ).magnitude;
 			volume = 1.0f - Mathf.InverseLerp( m_sentryMinDistance, m_sentryMaxDistance, distance );
+		}
+		if ( volume > 0.0f )
+		{
+			m_sentryTimer = m_sentryFiringHoldTime;
 		}
 		m_sentryFrameVolume = Mathf.Max( m_sentryFrameVolume, volume );
 	}
