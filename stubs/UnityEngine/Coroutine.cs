@@ -62,6 +62,7 @@ namespace UnityEngine
 		int m_yieldFixedStep;
 		float m_resumeTime;
 		internal object m_waitOn;
+		internal string m_methodName;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{

@@ -33,6 +33,28 @@ namespace UnityEngine
 			return c;
 		}
 
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			MethodInfo m = Engine.FindMethod(GetType(), methodName, 1);
+			Coroutine c = m == null ? null : StartCoroutine(m.Invoke(this, new object[] { value }) as IEnumerator);
+			if (c != null)
+			{
+				c.m_methodName = methodName;
+			}
+			return c;
+		}
+
+		public void StopCoroutine(string methodName)
+		{
+			foreach (Coroutine c in m_coroutines.ToArray())
+			{
+				if (c.m_methodName == methodName)
+				{
+					c.Stop();
+				}
+			}
+		}
+
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in m_coroutines.ToArray())

@@ -115,7 +115,7 @@ class FrontEndAudioManager : MonoBehaviour
 		m_helicopterSource.loop = true;
 		m_helicopterSource.volume = 0.0f;
 
-		StartCoroutine(FadeInHelicopter(m_helicopter.m_volume));
+		StartCoroutine("FadeInHelicopter", m_helicopter.m_volume);
 	}
 
 	IEnumerator FadeInHelicopter(float volume)
@@ -134,6 +134,7 @@ class FrontEndAudioManager : MonoBehaviour
 
 	public void OnHelicopterFinish()
 	{
+		StopCoroutine("FadeInHelicopter");
 		StartCoroutine(FadeOutHelicopter());
 	}
 
