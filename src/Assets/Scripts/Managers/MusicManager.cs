@@ -387,7 +387,7 @@ class MusicManager : MonoBehaviour
 		m_secondarySource.loop = false;
 		m_secondarySource.Play();
 
-		while(m_secondarySource.time < m_levelUp.length)
+		while(m_secondarySource.isPlaying)
 		{
 			yield return null;
 		}
@@ -414,10 +414,10 @@ class MusicManager : MonoBehaviour
 
 	IEnumerator CrossFadeToNewTrack(AudioClip clip, float targetVolume, float timeToChange)
 	{
-		targetVolume *= m_musicVolume;
-
 		if(m_primarySource.clip != clip)
 		{
+			targetVolume *= m_musicVolume;
+
 			m_isTransitioning = true;
 
 			AudioSource newPrimary = m_secondarySource;
