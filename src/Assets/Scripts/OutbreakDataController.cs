@@ -118,6 +118,7 @@ public class OutbreakDataController : MonoBehaviour
 	{
 		m_outbreakingLocations.Clear ();
 		m_potentialOutbreaks.Clear ();
+		m_zompods.Clear ();
 
 		var locations = m_globeData.GetLocations ();
 
