@@ -68,6 +68,10 @@ internal class ChangeSoldierWidget : MonoBehaviour
 				m_soldiersHealth[index] = m_soldierLoop[i].GetComponent<Health>();
 				index++;
 			}
+			for (; index < m_soldiersHealth.Length; ++index)
+			{
+				m_soldiersHealth[index] = null;
+			}
 
 			UpdateView();
 		}
@@ -75,7 +79,8 @@ internal class ChangeSoldierWidget : MonoBehaviour
 		// Animate health bars towards their correct positions
 		for (int i = 0; i < m_numSoldiers; ++i)
 		{
-			m_soldiersHealthBars[i].sliderValue = Mathf.MoveTowards(m_soldiersHealthBars[i].sliderValue, m_soldiersHealth[i].GetHealth(), Time.deltaTime);
+			float targetHealth = m_soldiersHealth[i] != null ? m_soldiersHealth[i].GetHealth() : 0;
+			m_soldiersHealthBars[i].sliderValue = Mathf.MoveTowards(m_soldiersHealthBars[i].sliderValue, targetHealth, Time.deltaTime);
 		}
 	}
 
