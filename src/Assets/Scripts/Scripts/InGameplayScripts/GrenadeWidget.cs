@@ -8,7 +8,7 @@ internal class GrenadeWidget : MonoBehaviour
 	private UILabel m_ammo;
 	private GameObject m_goldButton;
 	private LocalGrenadeLauncher m_launcher = null;
-	private int m_numGrenades = 0;
+	private int m_numGrenades = -1;
 
 	/// <summary>
 	/// Finds the ammo label and gold button, and sets their initial appearence.
