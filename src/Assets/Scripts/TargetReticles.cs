@@ -48,6 +48,13 @@ class TargetReticles : MonoBehaviour
 		{
 			ReticleAnim anim = m_playingAnims[i];
 
+			if (anim.m_target == null)
+			{
+				anim.m_reticle.SetActiveRecursively(false);
+				m_playingAnims.RemoveAt(i);
+				continue;
+			}
+
 			if (anim.m_reticle.GetComponent<Animation>().isPlaying)
 			{
 				// Update position... (convert fro world to screen)
@@ -102,7 +109,7 @@ class TargetReticles : MonoBehaviour
 			foreach (GameObject reticle in m_reticlePool)
 			{
 				Animation a = reticle.GetComponent<Animation>();
-				if (!a.isPlaying)
+				if (!a.isPlaying && !m_animQueue.Exists(q => q.m_reticle == reticle))
 				{
 					anim.m_reticle	= reticle;
 					break;
