@@ -69,7 +69,7 @@ class SelectedTargetRotaryList : MonoBehaviour
 		int num = m_targets.Count;
 		for ( int i = 0; i < num; i++ )
 		{
-			if ( m_targets[i].m_target.gameObject == obj )
+			if ( m_targets[i].m_target != null && m_targets[i].m_target.gameObject == obj )
 				return i;
 		}
 		return -1;
@@ -187,7 +187,7 @@ class SelectedTargetRotaryList : MonoBehaviour
 		for (int i = 0; i < num; i++)
 		{
 			TargetData td = m_targets[i];
-			if ( td.m_target.gameObject == hitObject )
+			if ( td.m_target != null && td.m_target.gameObject == hitObject )
 				return true;
 		}
 		return false;
@@ -312,7 +312,8 @@ class SelectedTargetRotaryList : MonoBehaviour
 	void RemoveTarget(int index)
 	{
 		// Called when a target is knocked out or no longer a valid target for the player.
-		TargetReticles.Instance().RemoveTarget(m_targets[index].m_target.transform);
+		if ( m_targets[index].m_target != null )
+			TargetReticles.Instance().RemoveTarget(m_targets[index].m_target.transform);
 		
 		// Remove from list.
 		m_targets.RemoveAt(index);
