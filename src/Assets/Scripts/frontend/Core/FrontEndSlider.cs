@@ -136,8 +136,15 @@ public class FrontEndSlider : MonoBehaviour
 	
 	public bool SetValueFromTouch(Vector2 pos, Camera frontendCamera)
 	{
-		Vector3 min = m_meshFilter.renderer.bounds.center - (m_meshFilter.renderer.bounds.size * 0.5f);
-		Vector3 max = m_meshFilter.renderer.bounds.center + (m_meshFilter.renderer.bounds.size * 0.5f);
+		Bounds localBounds = m_meshFilter.mesh.bounds;
+		Vector3 localMin = localBounds.min;
+		Vector3 localMax = localBounds.max;
+		localMin.x = m_movingVerts[0].m_posXLimits.x;
+		localMax.x = m_movingVerts[0].m_posXLimits.y;
+		Vector3 cornerA = m_meshFilter.transform.TransformPoint(localMin);
+		Vector3 cornerB = m_meshFilter.transform.TransformPoint(localMax);
+		Vector3 min = Vector3.Min(cornerA, cornerB);
+		Vector3 max = Vector3.Max(cornerA, cornerB);
 
 		Vector3 wMin = frontendCamera.WorldToScreenPoint(min);
 		Vector3 wMax = frontendCamera.WorldToScreenPoint(max);
