@@ -180,7 +180,9 @@ public class MissionMap : MonoBehaviour
                 overlayPosition.y = 0.003f;
                 m_perLevelOverlay[i].transform.localPosition = overlayPosition;
 
-                MissionMapLevelOverlay overlay = m_perLevelOverlay[i].AddComponent<MissionMapLevelOverlay>();
+                MissionMapLevelOverlay overlay = m_perLevelOverlay[i].GetComponent<MissionMapLevelOverlay>();
+                if (overlay == null)
+                    overlay = m_perLevelOverlay[i].AddComponent<MissionMapLevelOverlay>();
                 overlay.Initialise(i, m_flashingOverlayMaterial);
             }
         }
