@@ -34,6 +34,8 @@ public class WorldGrid : MonoBehaviour
 		
 	bool m_simplePathComplete = false;
 	
+	HashSet<WorldGridBlock> m_visitedBlocks = new HashSet<WorldGridBlock>();
+	
 	public void Create(int columns, int rows)
 	{
 		m_numRows = rows;
@@ -87,11 +89,16 @@ public class WorldGrid : MonoBehaviour
 			return 0.0f;
 		}
 		
+		m_visitedBlocks.Clear();
 		return RecursivelyFindDistanceBetweenBlocks(startBlock, -1, targetBlock);
 	}
 
 	float RecursivelyFindDistanceBetweenBlocks(WorldGridBlock startBlock, int startBlockExitIndex, WorldGridBlock targetBlock)
 	{
+		if(!m_visitedBlocks.Add(startBlock)) {
+			return -1;
+		}
+		
 		int connectedExitIndex = startBlock.GetConnectedExitIndex(targetBlock);
 		
 		if(connectedExitIndex != -1) {
@@ -104,7 +111,7 @@ public class WorldGrid : MonoBehaviour
 				float dist = RecursivelyFindDistanceBetweenBlocks(startBlock.GetConnectedBlock(i), startBlock.GetConnectedBlocksExitIndex(i), targetBlock);
 	
 				if(dist >= 0.0f) {
-					return dist;
+					return startBlockExitIndex == -1 ? dist : dist + (startBlock.GetWorldSpaceExitPosition(startBlockExitIndex) - startBlock.GetWorldSpaceExitPosition(i)).magnitude;
 				}
 			}
 		}
