@@ -57,7 +57,7 @@ public class PhysicalPathRenderer : MonoBehaviour
 		
 		if(i > 0)
 		{
-			for(; i < m_linePoints.Length; i++)
+			for(i++; i < m_linePoints.Length; i++)
 			{
 				m_linePoints[i] = m_linePoints[i-1];
 			}
