@@ -51,6 +51,7 @@ class GlobeController : MonoBehaviour
 		}
 
 		m_camera.enabled = toggle;
+		m_camera.camera.enabled = toggle;
 	}
 
 	public void SetPlayerControlled()
