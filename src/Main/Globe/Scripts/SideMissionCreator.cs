@@ -83,6 +83,7 @@ public class SideMissionCreator : MonoBehaviour
         }
         else
         {
+            m_timelineIndex = m_startSideMissionTimeline.Length + 1;
             float minBetweenMissions = MathUtils.MinutesToSeconds(m_minMinutesTimeBetweenSideMissions);
             float maxBetweenMissions = MathUtils.MinutesToSeconds(m_maxMinutesTimeBetweenSideMissions);
             if (TimeData.Instance().GetTimeRemaining() - maxBetweenMissions < MathUtils.HoursToSeconds(0.25f))
