@@ -14,6 +14,8 @@ public class MessageManager3d : MonoBehaviour
 		public Material material;
 		public SpriteText textComp;
 		public float fadeSpeed;
+		public Transform follow;
+		public Vector3 followOffset;
 	}
 	
 	Text3d[]			m_textPool;
@@ -94,12 +96,15 @@ public class MessageManager3d : MonoBehaviour
 				m_textPool[i].color.a -= Time.deltaTime*m_textPool[i].fadeSpeed;
 				if(m_textPool[i].color.a <= 0.15f)
 				{
+					m_textPool[i].follow = null;
 					m_textPool[i].textGO.renderer.enabled = false;
 					m_textPool[i].active = false;
 				}
 				else	 // have to do all this for moving text, otherwise it will glitch clip
 				{
 					// update position
+					if(m_textPool[i].follow != null)
+						m_textPool[i].textGO.transform.position = m_textPool[i].follow.TransformPoint(m_textPool[i].followOffset);
 					m_textPool[i].textGO.transform.position += m_textPool[i].velocity*Time.deltaTime;
 					
 					// update text color
@@ -114,6 +119,7 @@ public class MessageManager3d : MonoBehaviour
 	{
 		for(int i = 0; i != m_maxTextStrings; ++i)
 		{
+			m_textPool[i].follow = null;
 			m_textPool[i].textGO.renderer.enabled = false;
 			m_textPool[i].active = false;
 		}		
@@ -159,8 +165,9 @@ public class MessageManager3d : MonoBehaviour
 				// update text position
 				m_textPool[i].active = true;
 				m_textPool[i].textGO.renderer.enabled = true;
-				m_textPool[i].textGO.transform.parent = parent;
-				m_textPool[i].textGO.transform.localPosition = positionOffset;
+				m_textPool[i].follow = parent;
+				m_textPool[i].followOffset = positionOffset;
+				m_textPool[i].textGO.transform.position = parent.TransformPoint(positionOffset);
 				// face camera
 				m_textPool[i].textGO.transform.rotation = InGameCamera.Instance().transform.rotation;
 
