@@ -405,7 +405,7 @@ public class MissionData : MonoBehaviour
 		GameData.GetCharacterData().DebugUpgradeCharacter(playerData.GetLevel());
 		
 		float normLevel = playerData.GetNormalisedProgressionLevel();
-		int index = Mathf.FloorToInt(normLevel * 5f);
+		int index = Mathf.Min(Mathf.FloorToInt(normLevel * 5f), 4);
 		
 		string[] primaryGuns = { "FAMAS", "AK47", "M4A1", "G36", "MG4" };
 		string[] secondaryGuns = { "G18", "DesertEagle", "MiniUzi", "G36", "Striker" };
