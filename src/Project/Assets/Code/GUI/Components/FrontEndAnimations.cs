@@ -74,7 +74,7 @@ public class FrontEndAnimations : MonoBehaviour
 		}
 		
 		m_sliderOpenAnim.animation["FECase_SlidingLid"].speed = open ? m_caseAnimSpeed : -m_caseAnimSpeed;
-		m_sliderOpenAnim.animation["FECase_SlidingLid"].time = open ? 0.0f : m_sliderOpenAnim.animation["FECase_MainLid"].length;
+		m_sliderOpenAnim.animation["FECase_SlidingLid"].time = open ? 0.0f : m_sliderOpenAnim.animation["FECase_SlidingLid"].length;
 		m_sliderOpenAnim.Play("FECase_SlidingLid");
 	}
 	
