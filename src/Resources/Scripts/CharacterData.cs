@@ -128,7 +128,7 @@ public class CharacterData : MonoBehaviour {
 			m_gunSkillStat = 0;
 			remainingUpgrades = numUpgradeLevels;
 		}
-		while( remainingUpgrades > 0 ){
+		while( remainingUpgrades > 0 && ( GetRemainingArmourUpgrades() > 0 || GetRemainingSpeedUpgrades() > 0 || GetRemainingMeleeUpgrades() > 0 || GetRemainingGunSkillUpgrades() > 0 ) ){
 			if ( GetRemainingArmourUpgrades() > 0 ){
 				++m_armorStat;
 				--remainingUpgrades;
