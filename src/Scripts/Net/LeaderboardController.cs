@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.Text;
 using System.Security.Cryptography;
 using UnityEngine;
@@ -446,7 +447,7 @@ public class LeaderboardController : MonoBehaviour
 			{
 				if( val != null )
 				{
-					longC = float.Parse(val as string);
+					longC = float.Parse(val as string, CultureInfo.InvariantCulture);
 				}
 				else
 				{
@@ -458,7 +459,7 @@ public class LeaderboardController : MonoBehaviour
 			{
 				if( val != null )
 				{
-					latC = float.Parse(val as string);
+					latC = float.Parse(val as string, CultureInfo.InvariantCulture);
 				}
 				else
 				{
@@ -486,8 +487,8 @@ public class LeaderboardController : MonoBehaviour
 				}
 				else
 				{
-					float lat = float.Parse(ht["lat"] as string);
-					float lon = float.Parse(ht["lon"] as string);
+					float lat = float.Parse(ht["lat"] as string, CultureInfo.InvariantCulture);
+					float lon = float.Parse(ht["lon"] as string, CultureInfo.InvariantCulture);
 					WorldLocationData.Instance().AddRegion(id, name, lat, lon, -1);
 				}
 			}
@@ -517,7 +518,7 @@ public class LeaderboardController : MonoBehaviour
 				list = val as ArrayList;
 			}
 		}
-		for(int i = 0 ; i < total ; ++i)
+		for(int i = 0 ; i < total && i < list.Count ; ++i)
 		{
 			ReadSubRegion(parentId, list[i] as Hashtable);
 		}
@@ -556,14 +557,14 @@ public class LeaderboardController : MonoBehaviour
 			{
 				if(val != null)
 				{
-					lon = float.Parse(val as string);
+					lon = float.Parse(val as string, CultureInfo.InvariantCulture);
 				}
 			}
 			else if( key == "lat" )
 			{
 				if(val != null)
 				{
-					lat = float.Parse(val as string);
+					lat = float.Parse(val as string, CultureInfo.InvariantCulture);
 				}
 			}
 		}
