@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -246,8 +247,8 @@ public class LeaderboardData : MonoBehaviour
 		jsonData.timeStamp = CurrentTime.GetCurrentTimeInSeconds().ToString();
 		jsonData.experience = "0";
 		jsonData.war_points = score.ToString();
-		jsonData.latitude = LocationController.Instance().GetLatitude().ToString();
-		jsonData.longitude = LocationController.Instance().GetLongitude().ToString();					
+		jsonData.latitude = LocationController.Instance().GetLatitude().ToString(CultureInfo.InvariantCulture);
+		jsonData.longitude = LocationController.Instance().GetLongitude().ToString(CultureInfo.InvariantCulture);					
 		
 		m_leaderboardController.Write(jsonData);
 	}	
