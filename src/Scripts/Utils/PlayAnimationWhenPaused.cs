@@ -26,6 +26,7 @@ public class PlayAnimationWhenPaused : MonoBehaviour
 	{
 		if (Time.timeScale > 0.0f)
 		{
+			m_timeAtLastFrame = Time.realtimeSinceStartup;
 			return;
 		}
 
@@ -36,6 +37,10 @@ public class PlayAnimationWhenPaused : MonoBehaviour
 		if (m_anim != null && m_anim.isPlaying)
 		{	
 			AnimationState animState = GetState();
+			if (animState == null)
+			{
+				return;
+			}
 
 			m_animTime += (m_deltaTime * animState.speed);
 			animState.normalizedTime = m_animTime / animState.length;
@@ -43,6 +48,7 @@ public class PlayAnimationWhenPaused : MonoBehaviour
 		else
 		{
 			m_state = null;
+			m_animTime = 0.0f;
 		}
 	}
 
