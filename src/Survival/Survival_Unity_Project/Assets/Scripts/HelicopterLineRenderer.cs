@@ -252,7 +252,7 @@ public class HelicopterLineRenderer : MonoBehaviour
 
 		
 		Vector2 outpostUVOffset = m_outpostMaterial.mainTextureOffset;
-		if (m_helicopter.IsReturningToBase())
+		if (m_helicopter != null && m_helicopter.IsReturningToBase())
 		{
 			outpostUVOffset.x = Mathf.Repeat(outpostUVOffset.x - Time.deltaTime, 1.0f);
 		}
