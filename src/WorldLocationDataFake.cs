@@ -51,7 +51,8 @@ public class WorldLocationDataFake : MonoBehaviour
 	{
 		foreach(KeyValuePair<int, RegionDataFake> item in m_regions)
 		{
-			return item.Value;
+			if( item.Key == id )
+				return item.Value;
 		}
 		return null;
 	}
