@@ -91,6 +91,7 @@ public class SceneAssetBundle : MonoBehaviour
     {
         if (m_assetBundle == null)
         {
+            m_state = eState.InProgress;
             uri = uri + name + ".unity3d";
             Debug.Log("Loading AssetBundle from " + uri);
 
@@ -116,6 +117,7 @@ public class SceneAssetBundle : MonoBehaviour
             else
             {
                 // Load asset bundle
+                m_assetBundle = www.assetBundle;
                 if (additive)
                 {
                     m_owningLevelName = Application.loadedLevelName;
@@ -128,7 +130,6 @@ public class SceneAssetBundle : MonoBehaviour
                 }
                 yield return 0;
 
-                m_assetBundle = www.assetBundle;
                 m_state = eState.Success;
             }
         }
