@@ -83,10 +83,9 @@ public class GlobeInfectionLineRenderer : MonoBehaviour
     {
         int levels = 1;
         float length = (p2-p1).magnitude;
-        while (length>MAX_SEG_LENGTH)
+        while (length/levels>MAX_SEG_LENGTH)
         {
             levels++;
-            length *= 0.5f;
         }
 
         if (vertCount + (levels+1) * 4 > verts.Length)
