@@ -31,9 +31,9 @@ class ExplodingObject : MonoBehaviour {
 		m_activeModel.SetActiveRecursively(false);
 		m_destroyedModel.SetActiveRecursively(true);
 		
-		m_explosion = Instantiate(m_explosion, transform.position, transform.rotation) as GameObject;
-		m_explosion.transform.parent = transform;
-		m_explosion.SendMessage("OnExplode");
+		GameObject explosion = Instantiate(m_explosion, transform.position, transform.rotation) as GameObject;
+		explosion.transform.parent = transform;
+		explosion.SendMessage("OnExplode");
 		
 		Transform targetIcon = transform.FindChild("TargetIcon");
 		if (targetIcon) {
