@@ -80,7 +80,6 @@ public class ZombieEnemy : MonoBehaviour
 		if (m_animation != null)
 		{
 			m_animation.CrossFade(m_idleAnimations[0]);
-		}
 		
 		foreach (string hitAnim in m_hitReactionAnimations)
 		{
@@ -91,6 +90,7 @@ public class ZombieEnemy : MonoBehaviour
 		{
 			AnimationState state = m_animation[attackAnim];
 			state.speed = 1.7f;
+		}
 		}
 	}
 
@@ -147,7 +147,8 @@ public class ZombieEnemy : MonoBehaviour
 
 		m_attackSpeed *= DifficultySettings.Instance().m_zombieAttackSpeedFactor.Evaluate(scale);
 		m_damagePerSecond *= DifficultySettings.Instance().m_zombieDamageFactor.Evaluate(scale);
-		m_maxAllowedDamage *= DifficultySettings.Instance().m_zombieMaxDamageFactor.Evaluate(scale);
+		m_maxDamagePerAttack *= DifficultySettings.Instance().m_zombieMaxDamageFactor.Evaluate(scale);
+		m_maxAllowedDamage = m_maxDamagePerAttack;
 		CanBeShotByPlayer bulletInfo = gameObject.GetComponent<CanBeShotByPlayer>();
 		bulletInfo.m_damageScale *= DifficultySettings.Instance().m_zombiePlayerBulletFactor.Evaluate(scale);
 				
