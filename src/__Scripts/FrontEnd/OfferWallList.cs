@@ -42,6 +42,7 @@ class OfferWallList : MonoBehaviour
 	
     private void Refresh()
     {
+        StopAllCoroutines();
         m_downloadBaton = false;
         
 		m_offerwallMessage.gameObject.active = true;
