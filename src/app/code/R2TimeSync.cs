@@ -149,7 +149,7 @@ public class R2TimeSync : MonoBehaviour
             }
         }
 
-        Time.timeScale = 1.0f;
+        Time.timeScale = timeScaleWhenStarted;
         m_syncingFromResume = false;
     }
 
