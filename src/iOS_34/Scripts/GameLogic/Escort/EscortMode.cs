@@ -80,7 +80,7 @@ public class EscortMode : MonoBehaviour
 		
 		if ( (levelSpec.m_specificCivilians != null) && levelSpec.m_specificCivilians.Count > 0 )
 		{
-			m_numCivilians = levelSpec.m_numEscortees;
+			m_numCivilians = Mathf.Max ( levelSpec.m_numEscortees, 1 );
 
 			for(int i = 0; i < m_numCivilians; i++)
 			{
