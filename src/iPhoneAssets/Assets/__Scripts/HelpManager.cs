@@ -123,6 +123,10 @@ public class HelpManager : MonoBehaviour
 				m_panel.enabled = true;
 				m_collision.enabled = true;
 			}
+			else
+			{
+				Close();
+			}
 		}
 	}
 
