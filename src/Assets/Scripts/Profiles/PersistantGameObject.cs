@@ -46,7 +46,7 @@ public class PersistantGameObject : MonoBehaviour
 			BinaryFormatter bf = new BinaryFormatter();
 			bf.Serialize(ZlibStream, data);
 		}
-		return memoryStream.GetBuffer();
+		return memoryStream.ToArray();
 	}
 
 	private bool SaveCallback(SerializationInfo info)
