@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class ZALTAVANAnalytics : MonoBehaviour
@@ -188,8 +189,8 @@ public class ZALTAVANAnalytics : MonoBehaviour
         {
             m_lat = LocationController.Instance().GetLatitude();
             m_long = LocationController.Instance().GetLongitude();
-            p.Add("lat", m_lat.ToString());
-            p.Add("lon", m_long.ToString());
+            p.Add("lat", m_lat.ToString(CultureInfo.InvariantCulture));
+            p.Add("lon", m_long.ToString(CultureInfo.InvariantCulture));
         }
 		
 		return p;
