@@ -116,6 +116,25 @@ class NGUICannonFodderPlayerInput : MonoBehaviour
 		m_controls.m_action = false;
 		m_controls.m_cancelShooting = false;
 
+		// Release the shooting finger if it has lifted or its id now belongs to a new touch.
+		if( m_shootingFingerId != -1 )
+		{
+			bool shootingFingerDown = false;
+			for( int i = 0; i < NGUIInput.touchCount; ++i )
+			{
+				NGUIInput.Touch t = NGUIInput.GetTouch(i);
+				if( t.fingerId == m_shootingFingerId && t.phase != TouchPhase.Began )
+				{
+					shootingFingerDown = true;
+				}
+			}
+			if( !shootingFingerDown )
+			{
+				m_shootingFingerId = -1;
+				m_controls.m_wantsToShoot = false;
+			}
+		}
+
 		if( m_controls.m_ignorePlayerInput )
 		{
 			return;
