@@ -22,8 +22,9 @@ static class MissionScene
 		return component;
 	}
 
-	// The mission scene the mode touches: data objects, HUD, the grid's spawn room with its extraction area, one soldier, set pieces.
-	public static LocalPlayer CreateMissionScene(eMode mode)
+	// The mission scene the mode touches: data objects, HUD, the grid's spawn room with its extraction area, one soldier, set pieces
+	// (the soldier given what soldierSetup adds before the squad takes him on).
+	public static LocalPlayer CreateMissionScene(eMode mode, System.Action<LocalPlayer> soldierSetup = null)
 	{
 		SigslotController.ResisterSignal("OnMissionFinished", SigslotController.SignatureType.SIGNATURE_GLOBELOCATIONDATA);
 		SigslotController.ResisterSignal("OnMissionCancelled", SigslotController.SignatureType.SIGNATURE_GLOBELOCATIONDATA);
@@ -102,6 +103,10 @@ static class MissionScene
 			p.gameObject.layer = LayerMask.NameToLayer("Player");
 		}, squad.transform);
 		soldier.transform.position = new Vector3(0, 0, 20);
+		if (soldierSetup != null)
+		{
+			soldierSetup(soldier);
+		}
 		soldiers.AddSoldier(soldier);
 		return soldier;
 	}

@@ -64,6 +64,32 @@ public class J08_TimeOnTheGlobe : GameTest
 	}
 
 	[Fact]
+	public void HoursWithAFullBarDoNotRefillWhatIsUsedAfterwards()
+	{
+		using var server = new R2Server(0, null, null);
+		server.Start();
+		ExtractionData data = GlobeScene.Build(server.BaseUrl);
+		GlobeScene.Sync();
+		data.LoadNewStage(1);
+		TimeData time = TimeData.Instance();
+		GameObject widget = CreateAcceleratorWidget();
+
+		// back from a pause ten hours later by the server's clock, the bar still full
+		server.ClockOffset = TimeSpan.FromHours(10);
+		R2TimeSync.Instance().ForceResyncFromResume();
+		Run(0.1f);
+		GlobeScene.Sync();
+		Run(11.0f);
+		Assert.Equal(1.0f, time.GetAvailableTimeAcceleration());
+		// a second on the bar uses ten minutes of it; the refill check after it gives back only seconds, not the ten hours
+		widget.SendMessage("OnPress", true);
+		Run(1.0f);
+		widget.SendMessage("OnPress", false);
+		Run(11.0f);
+		Assert.InRange(time.GetAvailableTimeAcceleration(), 0.9929f, 0.9935f);
+	}
+
+	[Fact]
 	public void AnEmptyBarStopsAccelerationAndRefillsLater()
 	{
 		using var server = new R2Server(0, null, null);
@@ -95,6 +121,9 @@ public class J08_TimeOnTheGlobe : GameTest
 		GlobeScene.Sync();
 		Run(0.1f);
 		Assert.Equal(0.25f, time.GetAvailableTimeAcceleration());
+		// the next refill adds only the minute since the segment came back
+		Run(11.0f);
+		Assert.InRange(time.GetAvailableTimeAcceleration(), 0.2505f, 0.252f);
 		time.FillAccelerationBar();
 		Assert.Equal(1.0f, time.GetAvailableTimeAcceleration());
 	}

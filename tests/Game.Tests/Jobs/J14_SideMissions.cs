@@ -5,7 +5,7 @@ namespace GameTests;
 
 public class J14_SideMissions : GameTest
 {
-	// ExtractionData15's globe objects: a city, a side-mission site near it and one far away, one mission spec
+	// ExtractionData15's globe objects: a city, a side-mission site near it and one far away, two mission specs
 	// and the side mission creator with a first mission due a minute into the stage.
 	private static SideMissionCreator CreateWorld()
 	{
@@ -19,7 +19,11 @@ public class J14_SideMissions : GameTest
 		GameObject globeData = Child(data, "GlobeData");
 		GlobeDataController globes = globeData.AddComponent<GlobeDataController>();
 		globeData.AddComponent<OutbreakDataController>();
-		Create<GlobeSideMissionDataController>("SideMissions", c => Child(c.gameObject, "Rescue01").AddComponent<GlobeSideMissionData>().m_expireHours = 0.5f, data.transform);
+		Create<GlobeSideMissionDataController>("SideMissions", c =>
+		{
+			Child(c.gameObject, "Rescue01").AddComponent<GlobeSideMissionData>().m_expireHours = 0.5f;
+			Child(c.gameObject, "Rescue02").AddComponent<GlobeSideMissionData>().m_expireHours = 0.5f;
+		}, data.transform);
 		SideMissionCreator creator = Create<SideMissionCreator>("SideMissionCreator", c => c.m_startSideMissionTimeline = new float[] { 1 }, data.transform);
 
 		string[] names = { "City", "NearSite", "FarSite" };
@@ -64,6 +68,24 @@ public class J14_SideMissions : GameTest
 		Assert.False(globes.GetLocationData(1).IsSideMissionActive());
 		Assert.Equal(0, missions.GetNumActiveMissions());
 		Assert.True(spec.IsMissionAvailable());
+	}
+
+	[Fact]
+	public void AfterTheTimelineNoMoreMissionsComeThanTheTarget()
+	{
+		SideMissionCreator creator = CreateWorld();
+		// a target of one mission open at a time, and both sites in reach of the infected city
+		creator.m_targetNumSideMissions = 1;
+		creator.m_maxMissionAngle = 180.0f;
+		TimeData.Instance().SetDoomsdayTime(10.0f);
+		GlobeSideMissionDataController missions = GlobeSideMissionDataController.Instance();
+		GlobeDataController.Instance().GetLocationData(0).Infect(0.5f);
+
+		// the timeline's mission comes; while it is open, the next gap (5 to 20 minutes) brings no second one
+		creator.SendMessage("OnApplyTimeLapse", 61.0f);
+		Assert.Equal(1, missions.GetNumActiveMissions());
+		creator.SendMessage("OnApplyTimeLapse", 21 * 60.0f);
+		Assert.Equal(1, missions.GetNumActiveMissions());
 	}
 
 	// The protection side of ExtractionData15: one protection spec paying 3 credits, the player's purse, a stage

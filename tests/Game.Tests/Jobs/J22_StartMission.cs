@@ -169,8 +169,8 @@ public class J22_StartMission : GameTest
 		return new List<WorldGridBlock> { spec.GetComponent<WorldGridBlock>() };
 	}
 
-	[Fact]
-	public void LevelBootupPlacesTheSquadAndStartsTheChosenMode()
+	// A rescue mission of two soldiers booting up: the bootup waits for the locale scene it asked for.
+	private static LevelBootup15 StartRescueBootup()
 	{
 		Object.Destroy(CreateMissionScene(eMode.RESCUE).transform.parent.gameObject);
 		Create<AnalyticsTracker>("Analytics", null, Create<ProfileManager>("ProfileManager", p => p.enabled = false).transform);
@@ -190,11 +190,13 @@ public class J22_StartMission : GameTest
 		Create<AssetBundleManager>("AssetBundleManager");
 		LevelBootup15 bootup = Create<LevelBootup15>("LevelBootup");
 		Run(0.2f);
-		// the locale scene is asked for; the level is waited for until its creator and a ready grid are there
-		Assert.Contains(setup.GetLevelSpec().m_localeName, Engine.LevelsRequested);
-		Assert.False(bootup.IsReady());
-		Assert.Null(bootup.GetComponent<SearchAndRescueMode>());
-		// the locale scene's level creator with its blocks (a spawn room, a two-door room that can hide scientists) and scientist
+		return bootup;
+	}
+
+	// The locale scene's level creator with its blocks (a spawn room opening north, a room with the given exits that can hide
+	// scientists) and scientist.
+	private static void CreateRescueLocale(params int[] roomExitRows)
+	{
 		Asset("Gameplay/GapNavigationHelper");
 		Create<PathGridComponent>("PathGrid", p => { p.m_numberOfRows = p.m_numberOfColumns = 400; p.m_cellSize = 2; });
 		Civilian scientist = Asset("Test/Scientist", c => { c.AddComponent<Civilian>(); AddCharacterParts(c); }).GetComponent<Civilian>();
@@ -207,13 +209,24 @@ public class J22_StartMission : GameTest
 			wall.layer = LayerMask.NameToLayer("World");
 			wall.AddComponent<BoxCollider>().size = new Vector3(6, 2, 0.5f);
 			wall.transform.position = new Vector3(3, 0, 5);
-			c.m_blocks = Block(c, "Room", 0, 2);
+			c.m_blocks = Block(c, "Room", roomExitRows);
 			c.m_blocks[0].m_spec.m_canBeUsedAsCivilianHideout = true;
 			c.m_rescueBlocks = c.m_sceneryGapBlocks = new List<WorldGridBlock>();
 			c.m_groundPlanes = new List<GameObject>();
 			c.m_civilians = new List<Civilian> { scientist };
 			c.m_doorFillerBlocks = c.m_doors = new List<DoorPlacementSpec>();
 		});
+	}
+
+	[Fact]
+	public void LevelBootupPlacesTheSquadAndStartsTheChosenMode()
+	{
+		LevelBootup15 bootup = StartRescueBootup();
+		// the locale scene is asked for; the level is waited for until its creator and a ready grid are there
+		Assert.Contains(CurrentMissionSetup.Instance().GetLevelSpec().m_localeName, Engine.LevelsRequested);
+		Assert.False(bootup.IsReady());
+		Assert.Null(bootup.GetComponent<SearchAndRescueMode>());
+		CreateRescueLocale(0, 2);
 		Run(0.5f);
 
 		// the bootup ran the generation: the spawn room in the grid's middle, a line of rooms, the scientist in the last
@@ -223,6 +236,8 @@ public class J22_StartMission : GameTest
 		Assert.Equal(grid.m_blocks.Count - 1, grid.m_blockJoins.Count);
 		Assert.Single(grid.m_civilianHideouts);
 		Assert.Same(grid.m_civilianHideouts[0], grid.m_blocks[grid.GetRoomIndex(((Component)Object.FindObjectOfType(typeof(Civilian))).transform.position)]);
+		// the way from the spawn room to the scientist's room runs across every room in between, 6 m each
+		Assert.Equal((grid.m_blocks.Count - 2) * 6.0f, grid.GetDistanceFromSpawnBlock(grid.m_civilianHideouts[0]));
 		Assert.True(bootup.IsReady());
 		Assert.NotNull(bootup.GetComponent<SearchAndRescueMode>());
 		Assert.Null(Object.FindObjectOfType(typeof(LevelCreator)));
@@ -244,5 +259,21 @@ public class J22_StartMission : GameTest
 		Assert.NotNull(GameObject.Find("PlayerCamera(Clone)"));
 		Assert.NotNull(GameObject.Find("HUD15(Clone)"));
 		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
+	}
+
+	// rooms with a single door can't make a corridor; the scientist's room then opens straight off the spawn room
+	[Fact]
+	public void RescueLevelWithOneDoorRoomsHidesTheScientistNextToTheSpawnRoom()
+	{
+		LevelBootup15 bootup = StartRescueBootup();
+		CreateRescueLocale(0);
+		Run(0.5f);
+
+		WorldGrid grid = WorldGrid.Instance();
+		Assert.True(grid.IsReady());
+		Assert.Single(grid.m_civilianHideouts);
+		Assert.True(grid.m_playerSpawnBlocks[0].IsConnectedTo(grid.m_civilianHideouts[0]));
+		Assert.True(bootup.IsReady());
+		Assert.NotNull(bootup.GetComponent<SearchAndRescueMode>());
 	}
 }

@@ -93,4 +93,25 @@ public class J24_Enemies : GameTest
 		Assert.Equal(1.0f, soldier.GetComponent<Health>().GetHealth());
 		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
 	}
+
+	// Zombies shot dead come back at their spawn points, out of the camera's view, while the level's respawn budget lasts.
+	[Fact]
+	public void ShotZombiesRespawnWhileTheLevelAllowsIt()
+	{
+		CreateManagers();
+		EnemyUpdateController.Instance().Init(1.0f, 5);
+		LocalPlayer soldier = CreateSoldier(new Vector3(0, 0, 40));
+		Create<Camera>("Camera", c => { c.gameObject.tag = "MainCamera"; c.transform.position = new Vector3(60, 0, -10); });
+		ZombieEnemy[] zombies = { CreateZombie(new Vector3(-4, 0, 0)), CreateZombie(new Vector3(4, 0, 0)) };
+		Run(0.5f);
+
+		foreach (ZombieEnemy zombie in zombies)
+		{
+			zombie.GetComponent<CanBeShotByPlayer>().Damage(soldier.gameObject, 2.0f, true);
+		}
+		Assert.DoesNotContain(zombies, z => z.gameObject.active);
+		Run(3.0f);
+		Assert.Contains(zombies, z => z.gameObject.active);
+		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
+	}
 }

@@ -90,6 +90,18 @@ public class J29_EscortMode : GameTest
 		Assert.DoesNotContain(Engine.Log, line => line.Contains("Exception"));
 	}
 
+	// A level that names its client but leaves the escortee count at zero still sets one client down with the squad
+	[Fact]
+	public void ALevelNamingItsClientWithoutACountStillEscortsOne()
+	{
+		LocalPlayer soldier = CreateEscortScene(0);
+		CurrentMissionSetup.Instance().GetLevelSpec().m_specificCivilians.Add((GameObject)Resources.Load("Characters/Escortee", typeof(GameObject)));
+		StartEscort(soldier);
+		Assert.Single(Object.FindObjectsOfType(typeof(Escortee)));
+		Assert.Equal("1/1", GameObject.Find("PrimaryLabel").GetComponent<UILabel>().text);
+		Assert.DoesNotContain(Engine.Log, line => line.Contains("Exception"));
+	}
+
 	[Fact]
 	public void ALostClientIsReportedAndTheOtherFightsOnToTheBunkerForASilver()
 	{

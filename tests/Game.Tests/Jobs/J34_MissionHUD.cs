@@ -77,8 +77,9 @@ public class J34_MissionHUD : GameTest
 
 	// The older HUD as its prefab holds it (an orthographic camera; buttons, labels, icons and drag icons found by name, the
 	// special-weapon bar), the old game data it reads, the pause menu, the map HUD over the map, the upgrade panel, the
-	// special-weapon prompts, a drone with sentries in slot 1 and a defectant drone in slot 4, and a soldier with guns, score and grenades.
-	internal static Camera CreateHud(out LocalPlayer soldier)
+	// special-weapon prompts, a drone with sentries in slot 1 and a defectant drone in slot 4, and a soldier with guns, score and grenades
+	// (kept hidden aboard the landing chopper when the HUD comes up if squadAboard).
+	internal static Camera CreateHud(out LocalPlayer soldier, bool squadAboard = false)
 	{
 		soldier = CreateMissionScene(eMode.EXTERMINATE);
 		Create<ProfileManager>("ProfileManager", p => p.enabled = false);
@@ -112,6 +113,7 @@ public class J34_MissionHUD : GameTest
 		WorldGrid.Instance().m_gridToBlockIndex[0, 0] = 0;
 
 		Create<InGameMap>("InGameMap", m => m.gameObject.AddComponent<InGameMapIcons>());
+		soldier.gameObject.active = !squadAboard;
 		Hud hud = Create<Hud>("Hud", h =>
 		{
 			GameObject go = h.gameObject;
@@ -189,6 +191,21 @@ public class J34_MissionHUD : GameTest
 		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
 	}
 
+	// The HUD comes up while the squad is still aboard the chopper: it waits quietly, then shows the soldier's ammo once he steps out
+	[Fact]
+	public void HudWaitsForTheSquadToLandThenShowsItsAmmo()
+	{
+		LocalPlayer soldier;
+		CreateHud(out soldier, true);
+		Run(0.5f);
+		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
+
+		soldier.gameObject.active = true;
+		Run(0.1f);
+		PlayerGunManager guns = soldier.GetComponent<PlayerGunManager>();
+		Assert.Equal(guns.GetPrimaryAmmo() + "/" + guns.GetPrimarySpareAmmo(), GameObject.Find("Hud/HudText/PrimaryAmmo").GetComponent<SpriteText>().Text);
+	}
+
 	[Fact]
 	public void HealthPackTapHealsOnlyWhileThereArePacks()
 	{
@@ -214,6 +231,22 @@ public class J34_MissionHUD : GameTest
 		widget.SendMessage("OnClick");
 		Assert.Equal(1.0f, health.GetHealth());
 		Assert.Equal(0, data.GetNumHealthPacks());
+		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
+	}
+
+	// A squad that lands with no grenades at all is offered the gold refill straight away
+	[Fact]
+	public void GrenadeRefillIsOfferedToASquadThatLandsWithoutGrenades()
+	{
+		CreateMissionScene(eMode.EXTERMINATE, s => Create<LocalGrenadeLauncher>("GrenadeLauncher", l => l.SetAmmo(0), s.transform));
+		Create<CalbemexParams>("CalbemexParams");
+		GrenadeWidget widget = Create<GrenadeWidget>("Grenades", w =>
+		{
+			Children<UILabel>(w.gameObject, "AmmoLabel");
+			Children<UILabel>(Child(w.gameObject, "GoldButton"), "Cost");
+		});
+		Run(0.1f);
+		Assert.True(widget.transform.Find("GoldButton").gameObject.active, "the gold refill button stays hidden");
 		Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception"));
 	}
 

@@ -69,6 +69,13 @@ public class J43_DeviceServices : GameTest
 			Engine.Step(1.0f / 30.0f);
 		}
 		Assert.False(root.active);
+
+		// A resume under the pause menu syncs again and leaves the game paused.
+		Time.timeScale = 0.0f;
+		sync.SendMessage("OnApplicationPause", false);
+		RunUntil(sync.HasSynced);
+		Run(0.1f);
+		Assert.Equal(0.0f, Time.timeScale);
 	}
 
 	[Fact]

@@ -51,4 +51,25 @@ public class J44_MusicAndSound : GameTest
 		Run(0.1f);
 		Assert.Equal(0.8f, source.volume, 3);
 	}
+
+	// A payday plays the level-up jingle once, then the earlier music comes back; a cross-fade to that same track at half volume lands at half of the slider's volume.
+	[Fact]
+	public void LevelUpJingleEndsAndTheMusicComesBack()
+	{
+		Create<PlayerPreferences>("PlayerPreferences");
+		AudioClip calm = new AudioClip { name = "Intensity1", length = 60.0f };
+		MusicManager music = Create<MusicManager>("MusicManager", m => { m.m_intensity1 = calm; m.m_levelUp = new AudioClip { name = "LevelUp", length = 2.0f }; });
+		Run(0.1f);
+
+		music.OnPayday();
+		Run(3.0f);
+		Assert.False(music.IsTransitioning());
+		Assert.Equal(1.0f, Playing(music, calm).volume);
+
+		PlayerPreferences.Instance().m_musicVolume = 0.5f;
+		Run(0.1f);
+		music.OnResourceManaging();
+		Run(1.0f);
+		Assert.Equal(0.25f, Playing(music, calm).volume, 0.06f);	// the fade stops within 0.05 of its target
+	}
 }
