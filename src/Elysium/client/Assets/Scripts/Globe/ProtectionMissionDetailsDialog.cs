@@ -15,49 +15,49 @@ internal class ProtectionMissionDetailsDialog : MonoBehaviour
 	public void Init(GlobeLocationData missionLocation)
 	{
 		m_location = missionLocation;
-		UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "LocationLabel");
-		childComponent.text = missionLocation.GetLocationName().ToUpper();
+		UILabel locationLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "LocationLabel");
+		locationLabel.text = missionLocation.GetLocationName().ToUpper();
 		GlobeProtectionMissionData missionSpec = GlobeProtectionMissionDataController.Instance().GetMissionSpec(missionLocation.GetProtectionMissionSpecIndex());
 		GameObject gameObject = GameObjectUtils.FindChildGameObject(base.transform, "Unlock_Item");
 		gameObject.SetActiveRecursively(false);
-		UILabel childComponent2 = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "ResearchLabel");
-		childComponent2.text = "+" + missionSpec.m_numResearchPoints;
-		UILabel childComponent3 = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "PointsLabel");
-		childComponent3.text = "+" + NGUIUtils.GetNiceNumber(WarPointParams.Instance().m_warpointsPerProtectionMission);
-		UILabel childComponent4 = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "CreditsLabel");
-		childComponent4.text = "+" + NGUIUtils.GetNiceNumber(missionSpec.m_numCredits * 1000);
-		UILabel childComponent5 = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "R2Label");
-		childComponent5.text = "+" + missionSpec.m_numZomberries;
-		UILabel childComponent6 = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "BriefingLabel");
+		UILabel researchLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "ResearchLabel");
+		researchLabel.text = "+" + missionSpec.m_numResearchPoints;
+		UILabel pointsLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "PointsLabel");
+		pointsLabel.text = "+" + NGUIUtils.GetNiceNumber(WarPointParams.Instance().m_warpointsPerProtectionMission);
+		UILabel creditsLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "CreditsLabel");
+		creditsLabel.text = "+" + NGUIUtils.GetNiceNumber(missionSpec.m_numCredits * 1000);
+		UILabel zomberriesLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "R2Label");
+		zomberriesLabel.text = "+" + missionSpec.m_numZomberries;
+		UILabel briefingLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "BriefingLabel");
 		if (missionLocation.IsInfected())
 		{
 			if (missionLocation.IsAttachedToZomPod())
 			{
 				if (BuildSettings.UseLocalisedStrings())
 				{
-					childComponent6.text = Localization.instance.Get("TEXT_Protection_Zompod");
+					briefingLabel.text = Localization.instance.Get("TEXT_Protection_Zompod");
 				}
 				else
 				{
-					childComponent6.text = "Exterminate the infection and keep it free for the contacted time.";
+					briefingLabel.text = "Exterminate the infection and keep it free for the contacted time.";
 				}
 			}
 			else if (BuildSettings.UseLocalisedStrings())
 			{
-				childComponent6.text = Localization.instance.Get("TEXT_Protection_Infected");
+				briefingLabel.text = Localization.instance.Get("TEXT_Protection_Infected");
 			}
 			else
 			{
-				childComponent6.text = "Clean the city from infection and keep it free for the contacted time.";
+				briefingLabel.text = "Clean the city from infection and keep it free for the contacted time.";
 			}
 		}
 		else if (BuildSettings.UseLocalisedStrings())
 		{
-			childComponent6.text = Localization.instance.Get("TEXT_Protection_Uninfected");
+			briefingLabel.text = Localization.instance.Get("TEXT_Protection_Uninfected");
 		}
 		else
 		{
-			childComponent6.text = "Keep it free from infection for the contacted time.";
+			briefingLabel.text = "Keep it free from infection for the contacted time.";
 		}
 		Update();
 	}

@@ -28,15 +28,15 @@ internal class SideMissionDetailsDialog : MonoBehaviour
 	{
 		m_callback = callback;
 		m_location = missionLocation;
-		UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "LocationLabel");
-		childComponent.text = missionLocation.GetLocationName().ToUpper();
+		UILabel locationLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "LocationLabel");
+		locationLabel.text = missionLocation.GetLocationName().ToUpper();
 		m_acceptState.SetActiveRecursively(m_callback != null);
 		m_viewOnlyState.SetActiveRecursively(m_callback == null);
 		m_mission = GlobeSideMissionDataController.Instance().GetMissionSpec(missionLocation.GetSideMissionID());
 		MissionRewardsDetailsWidget missionRewardsDetailsWidget = base.gameObject.GetComponentInChildren<MissionRewardsDetailsWidget>();
 		missionRewardsDetailsWidget.Init(m_mission.m_rewards);
-		UILabel childComponent2 = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "BriefingLabel");
-		childComponent2.text = m_mission.GetDescription();
+		UILabel briefingLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "BriefingLabel");
+		briefingLabel.text = m_mission.GetDescription();
 	}
 
 	private void Update()

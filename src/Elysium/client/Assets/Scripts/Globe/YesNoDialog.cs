@@ -31,8 +31,8 @@ internal class YesNoDialog : MonoBehaviour
 		{
 			m_infectionLevelSlider.sliderValue = infectionLevel;
 		}
-		UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "MessageLabel");
-		childComponent.text = message;
+		UILabel messageLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "MessageLabel");
+		messageLabel.text = message;
 	}
 
 	private void OnYesClicked()
