@@ -43,13 +43,13 @@ internal class DoomsdayScreen : MonoBehaviour
 			{
 				Vector3 locationPosition = Globe.Instance().GetPosition(current.GetCoords());
 				Array.Sort<GlobeDoomsdayMissileLocation>(missileStartLocations, (GlobeDoomsdayMissileLocation a, GlobeDoomsdayMissileLocation b) => {
-					float num = Vector3.Angle(a.transform.position, locationPosition);
-					float num2 = Vector3.Angle(b.transform.position, locationPosition);
-					if (num < num2)
+					float angleA = Vector3.Angle(a.transform.position, locationPosition);
+					float angleB = Vector3.Angle(b.transform.position, locationPosition);
+					if (angleA < angleB)
 					{
 						return -1;
 					}
-					if (num2 < num)
+					if (angleB < angleA)
 					{
 						return 1;
 					}

@@ -16,35 +16,35 @@ internal class ResearchTreeNodeWidget : MonoBehaviour
 	{
 		EquipmentDatabase equipmentDatabase = EquipmentDatabase.Instance();
 		this.m_equipment = equipmentDatabase.FindEquipment(base.name);
-		EquipmentIconWidget componentInChildren = base.gameObject.GetComponentInChildren<EquipmentIconWidget>();
-		componentInChildren.OnSetEquipment(this.m_equipment);
+		EquipmentIconWidget iconWidget = base.gameObject.GetComponentInChildren<EquipmentIconWidget>();
+		iconWidget.OnSetEquipment(this.m_equipment);
 		this.m_lockedState = GameObjectUtils.FindChildGameObject(base.transform, "LockedState");
 		this.m_unlockedState = GameObjectUtils.FindChildGameObject(base.transform, "UnLockedState");
 		this.m_upgradeAvailableState = GameObjectUtils.FindChildGameObject(base.transform, "UpgradeAvailableState");
 		this.m_upgradeUnavailableState = GameObjectUtils.FindChildGameObject(base.transform, "UpgradeUnavailableState");
-		UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "Name");
-		childComponent.text = this.m_equipment.GetNiceName();
-		UIButtonMessage[] componentsInChildren = base.gameObject.GetComponentsInChildren<UIButtonMessage>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		UILabel nameLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "Name");
+		nameLabel.text = this.m_equipment.GetNiceName();
+		UIButtonMessage[] buttons = base.gameObject.GetComponentsInChildren<UIButtonMessage>(true);
+		for (int i = 0; i < buttons.Length; i++)
 		{
-			UIButtonMessage uIButtonMessage = componentsInChildren[i];
-			uIButtonMessage.target = base.gameObject;
+			UIButtonMessage button = buttons[i];
+			button.target = base.gameObject;
 		}
 	}
 
 	private void OnEnable()
 	{
-		ResearchTree15 componentInChildren = this.m_equipment.GetComponentInChildren<ResearchTree15>();
-		if (componentInChildren != null)
+		ResearchTree15 researchTree = this.m_equipment.GetComponentInChildren<ResearchTree15>();
+		if (researchTree != null)
 		{
-			bool flag = this.m_equipment.IsUnlocked();
-			this.m_lockedState.SetActiveRecursively(!flag);
-			this.m_unlockedState.SetActiveRecursively(flag);
-			if (flag && !componentInChildren.IsFullyUnlocked())
+			bool unlocked = this.m_equipment.IsUnlocked();
+			this.m_lockedState.SetActiveRecursively(!unlocked);
+			this.m_unlockedState.SetActiveRecursively(unlocked);
+			if (unlocked && !researchTree.IsFullyUnlocked())
 			{
-				bool flag2 = componentInChildren.IsAnythingAffordable();
-				this.m_upgradeAvailableState.SetActiveRecursively(flag2);
-				this.m_upgradeUnavailableState.SetActiveRecursively(!flag2);
+				bool anythingAffordable = researchTree.IsAnythingAffordable();
+				this.m_upgradeAvailableState.SetActiveRecursively(anythingAffordable);
+				this.m_upgradeUnavailableState.SetActiveRecursively(!anythingAffordable);
 			}
 			else
 			{

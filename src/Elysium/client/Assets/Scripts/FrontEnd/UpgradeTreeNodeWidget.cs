@@ -39,14 +39,14 @@ internal class UpgradeTreeNodeWidget : MonoBehaviour
 		}
 		else
 		{
-			ResearchableWidget componentInChildren = base.gameObject.GetComponentInChildren<ResearchableWidget>();
-			componentInChildren.Init(this.m_reserachable);
+			ResearchableWidget researchableWidget = base.gameObject.GetComponentInChildren<ResearchableWidget>();
+			researchableWidget.Init(this.m_reserachable);
 			this.m_equipment = researchable.m_itemToResearch.GetComponent<Equipment>();
 			if (this.m_equipment != null)
 			{
 				this.m_statIcons.SetActiveRecursively(false);
-				EquipmentIconWidget componentInChildren2 = this.m_equipmentIcon.GetComponentInChildren<EquipmentIconWidget>();
-				componentInChildren2.OnSetEquipment(this.m_equipment);
+				EquipmentIconWidget iconWidget = this.m_equipmentIcon.GetComponentInChildren<EquipmentIconWidget>();
+				iconWidget.OnSetEquipment(this.m_equipment);
 				this.m_gunIconNameLabel.text = this.m_equipment.GetNiceName();
 				this.m_lockedState = GameObjectUtils.FindChildGameObject(this.m_equipmentIcon.transform, "LockedState");
 				this.m_unlockedState = GameObjectUtils.FindChildGameObject(this.m_equipmentIcon.transform, "UnLockedState");

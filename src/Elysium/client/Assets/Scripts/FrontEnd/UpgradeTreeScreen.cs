@@ -28,10 +28,10 @@ internal class UpgradeTreeScreen : MonoBehaviour
 		GameObjectUtils.SendMessageToChildren(this.m_gunInfo.transform, "OnSetEquipment", equip, true);
 		this.m_tree.SetEquipment(equip);
 		this.m_panelRebuilder.Rebuild();
-		UIPanelKeepOnScreen componentInChildren = base.GetComponentInChildren<UIPanelKeepOnScreen>();
-		if (componentInChildren)
+		UIPanelKeepOnScreen keepOnScreen = base.GetComponentInChildren<UIPanelKeepOnScreen>();
+		if (keepOnScreen)
 		{
-			componentInChildren.Reset();
+			keepOnScreen.Reset();
 		}
 	}
 

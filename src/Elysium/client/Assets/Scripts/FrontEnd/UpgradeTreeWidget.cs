@@ -57,24 +57,24 @@ internal class UpgradeTreeWidget : MonoBehaviour
 		this.m_iconPool[this.m_numUsedIcons].Init(component);
 		Transform transform = this.m_iconPool[this.m_numUsedIcons].transform;
 		this.m_numUsedIcons++;
-		foreach (Transform transform2 in parentNode)
+		foreach (Transform child in parentNode)
 		{
-			Transform transform3 = this.CreateNode(transform2, treeMarkupOffset);
-			Researchable component2 = transform2.GetComponent<Researchable>();
-			if (component2 == null || component2.m_itemToResearch != null)
+			Transform childNode = this.CreateNode(child, treeMarkupOffset);
+			Researchable childResearchable = child.GetComponent<Researchable>();
+			if (childResearchable == null || childResearchable.m_itemToResearch != null)
 			{
 				if (component.m_itemToResearch != null && this.m_lineRenderer)
 				{
-					this.m_lineRenderer.AddLine(parentNode.position - treeMarkupOffset, transform3.transform.localPosition);
+					this.m_lineRenderer.AddLine(parentNode.position - treeMarkupOffset, childNode.transform.localPosition);
 				}
 			}
 			else
 			{
-				foreach (Transform transform4 in transform2)
+				foreach (Transform grandChild in child)
 				{
 					if (this.m_lineRenderer)
 					{
-						this.m_lineRenderer.AddLine(parentNode.position - treeMarkupOffset, transform4.position - treeMarkupOffset);
+						this.m_lineRenderer.AddLine(parentNode.position - treeMarkupOffset, grandChild.position - treeMarkupOffset);
 					}
 				}
 			}
@@ -113,9 +113,9 @@ internal class UpgradeTreeWidget : MonoBehaviour
 				}
 			}
 		}
-		foreach (Transform transform2 in parentNode)
+		foreach (Transform child in parentNode)
 		{
-			this.CreateAuxiliaryLines(transform2, treeMarkupOffset);
+			this.CreateAuxiliaryLines(child, treeMarkupOffset);
 		}
 	}
 }
