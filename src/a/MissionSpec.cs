@@ -81,18 +81,18 @@ public class MissionSpec : MonoBehaviour
 		levelSpec.m_moneyForNeutralization = this.m_moneyForNeutralization.Evaluate(progressionLevel);
 		if (InGameProgressionData.Instance().IsHardcoreMode())
 		{
-			float num = Mathf.Lerp(this.m_hardcoreNumEnemiesFactorLowDiff, this.m_hardcoreNumEnemiesFactorHighDiff, difficulty);
-			if (num > 0.05f)
+			float enemiesFactor = Mathf.Lerp(this.m_hardcoreNumEnemiesFactorLowDiff, this.m_hardcoreNumEnemiesFactorHighDiff, difficulty);
+			if (enemiesFactor > 0.05f)
 			{
-				levelSpec.m_moneyForNeutralization = Mathf.FloorToInt((float)levelSpec.m_moneyForNeutralization / num);
+				levelSpec.m_moneyForNeutralization = Mathf.FloorToInt(levelSpec.m_moneyForNeutralization / enemiesFactor);
 			}
 		}
 	}
 
 	private void SetupEnemyPods(ref LevelSpec levelSpec, float progressionLevel, float difficulty, float infectionLevel)
 	{
-		float num = 0.5f + 0.5f * infectionLevel;
-		levelSpec.m_numPodsToSpawn = Mathf.CeilToInt((float)this.m_numPodsToSpawn.Evaluate(progressionLevel) * num);
+		float infectionFactor = 0.5f + 0.5f * infectionLevel;
+		levelSpec.m_numPodsToSpawn = Mathf.CeilToInt(this.m_numPodsToSpawn.Evaluate(progressionLevel) * infectionFactor);
 		levelSpec.m_numPodsToSpawn = Mathf.Max(levelSpec.m_numPodsToSpawn, 3);
 		levelSpec.m_podSpread = this.m_podSpread.Evaluate(progressionLevel);
 	}

@@ -59,13 +59,13 @@ public class PlayerData : MonoBehaviour
 			this.m_levelThresholds[i] = this.m_levelThresholds[i - 1] + this.m_levelXPIncrements[i];
 		}
 		this.m_maxXP = this.m_levelThresholds[this.m_levelThresholds.Length - 1];
-		int[] array = new int[this.m_levelThresholds.Length + 1];
+		int[] thresholds = new int[this.m_levelThresholds.Length + 1];
 		for (int j = 0; j < this.m_levelThresholds.Length; j++)
 		{
-			array[j] = this.m_levelThresholds[j];
+			thresholds[j] = this.m_levelThresholds[j];
 		}
-		array[this.m_levelThresholds.Length] = array[this.m_levelThresholds.Length - 1] + 1;
-		this.m_levelThresholds = array;
+		thresholds[this.m_levelThresholds.Length] = thresholds[this.m_levelThresholds.Length - 1] + 1;
+		this.m_levelThresholds = thresholds;
 		this.CalculateLevel();
 	}
 
@@ -117,9 +117,9 @@ public class PlayerData : MonoBehaviour
 	{
 		this.m_level = Mathf.FloorToInt(progression);
 		this.m_level = Mathf.Min(this.m_level, this.m_levelThresholds.Length - 2);
-		int num = this.m_levelThresholds[this.m_level];
-		int num2 = this.m_levelThresholds[this.m_level + 1];
-		this.m_xp = (int)Mathf.Lerp((float)num, (float)num2, progression - (float)this.m_level);
+		int levelStartXP = this.m_levelThresholds[this.m_level];
+		int levelEndXP = this.m_levelThresholds[this.m_level + 1];
+		this.m_xp = (int)Mathf.Lerp(levelStartXP, levelEndXP, progression - this.m_level);
 		this.m_difficulty = difficulty;
 		this.m_numMissionsSucceeded = Mathf.CeilToInt(2f * progression);
 	}
@@ -433,8 +433,8 @@ public class PlayerData : MonoBehaviour
 
 	public StoryData GetPendingStoryData()
 	{
-		int num = (int)this.GetProgressionLevel();
-		for (int i = 0; i <= num; i++)
+		int lastLevel = (int)this.GetProgressionLevel();
+		for (int i = 0; i <= lastLevel; i++)
 		{
 			StoryData storyData = this.GetStoryData(i + 1);
 			if (storyData && !storyData.m_storyPlayed)
