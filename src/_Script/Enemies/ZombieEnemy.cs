@@ -80,17 +80,17 @@ public class ZombieEnemy : MonoBehaviour
 		if (m_animation != null)
 		{
 			m_animation.CrossFade(m_idleAnimations[0]);
-		
-		foreach (string hitAnim in m_hitReactionAnimations)
-		{
-			AnimationState state = m_animation[hitAnim];
-			state.speed = 2f;
-		}
-		foreach (string attackAnim in m_attackAnimations)
-		{
-			AnimationState state = m_animation[attackAnim];
-			state.speed = 1.7f;
-		}
+
+			foreach (string hitAnim in m_hitReactionAnimations)
+			{
+				AnimationState state = m_animation[hitAnim];
+				state.speed = 2f;
+			}
+			foreach (string attackAnim in m_attackAnimations)
+			{
+				AnimationState state = m_animation[attackAnim];
+				state.speed = 1.7f;
+			}
 		}
 	}
 
