@@ -54,7 +54,7 @@ public class ExterminationResults : ModeResults
 		else
 		{
 			// extracted or purged.
-			return eModeResult.FAILED;
+			return eModeResult.SILVER;
 		}
 	}
 

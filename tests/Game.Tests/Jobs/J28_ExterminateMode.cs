@@ -92,7 +92,7 @@ public class J28_ExterminateMode : GameTest
 		Assert.Equal(0.3125f, exterminate.m_endPercentage);
 		Assert.Equal(0.375f, exterminate.GetRewardPercentage());
 		Assert.Equal(1875, exterminate.m_warPoints);
-		Assert.NotEqual(eModeResult.GOLD, exterminate.GetResult(false));
+		Assert.Equal(eModeResult.SILVER, exterminate.GetResult(false));
 		Assert.DoesNotContain(Engine.Log, line => line.Contains("Exception"));
 	}
 }
