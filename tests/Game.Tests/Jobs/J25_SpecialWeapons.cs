@@ -91,6 +91,10 @@ public class J25_SpecialWeapons : GameTest
 	{
 		LocalPlayer soldier;
 		Camera hudCamera = J34_MissionHUD.CreateHud(out soldier);
+		// with only the fourth slot stocked, the special-weapon pane still offers a weapon
+		Drone.Instance().m_specialWeaponAmmo[0] = 0;
+		HudSpecialWeaponPane pane = Create<HudSpecialWeaponPane>("SpecialWeaponPane", p => { p.m_specialWeaponObjects = new GameObject[0]; p.m_showPaneButton = new GameObject("ShowPane"); p.m_showPaneButton.AddComponent<MeshRenderer>(); }, Hud.Instance().transform);
+		Assert.True(pane.IsAvailable());
 		J34_MissionHUD.Touch(hudCamera, "HudButtons/DefectantDrone", true);
 		Assert.Equal(0, Drone.Instance().GetSpecialWeaponAmmo(4));
 		Run(0.1f);

@@ -131,7 +131,7 @@ class HudSpecialWeaponPane : MonoBehaviour
 	{
 		for ( int i = 0; i < Drone.Instance().GetNumSpecialWeaponSlots(); ++i )
 		{
-			if ( Drone.Instance().IsSpecialWeaponAvailable( i ) )
+			if ( Drone.Instance().IsSpecialWeaponAvailable( i + 1 ) )
 			{
 				m_specialsWeaponsAvailable = true;
 			}
