@@ -44,6 +44,8 @@ public class J09_InfectionAndPopulation : GameTest
 		Assert.True(GlobeDataController.Instance().GetNumInfections() >= 3);
 		Assert.True(outbreaks.GetTotalNumInfections() >= 2);
 		Assert.True(GlobeDataController.Instance().GetGlobalPopulation() < startPopulation);
+		// the zom-pod goes on sending nodes out (one that finds nowhere new to go dies)
+		RunUntil(() => zompod.GetNumInfectionNodes() + GetActiveInfectionNodes() > 0);
 		Assert.True(zompod.GetNumInfectionNodes() + GetActiveInfectionNodes() > 0);
 
 		// no potential outbreak left to start: refused
@@ -52,6 +54,19 @@ public class J09_InfectionAndPopulation : GameTest
 			Assert.True(outbreaks.StartRandomOutbreak(1));
 		}
 		Assert.False(outbreaks.StartRandomOutbreak(1));
+	}
+
+	// A zom-pod's node reaching a fully infected city moves on to the next city, not back to where it came from
+	[Fact]
+	public void AZomPodNodeMovesOnAndNotBackWhereItCameFrom()
+	{
+		GlobeScene.Build("http://localhost:1");
+		Run(0.1f);
+		List<GlobeLocationData> cities = GlobeDataController.Instance().GetLocations();
+		cities[1].Infect(1.0f);
+		int startEnd, otherEnd;
+		GlobeLocationLinkData link = cities[2].GetBestLinkForSendingInfectionNodeOut(out startEnd, out otherEnd, cities[1]);
+		Assert.Same(cities[3], link.GetLocationB());
 	}
 
 	[Fact]

@@ -632,6 +632,7 @@ public class GlobeLocationData : MonoBehaviour
     {
         g_possibleLocations.Clear();
         AddLinkedCitiesToList(ref g_possibleLocations);
+        g_possibleLocations.Remove(ignoreLocation);
         GlobeLocationData bestUninfectedLocation = null;
         float maxScore = 0f;
         foreach (GlobeLocationData location in g_possibleLocations)
