@@ -131,9 +131,8 @@ public class FrontEndScrollableSelector : MonoBehaviour
 				snapOffset.z = m_limitMax.z - max.z;
 			}
 			m_scrollableModel.transform.position = m_scrollableModel.transform.position + snapOffset;
-
-			m_lastTouchPos[touch] = pos;
 		}
+		m_lastTouchPos[touch] = pos;
 
 		if(m_activeTouches == 3)
 		{
