@@ -60,7 +60,7 @@ public class J09_InfectionAndPopulation : GameTest
 	[Fact]
 	public void AZomPodNodeMovesOnAndNotBackWhereItCameFrom()
 	{
-		GlobeScene.Build("http://localhost:1");
+		GlobeScene.Build("http://127.0.0.1:9");
 		Run(0.1f);
 		List<GlobeLocationData> cities = GlobeDataController.Instance().GetLocations();
 		cities[1].Infect(1.0f);
